@@ -1,0 +1,7 @@
+using InteractableDescription.Test;
+using Zenject;
+
+namespace InteractableDescription.Signals
+{
+    public class DescriptionClick : Signal<BaseObjectDescription, DescriptionClick> { }
+}

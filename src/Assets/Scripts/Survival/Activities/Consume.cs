@@ -1,0 +1,40 @@
+using Containers.Controllers;
+using Survival.Windows;
+
+namespace Survival.Activities
+{
+    public class Consume :IActivity
+    {
+        private readonly StackContainer _container;
+        private readonly Consumator _consumator;
+
+        private bool _isCheck;
+        public Consume(StackContainer container, Consumator consumator)
+        {
+            _container = container;
+            _consumator = consumator;
+        }
+        
+        public bool IsActual(ScreenState state)
+        {
+            _isCheck = state != ScreenState.Pause &&
+                       _container.Selected() != null &&
+                       _consumator.Consumable(_container.Selected().Thing);
+            return _isCheck;
+        }
+
+        public void Act()
+        {
+            _consumator.Consume(_container.Selected());
+        }
+
+
+        public bool Check()
+        {
+            return _isCheck;
+        }
+
+        public string Icon => "function_icon_07";
+        public int Priority => 0;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Installers {
+    using Zenject;
+
+    public class TestInstaller : MonoInstaller
+    {
+        public override void InstallBindings() {
+       
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Things.Models {
+    [Serializable]
+    public class Level {
+        public float Expirience;
+        public int CraftPoints;
+    }
+}

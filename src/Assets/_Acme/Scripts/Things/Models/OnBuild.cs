@@ -1,0 +1,8 @@
+namespace Things.Models {
+    using UnityEngine;
+
+    [System.Serializable]
+    public class OnBuild {
+        public string Element;
+    }
+}

@@ -1,0 +1,15 @@
+namespace Survival.Ux {
+    using System;
+    using System.Linq;
+    using Things.Enums;
+    using UnityEngine;
+
+    [CreateAssetMenu(menuName = "Survival/ResourcesData", fileName = "Data")]
+    public class ResourcesDataBase : ScriptableObject {
+        [SerializeField] private Resource[] _resources;
+
+        public Resource Find(string uid) {
+            return _resources.Single(x => x.Uid == uid);
+        }
+    }
+}

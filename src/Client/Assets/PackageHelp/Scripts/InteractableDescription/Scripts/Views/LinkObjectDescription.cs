@@ -1,0 +1,67 @@
+using InteractableDescription.Enums;
+using InteractableDescription.Signals;
+using InteractableDescription.Test;
+using UnityEngine;
+using Zenject;
+
+namespace InteractableDescription.Views
+{
+    public class LinkObjectDescription : BaseObjectDescription
+    {
+        [Inject] DescriptionClick _onClick;
+        string _name;
+        BaseDescription _obj;
+        public override ObjectDescriptionType Type => ObjectDescriptionType.Link;
+        public override string Name => _name;
+
+        private void Awake()
+        {
+            transform.SetParent(FindObjectOfType<Canvas>().transform, false);
+        }
+        public void Show(string name, BaseDescription obj)
+        {
+            _name = name;
+            _obj = obj;
+            _onClick.Fire(this);
+        }
+        protected override void Calculate()
+        {
+            float width = _target.rect.size.x / 2f;
+            float height = _target.rect.size.y / 2f;
+
+            var leftDownVect = new Vector2(-width, -height);
+            var rightUpVect = new Vector2(width, height);
+
+            _dotUD = Vector3.Dot(rightUpVect.normalized, Vector3.right);
+            _dotUDFull = _dotUD * 2;
+
+            _vectMin = new Vector3(leftDownVect.x - _gapX, leftDownVect.y - _gapY, 0);
+            _vectMax = new Vector3(rightUpVect.x + _gapX, rightUpVect.y + _gapY, 0);
+
+            _vector3Left = new Vector3(_vectMax.x * 2, 0, 0);
+
+            _leftUp = new Vector3(leftDownVect.x - _gapX, rightUpVect.y + _gapY);
+            _leftDown = new Vector3(leftDownVect.x - _gapX, leftDownVect.y - _gapY);
+
+            Draw();
+            _onScaled.Invoke();
+        }
+        protected override void Draw()
+        {
+            var dot = _centerVect - transform.position;
+
+            var neededDotUD = Vector3.Dot(dot.normalized, Vector3.right);
+
+            _currentSide = dot.y > 0 ? _leftUp : _leftDown;
+
+            var key = (neededDotUD + _dotUD) / _dotUDFull;
+            _currentPosition = _currentSide + (_vector3Left * key);
+            _currentPosition.x = Mathf.Clamp(_currentPosition.x, _vectMin.x + _offsetX, _vectMax.x - _offsetX);
+            _target.position = _rectTransform.TransformPoint(_currentPosition);
+        }
+        public override void Dispose()
+        {
+            _obj.Hide();
+        }
+    }
+}

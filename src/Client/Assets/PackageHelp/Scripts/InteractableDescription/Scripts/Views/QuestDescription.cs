@@ -1,0 +1,38 @@
+using InteractableDescription.Enums;
+using Other.UISupport;
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace InteractableDescription.Views
+{
+    public class QuestDescription : BaseDescription
+    {
+        [SerializeField] private Text _title;
+        [SerializeField] private AutosizeLayoutTextRect _text;
+        public Helpers.QuestStep[] Steps;
+
+        Coroutine _routine;
+        Action _onHide = () => { };
+        bool _movable;
+        public override DescriptionType Type => DescriptionType.Quest;
+
+        public void Init(string title, string text, RectTransform target, Action onHide = null, bool moveable = false)
+        {
+            _title.text = title;
+            _text.Text = text;
+
+            _onHide = onHide;
+            _target = target.position;
+            _moveable = moveable;
+            Active();
+        }
+
+        public override void Hide()
+        {
+            base.Hide();
+            if (_onHide != null)
+                _onHide();
+        }
+    }
+}

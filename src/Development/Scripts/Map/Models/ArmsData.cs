@@ -1,0 +1,16 @@
+using System.Linq;
+using Acme.Utilities;
+using UnityEngine;
+using UnityEngine.Serialization;
+
+namespace Survival.Models {
+
+    [CreateAssetMenu(menuName = "Survival/ArmsData", fileName = "ArmsData")]
+    public class ArmsData : ScriptableObject {
+        [FormerlySerializedAs("list")] public Tools[] List;
+
+        public Tools Get(string name) {
+            return List.Single(x => x.Name == name );
+        }
+    }
+}

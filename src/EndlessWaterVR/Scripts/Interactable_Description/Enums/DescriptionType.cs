@@ -1,0 +1,4 @@
+namespace InteractableDescription.Enums
+{
+    public enum DescriptionType {None, Simple, Quest, Link, Item}
+}

@@ -1,0 +1,5 @@
+namespace InteractableDescription.Enums
+{
+    public enum ObjectDescriptionType { None, Standart, Link, Quest, Inventory}
+
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace InteractableInterface.Interfaces
+{
+    public interface IInteractableComponent
+    {
+        string ComponentUid { get; }
+        string Path         { get; set; }
+        bool IsCustomizedSelect { get; }
+        bool IsSelected { get; set; }
+        
+        void Listen(Action<string, string> onPress);
+        void Unlisten();
+        void Select();
+        void Deselect();
+        void SetComponentUid(string uid);
+    }
+}

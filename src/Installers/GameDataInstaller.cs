@@ -1,0 +1,24 @@
+using Survival.MapEvents;
+using Things.Models;
+using UnityEngine;
+using Zenject;
+
+namespace Installers
+{
+	[CreateAssetMenu(menuName = "Game Data/GameDataInstaller", fileName = "GameDataInstaller")]
+	public class GameDataInstaller : ScriptableObjectInstaller
+	{
+		[SerializeField]
+		private Items _items;
+		
+		[Header("-----Map-----")]
+		[SerializeField] 
+		private LocationEventsSetting _eventsSetting;
+		
+		public override void InstallBindings()
+		{
+			Container.BindInstance(_items);
+			Container.BindInstance(_eventsSetting);
+		}
+	}
+}

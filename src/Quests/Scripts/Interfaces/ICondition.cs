@@ -1,0 +1,13 @@
+namespace Quests
+{
+    public interface ICondition
+    {
+        void Initialize();
+        
+        void Destroy();
+        
+        bool IsActual();
+        
+        bool IsComplete();
+    }
+}

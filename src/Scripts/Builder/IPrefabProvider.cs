@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Survival
+{
+    public interface IPrefabProvider
+    {
+        GameObject Get(string uid);
+    }
+
+}

@@ -1,0 +1,11 @@
+namespace DefaultNamespace
+{
+    internal enum Orientation
+    {
+        Left,
+        Right,
+        Up,
+        Down
+    }
+
+}

@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public struct Description
+{
+   public string ID;
+   public string TitleKey;
+   public string TextKey;
+   public string Icon;
+}

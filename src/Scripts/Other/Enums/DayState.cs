@@ -1,0 +1,10 @@
+namespace Other.Enums
+{
+    public enum DayState
+    {
+        None,
+        Day,
+        Night
+    }
+
+}

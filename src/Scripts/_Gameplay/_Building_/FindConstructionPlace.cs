@@ -1,0 +1,6 @@
+namespace Construct.Model
+{
+    using Zenject;
+    
+    public class FindConstructionPlace : Signal<string, FindConstructionPlace> {}
+}

@@ -1,0 +1,9 @@
+using UnityEngine.SceneManagement;
+using DG.Tweening;
+using UnityEngine;
+
+namespace Survival.UIController {
+    public class LocationController
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Survival.Controllers
+{
+    public enum RespawnType
+    {
+        None,
+        NewGame,
+        Video,
+        Dublon
+    }
+}

@@ -1,0 +1,9 @@
+namespace Survival
+{
+    public interface IItemEntry
+    {
+        string Uid    { get; }
+        int    Count  { get; }
+        float  Chance { get; }
+    }
+}

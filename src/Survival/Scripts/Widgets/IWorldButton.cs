@@ -1,0 +1,8 @@
+namespace Survival.Widgets.UI.Button.Interfaces
+{
+    public interface IWorldButton
+    {
+        void OnClick();
+    }
+
+}

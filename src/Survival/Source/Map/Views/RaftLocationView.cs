@@ -1,0 +1,32 @@
+using System;
+using Acme.Localization.Components;
+using Survival.Widgets.UI.Button;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Survival.Map
+{
+    public class RaftLocationView : LocationView, ILocationView
+    {
+        [SerializeField] private UIWorldButton _button;
+        private TextLocalization _text;
+        
+        public override string Uid => "Raft";
+
+        public override void Listen(Action onButton)
+        {
+            _button.Listen(onButton);
+            _text = _button.GetComponentInChildren<TextLocalization>();
+        }
+
+        public override void Unlisten()
+        {
+            _button.Unlisten();
+        }
+
+        public void SetButtonName(string buttonUid)
+        {
+            _text.Set("Interface", buttonUid);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using Containers.Models;
+using Things.Models;
+
+namespace Containers
+{
+    public interface IStorage
+    {
+        string   Uid   { get; }
+        Cell[]   Cells { get; }
+        Cell Selected  { get; }
+        int      Length { get; }
+        
+        Cell Find(ThingType kind);
+        void Clear();
+        
+        void Listen(Action callback);
+        void Unlisten(Action callback);
+        void Fire();
+    }
+
+}

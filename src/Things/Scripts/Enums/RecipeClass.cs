@@ -1,0 +1,11 @@
+namespace Things.Enums
+{    
+    public enum RecipeClass
+    {
+        Resources,
+        Tools,
+        Structures,
+        Consumables,
+        None
+    }
+}

@@ -1,0 +1,11 @@
+namespace Construct
+{
+    public enum SectionType
+    {
+        None    = 0,
+        Ground  = 1,
+        Wall    = 2,
+        Center  = 3,
+        InWater = 4
+    }
+}
