@@ -32,8 +32,8 @@ namespace InteractableTutorial
 
         private int _currentStepIndex = -1;
 
-        private IObserver<InteractableInterface.Select> _componentSelect;
-        private IObserver<InteractableInterface.Select> _componentClicked;
+        private Observer.Interfaces.IObserver<InteractableInterface.Select> _componentSelect;
+        private Observer.Interfaces.IObserver<InteractableInterface.Select> _componentClicked;
 
         private bool _loaded;
 

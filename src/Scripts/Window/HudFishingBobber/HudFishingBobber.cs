@@ -10,7 +10,7 @@ namespace Survival.Windows.Panels
     public class HudFishingBobber : IHud, IPanel
     {
         private readonly UIFishingBobber _view;
-        private readonly Swimming _onSwimming;
+        private readonly Survival.Signals.Swimming _onSwimming;
         private readonly Fishing _fishing;
         private bool _isFishing;
         public Action<bool> OnClickAction = cond => { };
@@ -19,7 +19,7 @@ namespace Survival.Windows.Panels
         private Save.Models.PlayerJson _playerJson;
 
         public HudFishingBobber(UIFishingBobber view,
-            Swimming onSwimming,
+            Survival.Signals.Swimming onSwimming,
             Statistics.StatisticsManager statisticsManager)
         {
             _view = view;

@@ -6,7 +6,9 @@ namespace Survival.Windows
         Start,
         Finish,
         Timer,
-        Status
+        Status,
+        Good,
+        Bad
     }
 
 }

@@ -10,7 +10,7 @@ using Acme.Loader;
 using LocalPushNotification;
 using Survival.Controllers;
 using Survival.Models;
-using Survival.Statistics;
+using Statistics;
 using UnityEngine;
 using Zenject;
 

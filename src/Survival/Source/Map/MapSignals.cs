@@ -1,5 +1,5 @@
 using Acme.Diagnostics;
-using Survival.Things.Models;
+using Things.Models;
 using UnityEngine;
 using UnityEngine.Timeline;
 using Zenject;

@@ -6,7 +6,7 @@ using Construct;
 using Construct.Model;
 using Containers.Controllers;
 using Containers.Models;
-using Containers.Models.Storage;
+using static Containers.Models.Storage;
 using Installers;
 using LoadLevelManager;
 using Observer;
@@ -119,8 +119,8 @@ namespace Survival.Controllers
         private PlayerJson _playerJson;
 
         private Action<string> _stepDone;
-        private IObserver<float> _worldTime;
-        private IObserver<float> _totalPlayerTime;
+        private Observer.Interfaces.IObserver<float> _worldTime;
+        private Observer.Interfaces.IObserver<float> _totalPlayerTime;
         private CellContainer _inventory;
 
         public PlayerJson GetPlayer()

@@ -184,7 +184,7 @@ namespace Installers {
             Container.Bind<IActivity>().To<Pickaxe>().AsSingle();
             Container.Bind<IActivity>().To<Fishing>().AsSingle();
 
-            Container.Bind<IActivity>().To<Station>()
+            Container.Bind<IActivity>().To<Survival.Activities.Station>()
                 .WhenInjectedInto<HudControlsManager>();
 
             Container.BindInterfacesAndSelfTo<Arms>().AsSingle();

@@ -56,7 +56,7 @@ namespace Installers {
 
         [Header("Raycaster")]
         [SerializeField] Pickup.Settings _pickupSettings;
-        [SerializeField] Station.Settings _stationSettings;
+        [SerializeField] Survival.Activities.Station.Settings _stationSettings;
 
         [Header("----- Time -----")]
         [SerializeField] WorldTime _worldTime;

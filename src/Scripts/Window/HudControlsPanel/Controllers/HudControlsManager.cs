@@ -36,8 +36,8 @@ namespace Survival.Windows.Panels
         private readonly HideBeltBar _onHideBeltBar;
         private readonly ScreenStateChange _screenState;
         private readonly Swimming _onSwimming;
-        private readonly Observable<ScreenState> _observableScreenState = new Observable<ScreenState>(nameof(ScreenState), valueChangeNotify: true);
-        private readonly Observable<bool> _observableIsUseActivity = new Observable<bool>("UseActivity", valueChangeNotify: true);
+        private readonly Observable<ScreenState> _observableScreenState = new Observable<ScreenState>(nameof(ScreenState), disposeInNewScene: true);
+        private readonly Observable<bool> _observableIsUseActivity = new Observable<bool>("UseActivity", disposeInNewScene: true);
 
         private ScreenState _opened;
         private IActivity _activity;

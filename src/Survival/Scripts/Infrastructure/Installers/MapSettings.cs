@@ -1,5 +1,5 @@
 using Acme.Helpers;
-using Containers.Models.Storage;
+using static Containers.Models.Storage;
 using Other;
 using Setting.Models;
 using Survival.Map;

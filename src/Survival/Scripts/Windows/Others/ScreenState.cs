@@ -7,6 +7,9 @@ namespace Survival.Windows
         Crafting,
         Pause,
         Swimming,
-        Station
+        Station,
+        Game,
+        Idle,
+        InputGame
     }
 }

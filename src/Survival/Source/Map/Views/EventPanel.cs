@@ -3,7 +3,7 @@ using System.Collections;
 using Acme.Gui.Abstractions;
 using Other.UISupport;
 using Survival.MapEvents;
-using Survival.Things.Models;
+using Things.Models;
 using Survival.Widgets.UI.Button;
 using UnityEngine;
 using UnityEngine.UI;

@@ -10,7 +10,7 @@ namespace Survival.Windows.Panels
     using Spreadsheets.Stepables;
     using Views.Panels;
     using Widgets.Enums;
-    using Widgets.UI.Controls;
+    using Widgets.UI.Controll;
 
     public class HealthManager : IHud, IStepable, IPanel
     {

@@ -1,4 +1,4 @@
-using Things.Signals;
+using static Things.Signals;
 using UnityEngine;
 using Zenject;
 

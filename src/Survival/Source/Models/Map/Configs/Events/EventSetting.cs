@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Survival.Things.Models;
+using Things.Models;
 using UnityEngine;
 
 namespace Survival.Map.Model

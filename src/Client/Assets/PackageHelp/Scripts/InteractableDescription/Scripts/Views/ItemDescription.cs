@@ -2,7 +2,6 @@ using InteractableDescription.Enums;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using System.Runtime.Remoting.Messaging;
 
 namespace InteractableDescription.Views
 {
