@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Survival.Signals;
 using UnityEngine;
-using Survival.Views.Quests;
 using Zenject;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Containers.Controllers;
 using Containers.Models;
-using ModestTree;
 using Other;
 using Setting.Models;
 using Statistics.Signals;

@@ -1,7 +1,5 @@
 using Construct.Model;
 using DG.Tweening;
-using Robo.Animations;
-using Robo.Parameters;
 using UnityEngine;
 using Zenject;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Acme.Advertising;
 using Acme.Advertising.Enums;
-using Acme.Cloud.DataService.Extensions;
 using Acme.Cloud.DataService.Interfaces;
 using Acme.Gui.Abstractions;
 using Acme.Gui.Controllers;

@@ -1,7 +1,6 @@
 using System;
 using Acme.Gui.Abstractions;
 using Acme.Helpers;
-using SaveStorage.Views;
 using Survival.Widgets.UI.Button;
 using UnityEngine;
 using UnityEngine.UI;

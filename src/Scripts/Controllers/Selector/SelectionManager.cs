@@ -5,7 +5,6 @@ using Containers;
 using Containers.Controllers;
 using Containers.Models;
 using Survival.Signals;
-using Survival.Models.Concrete;
 using Survival.Windows;
 
 namespace Survival.Controllers

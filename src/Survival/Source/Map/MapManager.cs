@@ -6,7 +6,6 @@ using Acme.Cloud.DataService.Interfaces;
 using Acme.Gui.Abstractions;
 using Acme.Gui.Interfaces;
 using Acme.Joys;
-using Acme.Loader;
 using LocalPushNotification;
 using Survival.Controllers;
 using Survival.Models;

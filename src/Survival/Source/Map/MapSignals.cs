@@ -1,4 +1,3 @@
-using Acme.Diagnostics;
 using Things.Models;
 using UnityEngine;
 using UnityEngine.Timeline;

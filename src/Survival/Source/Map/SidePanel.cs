@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Acme.Gui.Abstractions;
-using EPOOutline;
 using UnityEngine;
 using UnityEngine.UI;
 

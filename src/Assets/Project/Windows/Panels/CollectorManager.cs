@@ -1,25 +1,18 @@
 using System;
 using UnityEngine;
-using Savegame;
 using System.Linq;
-using Allocation;
 using System.Collections.Generic;
 using Zenject;
 using Acme.Localization.Controllers;
 using Acme.Analytics;
-using Acme.Pauses.Models;
 using Containers;
 using Containers.Models;
 using Containers.Controllers;
 using Survival.Views.Panels;
 using Survival.Models;
-using Survival.Views.Hud;
 using Survival.Controllers;
 using Survival.Widgets;
 using Survival.Signals;
-using Survival.Skins.Items;
-using Survival.Skins.Models.Categories;
-using Survival.Skins.Controllers;
 using Acme.Advertising;
 using Acme.Advertising.Enums;
 

@@ -7,7 +7,6 @@ using Acme.Localization.Controllers;
 using Containers.Controllers;
 using Observer;
 using Observer.Models;
-using Savegame;
 using Save.Models;
 using Statistics.Signals;
 using Survival.Controllers;

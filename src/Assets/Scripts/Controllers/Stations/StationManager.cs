@@ -15,7 +15,6 @@ using Save.Models;
 using Survival.Components;
 using Survival.Models;
 using Survival.Signals;
-using Survival.Widgets.UI.Radiobutton;
 using Survival.Windows;
 using Things.Models;
 using UnityEngine;

@@ -1,7 +1,5 @@
 using Acme.Joys;
 using Construct.Model;
-using ConstructionView.Model;
-using Model;
 using Other;
 using Other.ScriptableObject;
 using Quests;

@@ -10,7 +10,6 @@ using Survival.Views.PrimitiveView.Models;
 using Survival.Widgets;
 using Survival.Widgets.UI.Button;
 using Survival.Widgets.UI.Controll;
-using Survival.Widgets.UIIcon;
 using Survival.Windows;
 using Tutorial;
 using UnityEngine;

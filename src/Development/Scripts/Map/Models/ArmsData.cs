@@ -1,5 +1,4 @@
 using System.Linq;
-using Acme.Utilities;
 using UnityEngine;
 using UnityEngine.Serialization;
 

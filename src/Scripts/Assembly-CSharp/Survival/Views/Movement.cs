@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using InteractableInterface.NavMeshAgentExtention;
-using Global;
 using Survival.Signals;
 using UnityEngine;
 using Zenject;

@@ -1,5 +1,4 @@
 using System;
-using Acme.Events;
 using Acme.Gui.Abstractions;
 using Acme.Helpers;
 using DG.Tweening;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Acme.Gui.Abstractions;
 using Acme.Joys;
-using Acme.Loader;
 using Survival.Widgets.UI.Button;
 using Survival.Widgets.UI.Controll;
 using TMPro;

@@ -6,7 +6,6 @@ using Containers.Models;
 using LoadLevelManager.Signals;
 using Observer;
 using Observer.Interfaces;
-using Statistics.SceneTransitions;
 using Statistics.Signals;
 using Survival.Controllers;
 using Survival.Models;

@@ -1,9 +1,6 @@
 using Acme.Gui.Controllers;
 using Acme.Gui.Signals;
-using Acme.Unity.Utils;
 using DG.Tweening;
-using Gui.Components;
-using gui.components.SignalComponents;
 using LoadLevelManager.Signals;
 using Observer;
 using Observer.Interfaces;

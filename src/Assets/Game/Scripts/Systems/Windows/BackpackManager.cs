@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Acme.Analytics;
-using Acme.Extensions;
 using Acme.Gui.Abstractions;
 using Acme.Gui.Controllers;
 using Acme.Gui.Interfaces;

@@ -3,7 +3,6 @@ namespace Survival.Windows {
     using Acme.Advertising.Enums;
     using Acme.Analytics;
     using Acme.Gui.Abstractions;
-    using Acme.Gui.Enums;
     using Acme.Gui.Signals;
     using Acme.Localization.Controllers;
     using Other;

@@ -4,12 +4,9 @@ namespace Survival.Windows {
     using Acme.Analytics;
     using Acme.Gui.Abstractions;
     using Acme.Gui.Controllers;
-    using Acme.Gui.Enums;
     using Acme.Gui.Interfaces;
     using Acme.Gui.Signals;
     using Observer.Models;
-    using Observer.Observables;
-    using Observer.Observes;
     using Survival.Models;
     using Survival.Signals;
     using Survival.Views.UIView;

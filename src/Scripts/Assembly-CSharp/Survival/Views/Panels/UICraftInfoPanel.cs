@@ -4,7 +4,6 @@ using Acme.Gui.Abstractions;
 using Acme.Localization.Controllers;
 using InteractableInterface.StandartView;
 using Other.UISupport;
-using Survival.Templates;
 using Survival.Widgets;
 using Survival.Widgets.Craft;
 using Survival.Widgets.UI.Button;
