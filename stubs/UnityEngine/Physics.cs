@@ -1,0 +1,233 @@
+// Stands in for Unity's physics, plainly: colliders as world bounds, ray/sphere casts, overlaps, trigger messages, CharacterController.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+
+    public struct LayerMask
+    {
+        int m_Mask;
+        public int value { get => m_Mask; set => m_Mask = value; }
+        public static implicit operator int(LayerMask m) => m.m_Mask;
+        public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
+
+        // Unity's built-in layers plus the ones the game asks for.
+        static readonly string[] _names =
+            { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Foundation", "Station", "Enemy", "Marker", "Player", "Pickable" };
+        public static int NameToLayer(string name) => Array.IndexOf(_names, name) is var i && i >= 0 && name != "" ? i : -1;
+        public static string LayerToName(int layer) => layer >= 0 && layer < _names.Length ? _names[layer] : "";
+        public static int GetMask(params string[] names)
+        {
+            var m = 0;
+            foreach (var n in names) { var i = NameToLayer(n); if (i >= 0) m |= 1 << i; }
+            return m;
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Collider collider { get; internal set; }
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Transform transform => collider?.transform;
+        public Rigidbody rigidbody => collider?.attachedRigidbody;
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled = true;
+        public bool isTrigger;
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        internal virtual Bounds Local => new Bounds(Vector3.zero, Vector3.one);
+        /// World axis-aligned box around the collider.
+        public Bounds bounds
+        {
+            get
+            {
+                var l = Local;
+                var b = new Bounds(transform.TransformPoint(l.center), Vector3.zero);
+                for (var i = 0; i < 8; i++)
+                    b.Encapsulate(transform.TransformPoint(l.center + Vector3.Scale(l.extents,
+                        new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1))));
+                return b;
+            }
+        }
+        public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
+        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
+        internal bool Live => Alive(this) && enabled && gameObject._inScene && gameObject.activeInHierarchy;
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center, size = Vector3.one;
+        internal override Bounds Local => new Bounds(center, size);
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = .5f;
+        internal override Bounds Local => new Bounds(center, Vector3.one * radius * 2);
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = .5f, height = 2;
+        public int direction = 1;
+        internal override Bounds Local
+        {
+            get
+            {
+                var s = Vector3.one * radius * 2;
+                s[direction] = Mathf.Max(height, radius * 2);
+                return new Bounds(center, s);
+            }
+        }
+    }
+
+    public class MeshCollider : Collider
+    {
+        public bool convex;
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity, angularVelocity;
+        public bool isKinematic, useGravity = true;
+        public float mass = 1, drag;
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public void MovePosition(Vector3 p) => transform.position = p;
+        public void MoveRotation(Quaternion r) => transform.rotation = r;
+        public void AddForce(Vector3 force) => velocity += force / mass;
+    }
+
+    public class CharacterController : CapsuleCollider
+    {
+        public float slopeLimit = 45, stepOffset = .3f, skinWidth = .08f;
+        public Vector3 velocity { get; private set; }
+        public bool isGrounded { get; private set; }
+        public CollisionFlags collisionFlags { get; private set; }
+
+        /// Moves by `motion` through everything, except that a downward move stops on the top of a solid collider below.
+        public CollisionFlags Move(Vector3 motion)
+        {
+            var start = transform.position;
+            var flags = CollisionFlags.None;
+            if (motion.y < 0)
+            {
+                var foot = bounds.center - new Vector3(0, bounds.extents.y, 0) + new Vector3(motion.x, 0, motion.z);
+                var hits = Physics.RaycastAll(new Ray(foot + Vector3.up * stepOffset, Vector3.down), stepOffset - motion.y, Physics.AllLayers, QueryTriggerInteraction.Ignore)
+                    .Where(h => !h.collider.transform.IsChildOf(transform)).OrderBy(h => h.distance).ToArray();
+                if (hits.Length > 0)
+                {
+                    motion.y = stepOffset - hits[0].distance;
+                    flags |= CollisionFlags.Below;
+                }
+            }
+            transform.position = start + motion;
+            velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
+            isGrounded = (flags & CollisionFlags.Below) != 0;
+            return collisionFlags = flags;
+        }
+
+        public bool SimpleMove(Vector3 speed) => (Move((speed + Physics.gravity) * Time.deltaTime) & CollisionFlags.Below) != 0;
+    }
+
+    public static class Physics
+    {
+        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = ~0;
+        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+        public static bool queriesHitTriggers { get; set; } = true;
+
+        static IEnumerable<Collider> Colliders(int mask, QueryTriggerInteraction q)
+        {
+            var triggers = q == QueryTriggerInteraction.Collide || q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
+            foreach (var go in EngineLoop._objects.ToArray())
+            {
+                if (!Object.Alive(go) || !go.activeInHierarchy || (mask & (1 << go.layer)) == 0) continue;
+                foreach (var c in go._components.ToArray())
+                    if (c is Collider col && col.Live && (triggers || !col.isTrigger)) yield return col;
+            }
+        }
+
+        static bool Cast(Ray ray, float radius, Collider c, float max, out RaycastHit hit)
+        {
+            hit = default;
+            var b = c.bounds;
+            b.Expand(radius * 2);
+            if (b.Contains(ray.origin) || !b.IntersectRay(ray, out var d) || d > max) return false;
+            var center = ray.GetPoint(d);
+            var point = c.bounds.ClosestPoint(center);
+            var n = center - b.center;
+            var e = b.extents;
+            float ax = Mathf.Abs(n.x / e.x), ay = Mathf.Abs(n.y / e.y), az = Mathf.Abs(n.z / e.z);
+            var normal = ax >= ay && ax >= az ? new Vector3(Mathf.Sign(n.x), 0, 0) : ay >= az ? new Vector3(0, Mathf.Sign(n.y), 0) : new Vector3(0, 0, Mathf.Sign(n.z));
+            hit = new RaycastHit { collider = c, distance = d, point = point, normal = normal };
+            return true;
+        }
+
+        static RaycastHit[] CastAll(Ray ray, float radius, float max, int mask, QueryTriggerInteraction q)
+        {
+            var list = new List<RaycastHit>();
+            foreach (var c in Colliders(mask, q)) if (Cast(ray, radius, c, max, out var h)) list.Add(h);
+            return list.OrderBy(h => h.distance).ToArray();
+        }
+
+        static bool First(RaycastHit[] hits, out RaycastHit hit)
+        {
+            hit = hits.FirstOrDefault();
+            return hits.Length > 0;
+        }
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
+            First(CastAll(ray, 0, maxDistance, layerMask, q), out hitInfo);
+        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
+            Raycast(ray, out _, maxDistance, layerMask, q);
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
+            Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, q);
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
+            Raycast(new Ray(origin, direction), out _, maxDistance, layerMask, q);
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
+            CastAll(ray, 0, maxDistance, layerMask, q);
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
+            First(CastAll(ray, radius, maxDistance, layerMask, q), out hitInfo);
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
+            SphereCast(new Ray(origin, direction), radius, out hitInfo, maxDistance, layerMask, q);
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
+            Colliders(layerMask, q).Where(c => c.bounds.SqrDistance(position) <= radius * radius).ToArray();
+
+        // trigger pairs overlapping at the last check
+        static HashSet<(Collider, Collider)> _pairs = new HashSet<(Collider, Collider)>();
+
+        internal static void Triggers()
+        {
+            var all = Colliders(AllLayers, QueryTriggerInteraction.Collide).ToArray();
+            var now = new HashSet<(Collider, Collider)>();
+            for (var i = 0; i < all.Length; i++)
+                for (var j = i + 1; j < all.Length; j++)
+                {
+                    Collider a = all[i], b = all[j];
+                    if (!a.isTrigger && !b.isTrigger || a.gameObject == b.gameObject || !a.bounds.Intersects(b.bounds)) continue;
+                    now.Add(a._id < b._id ? (a, b) : (b, a));
+                }
+            foreach (var p in now) if (!_pairs.Contains(p)) Send(p, "OnTriggerEnter");
+            foreach (var p in _pairs) if (!now.Contains(p) && p.Item1.Live && p.Item2.Live) Send(p, "OnTriggerExit");
+            _pairs = now;
+        }
+
+        static void Send((Collider a, Collider b) p, string message)
+        {
+            foreach (var m in p.a.gameObject.GetComponents<MonoBehaviour>()) if (m._awoken && Object.Alive(p.b)) Messages.Send(m, message, p.b);
+            foreach (var m in p.b.gameObject.GetComponents<MonoBehaviour>()) if (m._awoken && Object.Alive(p.a)) Messages.Send(m, message, p.a);
+        }
+
+        internal static void ResetAll() => _pairs.Clear();
+    }
+}
