@@ -188,7 +188,7 @@ namespace UnityEngine
         internal static void Deactivate(GameObject go)
         {
             var list = new List<Component>();
-            Collect(go, list, false);
+            Collect(go, list, true);
             foreach (var c in list)
             {
                 Disable(c);
@@ -197,11 +197,11 @@ namespace UnityEngine
         }
 
         // components of go and of its children that are (de)activated with it
-        static void Collect(GameObject go, List<Component> list, bool activating)
+        static void Collect(GameObject go, List<Component> list, bool root)
         {
-            if (!go._activeSelf) return;
+            if (!go._activeSelf && !root) return;
             list.AddRange(go._components.Where(Object.Alive));
-            foreach (var t in go.transform._children.ToArray()) Collect(t.gameObject, list, activating);
+            foreach (var t in go.transform._children.ToArray()) Collect(t.gameObject, list, false);
         }
 
         static void DestroyQueued()

@@ -14,7 +14,11 @@ namespace UnityEngine
         internal bool _destroyed, _destroyQueued;
         string _name;
 
-        public string name { get => _name ?? ""; set => _name = value; }
+        public string name
+        {
+            get => this is Component c && c._gameObject != null ? c._gameObject.name : _name ?? "";
+            set { if (this is Component c && c._gameObject != null) c._gameObject.name = value; else _name = value; }
+        }
         public int GetInstanceID() => _id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !Alive(this);
@@ -117,7 +121,6 @@ namespace UnityEngine
         internal void Attach(Component c)
         {
             c._gameObject = this;
-            c.name = name;
             _components.Add(c);
         }
 
@@ -129,7 +132,7 @@ namespace UnityEngine
             foreach (var ch in t._children) ch._parent = t;
             if (old._parent != null) old._parent._children[old._parent._children.IndexOf(old)] = t;
             t._parent = old._parent;
-            t._gameObject = this; t.name = name;
+            t._gameObject = this;
             _components[_components.IndexOf(old)] = t;
             _transform = t;
         }

@@ -8,6 +8,7 @@ namespace UnityEngine
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
     [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
+    [Serializable]
     public struct LayerMask
     {
         int m_Mask;

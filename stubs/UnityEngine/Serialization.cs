@@ -26,12 +26,9 @@ namespace UnityEngine
             if (_fields.TryGetValue(type, out var f)) return f;
             var list = new List<FieldInfo>();
             for (var t = type; t != null && t != typeof(object) && !Internal.Contains(t); t = t.BaseType)
-                foreach (var fi in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    var engine = t.Assembly == Engine;
-                    if (fi.IsDefined(typeof(NonSerializedAttribute)) || !engine && fi.IsInitOnly) continue;
-                    if ((fi.IsPublic || engine || fi.IsDefined(typeof(SerializeField))) && Serializable(fi.FieldType)) list.Insert(0, fi);
-                }
+                list.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(fi => !fi.IsDefined(typeof(NonSerializedAttribute)) && Serializable(fi.FieldType) && (t.Assembly == Engine
+                        || !fi.IsInitOnly && (fi.IsPublic || fi.IsDefined(typeof(SerializeField))))));
             return _fields[type] = list.ToArray();
         }
 
@@ -39,9 +36,9 @@ namespace UnityEngine
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsPointer) return false;
-            if (t.Namespace != null && t.Namespace.StartsWith("System") && !t.IsGenericType) return false;
             var e = Element(t);
             if (e != null) return Element(e) == null && Serializable(e);
+            if (t.Namespace != null && t.Namespace.StartsWith("System")) return false;
             return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract;
         }
 
@@ -62,6 +59,7 @@ namespace UnityEngine
 
         internal static Type FindType(string name)
         {
+            if (string.IsNullOrEmpty(name)) return null;
             if (_types.TryGetValue(name, out var t)) return t;
             t = Type.GetType(name) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(x => x != null);
             return _types[name] = t;
@@ -280,7 +278,8 @@ namespace UnityEngine
             }
             if (type.IsInstanceOfType(o)) return o;
             var go = o as GameObject ?? (o as Component)?.gameObject;
-            return go != null && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
+            if (go == null) return null;
+            return type.IsInstanceOfType(go) ? go : typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
         }
 
         public static void UnloadUnusedAssets() { }

@@ -11,6 +11,7 @@ namespace UnityEngine
         internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
 
+        public int hierarchyCapacity { get; set; }
         public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
         public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }
         public Vector3 localScale { get => _localScale; set => _localScale = value; }
