@@ -41,7 +41,7 @@ namespace LocalPushNotification
         {
             for (int i = 1; i <= ID_COUNT; i++)
             {
-                _bridge.InvokeStatic("StopPush", i);
+                _bridge.InvokeStatic("StopPush", (int)LocalPushIDs.First + i - 1);
             }
         }
     }

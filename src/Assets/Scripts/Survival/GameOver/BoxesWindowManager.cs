@@ -369,7 +369,7 @@ namespace Survival.GameOver
       
       _service.SetInt("conversions", convertions);
 
-      if(_statisticsManager.Get("Shark.buildDestroy") == 4)
+      if(_statisticsManager.Get("shark.destroyBuild") == 4)
       {
         foreach (var i in _settings.NewbieBonusIngredients)
         {

@@ -7,7 +7,7 @@ using Zenject;
 
 namespace Survival.Map
 {
-    public class AnnounceManager
+    public class AnnounceManager : IInitializable
     {
         private readonly IDataService _dataService;
         private readonly Transitions _transitions;
