@@ -21,11 +21,9 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) => _params[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => _params[id] = value;
-        public void SetFloat(string name, float value) => _params[StringToHash(name)] = value;
         public void SetFloat(int id, float value) => _params[id] = value;
         public void SetTrigger(string name) => _params[StringToHash(name)] = true;
 
-        public void Play(string stateName) => Play(StringToHash(stateName), -1, 0f);
         public void Play(int stateNameHash, int layer, float normalizedTime) =>
             _state = new AnimatorStateInfo { shortNameHash = stateNameHash, normalizedTime = normalizedTime };
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => _state;
