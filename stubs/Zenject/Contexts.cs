@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace Zenject
 {
@@ -63,7 +62,16 @@ namespace Zenject
             Container.ResolveNonLazy();
         }
 
-        protected virtual void Start() { foreach (var i in _initializables) i.Initialize(); }
+        bool _initialized;
+
+        internal void Initialize()
+        {
+            if (_initialized) return;
+            _initialized = true;
+            foreach (var i in _initializables) i.Initialize();
+        }
+
+        protected virtual void Start() => Initialize();
         protected virtual void Update() { foreach (var t in _tickables) t.Tick(); }
         protected virtual void LateUpdate() { foreach (var t in _lateTickables) t.LateTick(); }
 
@@ -108,6 +116,15 @@ namespace Zenject
         void Awake() => Install(ProjectContext.Instance.Container,
             () => GetRootGameObjects().SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>(true)));
 
-        public override IEnumerable<GameObject> GetRootGameObjects() => SceneManager.GetActiveScene().GetRootGameObjects();
+        /// The project's bindings are initialized before the scene's.
+        protected override void Start()
+        {
+            ProjectContext.Instance.Initialize();
+            Initialize();
+        }
+
+        /// The loaded scene's root objects, inactive ones too, not those kept by DontDestroyOnLoad (the engine's flag).
+        public override IEnumerable<GameObject> GetRootGameObjects() =>
+            FindObjectsOfType<GameObject>(true).Where(g => g.transform.parent == null && !g._dontDestroy);
     }
 }
