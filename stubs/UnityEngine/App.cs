@@ -50,6 +50,7 @@ namespace UnityEngine
     {
         public static Color ambientSkyColor { get; set; }
         public static Color fogColor { get; set; }
+        public static Material skybox { get; set; } = new Material { name = "Default-Skybox" };
     }
 
     public sealed class Camera : Behaviour

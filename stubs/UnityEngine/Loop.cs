@@ -18,11 +18,6 @@ namespace UnityEngine
         internal static int _defer, _buildingAsset;
         static bool _inFrame;
 
-        /// Hooks run each frame after Update (DOTween) and after LateUpdate; reset clears nothing in them.
-        public static event Action Updated, LateUpdated;
-        /// Raised by Reset, so other stand-ins can drop their state.
-        public static event Action Resetting;
-
         internal class Invocation
         {
             public MonoBehaviour Owner;
@@ -47,7 +42,6 @@ namespace UnityEngine
                         Messages.Send(b, "Start");
                     }
                 foreach (var b in all) if (Runs(b) && b._started) Messages.Send(b, "Update");
-                Updated?.Invoke();
                 RunCoroutines(Coroutine.When.Frame);
                 foreach (var i in _invokes.ToArray())
                 {
@@ -57,7 +51,6 @@ namespace UnityEngine
                     Safe(i.Call);
                 }
                 foreach (var b in Behaviours()) if (Runs(b) && b._started) Messages.Send(b, "LateUpdate");
-                LateUpdated?.Invoke();
                 Time.fixedDeltaTime = seconds;
                 foreach (var b in Behaviours()) if (Runs(b) && b._started) Messages.Send(b, "FixedUpdate");
                 RunCoroutines(Coroutine.When.Fixed);
@@ -87,7 +80,6 @@ namespace UnityEngine
             Resources.ResetAll();
             PlayerPrefs.ResetAll();
             Physics.ResetAll();
-            Resetting?.Invoke();
         }
 
         internal static bool InFrame => _inFrame;

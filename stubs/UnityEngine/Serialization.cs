@@ -77,7 +77,8 @@ namespace UnityEngine
         {
             if (depth > 10) return;
             var type = o.GetType();
-            if (type.Assembly == Ser.Engine && data == null) return;
+            var engine = type.Assembly == Ser.Engine; // engine types take what the data gives, nothing more
+            if (engine && data == null) return;
             _filling.Add(o);
             try
             {
@@ -85,6 +86,7 @@ namespace UnityEngine
                 {
                     var tok = data == null ? null : Token(data, f);
                     if (tok != null) f.SetValue(o, Read(tok, f.FieldType, f.Name, o, asset, depth));
+                    else if (engine) continue;
                     else if (f.GetValue(o) == null) f.SetValue(o, Make(f.FieldType, f.Name, o, asset, depth));
                     else if (!f.FieldType.IsValueType && Ser.Element(f.FieldType) == null && !typeof(Object).IsAssignableFrom(f.FieldType))
                         Fill(f.GetValue(o), asset, null, depth + 1);
