@@ -13,6 +13,7 @@ using Survival.Widgets.UI.Controll;
 using Survival.Windows;
 using Tutorial;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Zenject;
 
@@ -44,6 +45,34 @@ namespace Survival.Views.UIView
         private ScreenState _opened;
         private bool _listenStep;
         private Animator _actionButtonAnimator;
+        private bool _listenTutorial;
+
+        private void Awake()
+        {
+            LookTouchpad = _joystickLook.GetComponent<UITouchpad>();
+            MoveTouchpad = _joystickMove.GetComponent<UIStick>();
+            _actionButtonAnimator = _actionButton.GetComponent<Animator>();
+        }
+
+        public void Listen(JoysPlayer player, Action onPause, Action onMap, Action onBackpack, Action onCrafting,
+            Action onAction, Action<bool, PointerEventData> onPress, Action onDubli)
+        {
+            MoveTouchpad.Listen(x => player.Sideways.Value = x, y => player.Straight.Value = y);
+            LookTouchpad.Listen(x => player.Yaw.Value = x, y => player.Pitch.Value = y);
+            _pauseButton.Listen(onPause);
+            _mapButton.Listen(onMap);
+            _onBackpack = onBackpack;
+            _backpackButton.Listen(onBackpack);
+            _craftingButton.Listen(onCrafting);
+            _actionButton.Listen(onAction, onPress);
+            _buttonDubli.Listen(onDubli);
+
+            if (UITutorialView.IsStart && !_listenTutorial)
+            {
+                _listenTutorial = true;
+                ListenTutorial();
+            }
+        }
 
         private void ListenTutorial()
         {

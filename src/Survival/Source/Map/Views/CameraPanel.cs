@@ -41,6 +41,12 @@ namespace Survival.Map
             DisableScroll();
         }
 
+        public void EnableScroll()
+        {
+            PanView.Listen(x => _player.Pitch.Value = x, y => _player.Yaw.Value = y);
+            ActiveZoomButton(false);
+        }
+
         public void DisableScroll()
         {
             PanView.StopMove();

@@ -1,0 +1,7 @@
+namespace Acme.Gui.Interfaces
+{
+    public interface IPanelContainer : IWindowPrefab
+    {
+        void Attach(IPanel panel);
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+using Zenject;
+
+namespace Acme.Gui
+{
+    // Makes an interface view (windows, panels) under the scene's UIHudInterface.
+    public class UiInterfaceFactory<T> : IFactory<T> where T : Object
+    {
+        private readonly T _prefab;
+        private readonly UIHudInterface _root;
+        private readonly PrefabsFactory _factory;
+
+        public UiInterfaceFactory(T prefab, UIHudInterface root, PrefabsFactory factory)
+        {
+            _prefab = prefab;
+            _root = root;
+            _factory = factory;
+        }
+
+        public T Create()
+        {
+            return _factory.Create(_prefab, _root.transform);
+        }
+    }
+}

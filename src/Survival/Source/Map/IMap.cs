@@ -1,0 +1,7 @@
+namespace Acme.Gui.Interfaces
+{
+    // A panel of the map window.
+    public interface IMap
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Survival
+{
+    // A location's view on the map.
+    public interface ILocationView
+    {
+    }
+}
