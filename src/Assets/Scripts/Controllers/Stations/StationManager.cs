@@ -8,6 +8,7 @@ using Containers;
 using Containers.Controllers;
 using Containers.Models;
 using InteractableInterface;
+using InteractableInterface.Signals;
 using Markers.Models;
 using Markers.Signals;
 using Other;

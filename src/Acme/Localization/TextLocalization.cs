@@ -1,0 +1,18 @@
+using Acme.Localization.Controllers;
+using UnityEngine;
+using UnityEngine.UI;
+using Zenject;
+
+namespace Acme.Localization.Components
+{
+    public class TextLocalization : MonoBehaviour
+    {
+        [SerializeField] private Text _text;
+        [Inject] private LocalizationManager _localization;
+
+        public void Set(string sheet, string key)
+        {
+            _text.text = _localization.Get(sheet, key);
+        }
+    }
+}

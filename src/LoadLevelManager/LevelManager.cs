@@ -1,0 +1,21 @@
+using LoadLevelManager.Signals;
+using UnityEngine.SceneManagement;
+
+namespace LoadLevelManager
+{
+    public class LevelManager
+    {
+        private readonly UnloadLevel _unloadLevel;
+
+        public LevelManager(UnloadLevel unloadLevel)
+        {
+            _unloadLevel = unloadLevel;
+        }
+
+        public void LoadScene(string name)
+        {
+            _unloadLevel.Fire();
+            SceneManager.LoadScene(name);
+        }
+    }
+}

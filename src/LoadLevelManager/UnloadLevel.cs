@@ -1,0 +1,4 @@
+namespace LoadLevelManager.Signals
+{
+    public class UnloadLevel : Zenject.Signal<UnloadLevel> { }
+}
