@@ -1,6 +1,7 @@
 using Acme.Gui.Interfaces;
 using Acme.Helpers;
 using DG.Tweening;
+using Other.UISupport;
 using Survival.Views;
 using UnityEngine;
 using Zenject;
@@ -19,6 +20,16 @@ namespace Survival.Widgets
 			_widget = GetComponent<CanvasGroup>();
 			_widget.alpha = 0;
 			GameObjectHelpers.Deactivate(gameObject);
+		}
+
+		public void Act(float amount)
+		{
+			_sequence?.Kill();
+			GameObjectHelpers.Activate(gameObject);
+			_widget.alpha = Mathf.Clamp01(amount);
+			_sequence = DOTween.Sequence();
+			_sequence.Append(_widget.DoAlpha(0, 1f));
+			_sequence.AppendCallback(() => GameObjectHelpers.Deactivate(gameObject));
 		}
 	}
 	
