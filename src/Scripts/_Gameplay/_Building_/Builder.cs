@@ -123,9 +123,7 @@ namespace Construct.Model
             Object.Destroy(obj);
         }
 
-        /// <summary>
-        /// Позиция первой секции air, над которой нет free (иначе первой секции air)
-        /// </summary>
+        // The position of the first air section that has no free piece on it (else of the first air section).
         public Vector3 GetFreeSectionAir(Air air, Air free)
         {
             var sections = _building.GetSectionsByAir(air);
