@@ -25,7 +25,7 @@ namespace Survival.Activities
         
         private readonly AddItemMessage _addMessage;
         private readonly Arms _arms;
-        private readonly Swimming _onSwimming;
+        private readonly Signals.Swimming _onSwimming;
         private readonly HideBeltBar _onHideBeltBar;
         private readonly HudFishingBobber _bobber;
         private readonly StatisticsInc _statisticsInc;
@@ -33,7 +33,7 @@ namespace Survival.Activities
         private float timer;
         private bool _isSwim;
         public Fishing(FishingDrawer fishing, Pickables pickables, StackContainer container,
-            AddItemMessage addMessage, Arms arms, Swimming onSwimming,
+            AddItemMessage addMessage, Arms arms, Signals.Swimming onSwimming,
             HideBeltBar onHideBeltBar, ArmsData armsData, Other.AudioPlayer audioPlayer,
             HudFishingBobber bobber, StatisticsInc statisticsInc,EventMessage eventMessage):base(armsData, audioPlayer)
         {

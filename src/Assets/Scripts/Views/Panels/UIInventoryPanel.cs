@@ -8,7 +8,6 @@ using Survival.Widgets;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using static Assets.Scripts.Trackers.Constants.ObjectInteractable;
 
 
 namespace Survival.Views.Panels

@@ -44,6 +44,11 @@ namespace Survival.Views.Panels
             }
         }
 
+        public void Deactivate(int index, bool instantly)
+        {
+            _videos[index].Deactivate(instantly);
+        }
+
         public override void Unlisten()
         {
             foreach (var video in _videos)

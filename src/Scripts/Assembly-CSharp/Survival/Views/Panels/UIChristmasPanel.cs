@@ -45,6 +45,11 @@ namespace Survival.Views.Panels
             _videoGift.Listen(1, null, null, dragItem, storage);
         }
 
+        public void Deactivate(int index, bool instantly)
+        {
+            _videoButtons[index].Deactivate(instantly);
+        }
+
         private void SetButtonsEnable(System.Action<int> onOpenCell) 
         {
             var i = 0;

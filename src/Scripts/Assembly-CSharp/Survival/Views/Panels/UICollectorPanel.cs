@@ -48,6 +48,11 @@ namespace Survival.Views.Panels
             Debug.Log("[UICollectorPanel] <color=red>Active</color>");
         }
 
+        public void Deactivate(int index, bool instantly)
+        {
+            _videos[index].Deactivate(instantly);
+        }
+
         public override void Unlisten()
         {
             Debug.Log("[UICollectorPanel] <color=red>Unlisten</color>");

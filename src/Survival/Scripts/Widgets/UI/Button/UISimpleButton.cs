@@ -1,4 +1,5 @@
 using System;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -24,6 +25,15 @@ namespace Survival.Widgets.UI.Button
         {
             _callback = () => { };
             _press = (a, b) => { };
+        }
+
+        public void Deactivate(bool instantly)
+        {
+            Unlisten();
+            if (instantly)
+                gameObject.SetActive(false);
+            else
+                transform.DOScale(Vector3.zero, 0.3f).OnComplete(() => gameObject.SetActive(false));
         }
 
         public void OnPointerDown(PointerEventData eventData)
