@@ -14,7 +14,7 @@ namespace Survival.Activities
         private readonly BuilderPreviewManager _preview;
         private readonly StackContainer _container;
         private readonly Arms _arms;
-        private readonly Swimming _onSwimming;
+        private readonly Survival.Signals.Swimming _onSwimming;
         private readonly BuildComplete _buildComplete;
         private readonly HorizontalPlane _plane;
         private readonly StatisticsInc _statisticsInc;
@@ -38,7 +38,7 @@ namespace Survival.Activities
         
         public Build(StackContainer container, Constructions constructions,
             BuilderPreviewManager preview, BuildComplete buildComplete,
-            Arms arms, Swimming onSwimming, HorizontalPlane plane, StatisticsInc statisticsInc,ResetBuilding onResetBuilding)
+            Arms arms, Survival.Signals.Swimming onSwimming, HorizontalPlane plane, StatisticsInc statisticsInc,ResetBuilding onResetBuilding)
         {
             _container = container;
             _constructions = constructions;
