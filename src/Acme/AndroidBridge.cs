@@ -15,6 +15,7 @@ namespace Acme
         public void InvokeStatic(string method, params object[] args)
         {
             D.Log("[AndroidBridge]", method, string.Join(", ", args));
+            _class.CallStatic(method, args);
         }
     }
 }
