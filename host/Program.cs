@@ -1,13 +1,133 @@
 using System;
+using System.Collections.Generic;
+using Acme.Gui;
+using Acme.Installers;
+using Installers;
+using InteractableDescription.Installer;
+using InteractableInterface.Installer;
+using InteractableTutorial.Installer;
+using Other;
+using Other.UISupport;
+using Survival.Drawers;
+using Survival.Helpers;
+using Survival.Map;
+using Survival.Views;
+using Survival.Widgets;
+using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.SceneManagement;
+using Zenject;
 
 namespace Host
 {
-    // Does the engine's part: registers the scenes, starts the project context and runs frames.
+    /// Does the engine's part: registers the scenes as Unity's would hold them, starts the project context,
+    /// loads the first scene and runs frames.
+    public static class Game
+    {
+        public const float Step = 1f / 30f;
+
+        /// Starts the game anew in this process at the given scene ("Splash" as the player starts it).
+        public static void Start(string scene = "Splash")
+        {
+            EngineLoop.Reset();
+            ProjectContext.Configure = project =>
+            {
+                var go = project.gameObject;
+                project.Installers = new List<MonoInstaller>
+                {
+                    go.AddComponent<AcmeInstaller>(), go.AddComponent<GameInstaller>(),
+                    go.AddComponent<StatisticInstaller>(), go.AddComponent<AdvertiseInstaller>()
+                };
+                project.ScriptableObjectInstallers = new List<ScriptableObjectInstaller>
+                {
+                    Load<GameDataInstaller>(), Load<AdvertiseSettingsInstaller>(), Load<LocalPushSettingsInstaller>()
+                };
+            };
+            SceneManager.AddScene("Splash", Splash);
+            SceneManager.AddScene("Map", Map);
+            SceneManager.AddScene("Game", GameScene);
+            SceneManager.AddScene("GameOver", GameOver);
+            SceneManager.LoadScene(scene);
+        }
+
+        public static void Run(int frames)
+        {
+            for (var i = 0; i < frames; i++)
+                EngineLoop.Frame(Step);
+        }
+
+        static T Load<T>() where T : ScriptableObject => Resources.Load<T>(typeof(T).Name);
+
+        static SceneContext Context(params ScriptableObjectInstaller[] assets)
+        {
+            var context = new GameObject("SceneContext").AddComponent<SceneContext>();
+            context.ScriptableObjectInstallers = new List<ScriptableObjectInstaller>(assets);
+            return context;
+        }
+
+        static void Install<T>(SceneContext context) where T : MonoInstaller =>
+            context.Installers.Add(context.gameObject.AddComponent<T>());
+
+        static void Camera()
+        {
+            var camera = new GameObject("Main Camera") {tag = "MainCamera"};
+            camera.AddComponent<UnityEngine.Camera>();
+        }
+
+        static T Object<T>() where T : Component => new GameObject(typeof(T).Name).AddComponent<T>();
+
+        static void Splash()
+        {
+            Context();
+            Camera();
+            Object<SplashScreenView>();
+        }
+
+        static void Map()
+        {
+            var context = Context(Load<SurvivalSettingsInstaller>(), Load<PrefabsInstaller>(), Load<MapSettings>(), Load<TimelinesInstaller>());
+            Install<MapInstaller>(context);
+            Camera();
+            Object<UIHudInterface>();
+            Object<PlayableDirector>();
+            Object<MapPanView>();
+            Object<AudioPlayer>();
+        }
+
+        static void GameScene()
+        {
+            var context = Context(Load<SurvivalSettingsInstaller>(), Load<PrefabsInstaller>(), Load<DescriptionPrefabInstaller>(), Load<UIAtlases>());
+            Install<SurvivalInstaller>(context);
+            Install<InteractableInterfaceInstaller>(context);
+            Install<InteractableTutorialInstaller>(context);
+            Install<DescriptionInstaller>(context);
+            Camera();
+            Object<UIHudController>();
+            Object<UIHudInterface>();
+            Object<AudioPlayer>();
+            Object<Movement>();
+            Object<ArmsDrawer>();
+            Object<BuilderPreview>();
+        }
+
+        static void GameOver()
+        {
+            var context = Context(Load<GameOverSettingsInstaller>());
+            Install<GameOverInstaller>(context);
+            Camera();
+            Object<UIHudController>();
+            Object<UIHudInterface>();
+        }
+    }
+
     public static class Program
     {
+        /// dotnet run --project host [-- scene [frames]]
         public static int Main(string[] args)
         {
-            Console.WriteLine("Survival host");
+            Game.Start(args.Length > 0 ? args[0] : "Splash");
+            Game.Run(args.Length > 1 ? int.Parse(args[1]) : 300);
+            Debug.Log($"[Host] {SceneManager.GetActiveScene().name} after {Time.frameCount} frames");
             return 0;
         }
     }
