@@ -6,7 +6,6 @@ using System.IO;
 namespace UnityEngine
 {
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { WindowsPlayer = 2, LinuxPlayer = 13, Android = 11, IPhonePlayer = 8 }
 
     public static class Application
     {
@@ -21,13 +20,8 @@ namespace UnityEngine
                 return p;
             }
         }
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
-        public static void Quit() => Debug.Log("Application.Quit");
     }
 
     public static class Screen
@@ -55,10 +49,7 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        public float fieldOfView = 60, nearClipPlane = .3f, farClipPlane = 1000, orthographicSize = 5, depth;
-        public bool orthographic;
-        public Color backgroundColor;
-        public int cullingMask = -1;
+        public float fieldOfView = 60, nearClipPlane = .3f;
 
         public static Camera main
         {
@@ -70,37 +61,22 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
-        public float aspect => (float)Screen.width / Screen.height;
-        float Tan => Mathf.Tan(fieldOfView * .5f * Mathf.Deg2Rad);
+        // perspective: tan of half the vertical field of view, and the screen's aspect
+        float Tan => (float)Math.Tan(fieldOfView * .5f * Mathf.Deg2Rad);
+        static float Aspect => (float)Screen.width / Screen.height;
 
         public Ray ScreenPointToRay(Vector3 p)
         {
-            float nx = p.x / pixelWidth * 2 - 1, ny = p.y / pixelHeight * 2 - 1;
-            var t = transform;
-            if (orthographic)
-                return new Ray(t.position + t.right * nx * orthographicSize * aspect + t.up * ny * orthographicSize, t.forward);
-            var dir = t.TransformDirection(new Vector3(nx * Tan * aspect, ny * Tan, 1));
-            return new Ray(t.position + dir * nearClipPlane, dir);
+            var dir = transform.TransformDirection(new Vector3((p.x / Screen.width * 2 - 1) * Tan * Aspect, (p.y / Screen.height * 2 - 1) * Tan, 1));
+            return new Ray(transform.position + dir * nearClipPlane, dir);
         }
 
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
             var l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-            float nx, ny;
-            if (orthographic) { nx = l.x / (orthographicSize * aspect); ny = l.y / orthographicSize; }
-            else { nx = l.z == 0 ? 0 : l.x / (l.z * Tan * aspect); ny = l.z == 0 ? 0 : l.y / (l.z * Tan); }
-            return new Vector3((nx + 1) / 2 * pixelWidth, (ny + 1) / 2 * pixelHeight, l.z);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 p)
-        {
-            float nx = p.x / pixelWidth * 2 - 1, ny = p.y / pixelHeight * 2 - 1;
-            var l = orthographic
-                ? new Vector3(nx * orthographicSize * aspect, ny * orthographicSize, p.z)
-                : new Vector3(nx * Tan * aspect * p.z, ny * Tan * p.z, p.z);
-            return transform.position + transform.rotation * l;
+            float nx = l.z == 0 ? 0 : l.x / (l.z * Tan * Aspect), ny = l.z == 0 ? 0 : l.y / (l.z * Tan);
+            return new Vector3((nx + 1) / 2 * Screen.width, (ny + 1) / 2 * Screen.height, l.z);
         }
     }
 }
@@ -110,7 +86,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool IsValid() => name != null;
     }
 
     public static class SceneManager
@@ -136,7 +111,6 @@ namespace UnityEngine.SceneManagement
             _pending = null;
             EngineLoop.Unload(false);
             _active = name;
-            Time._levelStart = Time.time;
             EngineLoop.Deferred(_scenes[name]);
         }
 

@@ -13,26 +13,16 @@ namespace UnityEngine
         internal static readonly List<GameObject> _objects = new List<GameObject>();
         internal static readonly List<Object> _destroyQueue = new List<Object>();
         internal static readonly List<Coroutine> _coroutines = new List<Coroutine>();
-        internal static readonly List<Invocation> _invokes = new List<Invocation>();
         static readonly List<Component> _deferred = new List<Component>();
         internal static int _defer, _buildingAsset;
         static bool _inFrame;
-
-        internal class Invocation
-        {
-            public MonoBehaviour Owner;
-            public string Name;
-            public float At, Repeat;
-            public Action Call;
-        }
 
         public static void Frame(float seconds)
         {
             _inFrame = true;
             try
             {
-                Time.deltaTime = seconds * Time.timeScale;
-                Time.unscaledDeltaTime = seconds;
+                Time.deltaTime = Time.unscaledDeltaTime = seconds;
                 Flush();
                 var all = Behaviours();
                 foreach (var b in all)
@@ -43,15 +33,7 @@ namespace UnityEngine
                     }
                 foreach (var b in all) if (Runs(b) && b._started) Messages.Send(b, "Update");
                 RunCoroutines(Coroutine.When.Frame);
-                foreach (var i in _invokes.ToArray())
-                {
-                    if (i.At > Time.time || !_invokes.Contains(i)) continue;
-                    if (i.Owner is object && !Object.Alive(i.Owner)) { _invokes.Remove(i); continue; }
-                    if (i.Repeat > 0) i.At += i.Repeat; else _invokes.Remove(i);
-                    Safe(i.Call);
-                }
                 foreach (var b in Behaviours()) if (Runs(b) && b._started) Messages.Send(b, "LateUpdate");
-                Time.fixedDeltaTime = seconds;
                 foreach (var b in Behaviours()) if (Runs(b) && b._started) Messages.Send(b, "FixedUpdate");
                 RunCoroutines(Coroutine.When.Fixed);
                 Physics.Triggers();
@@ -61,18 +43,18 @@ namespace UnityEngine
             }
             finally { _inFrame = false; }
             Time.frameCount++;
-            Time.time += Time.deltaTime;
-            Time.unscaledTime += seconds;
+            Time.time += seconds;
             Time.realtimeSinceStartup += seconds;
         }
 
+        /// Quits the app (OnApplicationQuit), destroys every object and forgets scenes, time, cached assets and prefs.
         public static void Reset()
         {
+            foreach (var b in Behaviours()) if (b._awoken) Messages.Send(b, "OnApplicationQuit");
             foreach (var go in _objects.ToArray()) if (go.transform.parent == null) Kill(go);
             _objects.Clear();
             _destroyQueue.Clear();
             _coroutines.Clear();
-            _invokes.Clear();
             _deferred.Clear();
             _defer = _buildingAsset = 0;
             Time.ResetAll();
@@ -102,16 +84,6 @@ namespace UnityEngine
             _coroutines.RemoveAll(c => c._done);
         }
 
-        internal static void Safe(Action a)
-        {
-            try { a(); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
-            catch (Exception e) { Debug.LogException(e); }
-        }
-
-        /// Runs `a` once `seconds` of scaled time have passed.
-        internal static void After(float seconds, Action a) =>
-            _invokes.Add(new Invocation { At = Time.time + seconds, Repeat = -1, Call = a });
 
         // ---- lifecycle ----
 
@@ -233,11 +205,7 @@ namespace UnityEngine
         {
             if (!Object.Alive(c)) return;
             Disable(c);
-            if (c is MonoBehaviour b)
-            {
-                foreach (var co in b._coroutines.ToArray()) co.Stop();
-                _invokes.RemoveAll(i => i.Owner == b);
-            }
+            if (c is MonoBehaviour b) foreach (var co in b._coroutines.ToArray()) co.Stop();
             if (c._awoken) Messages.Send(c, "OnDestroy");
             c._destroyed = true;
         }
@@ -254,20 +222,13 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; internal set; }
-        public static float timeSinceLevelLoad => time - _levelStart;
-        internal static float _levelStart;
+        internal static int frameCount;
 
         internal static void ResetAll()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = _levelStart = 0;
-            fixedDeltaTime = 0.02f;
-            timeScale = 1;
+            time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0;
             frameCount = 0;
         }
     }
@@ -283,33 +244,14 @@ namespace UnityEngine
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
+    // a nested routine that keeps yielding until the real time has passed
+    public sealed class WaitForSecondsRealtime : IEnumerator
     {
         readonly float _until;
         public WaitForSecondsRealtime(float time) { _until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < _until;
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> _p;
-        public WaitUntil(Func<bool> predicate) { _p = predicate; }
-        public override bool keepWaiting => !_p();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _p;
-        public WaitWhile(Func<bool> predicate) { _p = predicate; }
-        public override bool keepWaiting => _p();
+        public object Current => null;
+        public bool MoveNext() => Time.realtimeSinceStartup < _until;
+        public void Reset() { }
     }
 
     public sealed class Coroutine : YieldInstruction

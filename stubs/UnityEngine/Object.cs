@@ -35,15 +35,12 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => Alive(o);
 
-        public static void Destroy(Object obj, float t = 0f)
+        public static void Destroy(Object obj)
         {
             if (!Alive(obj) || obj._destroyQueued) return;
-            if (t > 0f) { EngineLoop.After(t, () => Destroy(obj)); return; }
             obj._destroyQueued = true;
             EngineLoop._destroyQueue.Add(obj);
         }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => EngineLoop.Kill(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -51,29 +48,21 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject._dontDestroy = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, null, null, false);
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Instantiate(original, parent, null, null, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Instantiate(original, null, position, rotation, false);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, position, rotation, false);
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, null, null, false);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, null, null, false);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, null, position, rotation, false);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Instantiate(original, parent, position, rotation, false);
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Instantiate(original, parent, worldPositionStays);
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => FindObjectsOfType<T>(includeInactive).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => FindObjectsOfType(typeof(T), includeInactive).Cast<T>().ToArray();
-        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type, false).FirstOrDefault();
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive = false)
+        /// Scene objects (not prefabs) of type T: GameObjects and components, those of inactive objects only when asked.
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
         {
-            var list = new List<Object>();
+            var list = new List<T>();
             foreach (var go in EngineLoop._objects.ToArray())
             {
                 if (!Alive(go) || !(includeInactive || go.activeInHierarchy)) continue;
-                if (type.IsInstanceOfType(go)) list.Add(go);
-                foreach (var c in go._components) if (Alive(c) && type.IsInstanceOfType(c)) list.Add(c);
+                if (go is T g) list.Add(g);
+                list.AddRange(go._components.Where(Alive).OfType<T>());
             }
             return list.ToArray();
         }
@@ -89,10 +78,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, EngineLoop._buildingAsset == 0) { }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool inScene, bool rect = false)
         {
             this.name = name;
@@ -158,7 +143,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => _components.FirstOrDefault(c => Alive(c) && type.IsInstanceOfType(c));
-        public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
         public T[] GetComponents<T>() => _components.Where(c => Alive(c) && c is T).Cast<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -175,20 +159,12 @@ namespace UnityEngine
             list.AddRange(go.GetComponents<T>());
             foreach (var ch in go._transform._children.ToArray()) Collect(ch.gameObject, inactive, list);
         }
-        public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        public T GetComponentInParent<T>()
         {
-            var list = new List<T>();
             for (var t = _transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
+                if (t.gameObject.activeInHierarchy && t.gameObject.GetComponents<T>() is var c && c.Length > 0) return c[0];
+            return default;
         }
-
-        public static GameObject Find(string name) =>
-            EngineLoop._objects.FirstOrDefault(g => Alive(g) && g.activeInHierarchy && g.name == name);
-        public static GameObject FindWithTag(string tag) =>
-            EngineLoop._objects.FirstOrDefault(g => Alive(g) && g.activeInHierarchy && g.tag == tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
     }
 
     public class Component : Object
@@ -200,14 +176,12 @@ namespace UnityEngine
         public bool CompareTag(string t) => _gameObject.tag == t;
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => _gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => _gameObject.GetComponentsInParent<T>(includeInactive);
 
         // lifecycle state kept by EngineLoop
         internal bool _awoken, _started, _enabledCalled;
@@ -219,7 +193,7 @@ namespace UnityEngine
         bool _enabled = true;
         internal override bool Enabled => _enabled;
         internal void SetEnabled(bool value) => _enabled = value;
-        public bool isActiveAndEnabled => _enabled && _gameObject != null && _gameObject.activeInHierarchy;
+        public bool isActiveAndEnabled => _enabled && _gameObject.activeInHierarchy;
         public bool enabled
         {
             get => _enabled;
@@ -254,42 +228,14 @@ namespace UnityEngine
             c.Step();
             return c;
         }
-        public Coroutine StartCoroutine(string methodName) =>
-            StartCoroutine((IEnumerator)Messages.Find(GetType(), methodName, 0)?.Invoke(this, null));
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (var c in _coroutines.ToArray()) if (c._stack.Count > 0 && c._stack.First() == routine) c.Stop();
         }
-        public void StopAllCoroutines() { foreach (var c in _coroutines.ToArray()) c.Stop(); }
-
-        public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            var m = Messages.Find(GetType(), methodName, 0);
-            if (m == null) return;
-            EngineLoop._invokes.Add(new EngineLoop.Invocation { Owner = this, Name = methodName, At = Time.time + time, Repeat = repeatRate, Call = () => m.Invoke(this, null) });
-        }
-        public void CancelInvoke() => EngineLoop._invokes.RemoveAll(i => i.Owner == this);
-        public void CancelInvoke(string methodName) => EngineLoop._invokes.RemoveAll(i => i.Owner == this && i.Name == methodName);
-        public bool IsInvoking(string methodName) => EngineLoop._invokes.Exists(i => i.Owner == this && i.Name == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
-            so.name = "";
-            Placeholders.Fill(so, true);
-            Messages.Send(so, "Awake");
-            Messages.Send(so, "OnEnable");
-            return so;
-        }
-    }
+    public class ScriptableObject : Object { }
 
     // Finds and calls Unity message methods by reflection.
     internal static class Messages

@@ -12,15 +12,13 @@ namespace UnityEngine
     public struct LayerMask
     {
         int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask m) => m.m_Mask;
         public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
 
         // Unity's built-in layers plus the ones the game asks for.
         static readonly string[] _names =
-            { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Foundation", "Station", "Enemy", "Marker", "Player", "Pickable" };
-        public static int NameToLayer(string name) => Array.IndexOf(_names, name) is var i && i >= 0 && name != "" ? i : -1;
-        public static string LayerToName(int layer) => layer >= 0 && layer < _names.Length ? _names[layer] : "";
+            { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Foundation", "Station", "Enemy", "Marker" };
+        public static int NameToLayer(string name) => name == "" ? -1 : Array.IndexOf(_names, name);
         public static int GetMask(params string[] names)
         {
             var m = 0;
@@ -36,14 +34,12 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Transform transform => collider?.transform;
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 
     public class Collider : Component
     {
         public bool enabled = true;
         public bool isTrigger;
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         internal virtual Bounds Local => new Bounds(Vector3.zero, Vector3.one);
         /// World axis-aligned box around the collider.
         public Bounds bounds
@@ -59,7 +55,6 @@ namespace UnityEngine
             }
         }
         public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
-        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
         internal bool Live => Alive(this) && enabled && gameObject._inScene && gameObject.activeInHierarchy;
     }
 
@@ -85,9 +80,8 @@ namespace UnityEngine
         {
             get
             {
-                var s = Vector3.one * radius * 2;
-                s[direction] = Mathf.Max(height, radius * 2);
-                return new Bounds(center, s);
+                float d = radius * 2, l = Mathf.Max(height, d);
+                return new Bounds(center, new Vector3(direction == 0 ? l : d, direction == 1 ? l : d, direction == 2 ? l : d));
             }
         }
     }
@@ -97,24 +91,10 @@ namespace UnityEngine
         public bool convex;
     }
 
-    public class Rigidbody : Component
-    {
-        public Vector3 velocity, angularVelocity;
-        public bool isKinematic, useGravity = true;
-        public float mass = 1, drag;
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion r) => transform.rotation = r;
-        public void AddForce(Vector3 force) => velocity += force / mass;
-    }
-
     public class CharacterController : CapsuleCollider
     {
-        public float slopeLimit = 45, stepOffset = .3f, skinWidth = .08f;
+        public float stepOffset = .3f;
         public Vector3 velocity { get; private set; }
-        public bool isGrounded { get; private set; }
-        public CollisionFlags collisionFlags { get; private set; }
 
         /// Moves by `motion` through everything, except that a downward move stops on the top of a solid collider below.
         public CollisionFlags Move(Vector3 motion)
@@ -134,22 +114,17 @@ namespace UnityEngine
             }
             transform.position = start + motion;
             velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
-            isGrounded = (flags & CollisionFlags.Below) != 0;
-            return collisionFlags = flags;
+            return flags;
         }
-
-        public bool SimpleMove(Vector3 speed) => (Move((speed + Physics.gravity) * Time.deltaTime) & CollisionFlags.Below) != 0;
     }
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = ~0;
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-        public static bool queriesHitTriggers { get; set; } = true;
+        public const int DefaultRaycastLayers = ~(1 << 2), AllLayers = ~0; // all but "Ignore Raycast"
 
         static IEnumerable<Collider> Colliders(int mask, QueryTriggerInteraction q)
         {
-            var triggers = q == QueryTriggerInteraction.Collide || q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
+            var triggers = q != QueryTriggerInteraction.Ignore;
             foreach (var go in EngineLoop._objects.ToArray())
             {
                 if (!Object.Alive(go) || !go.activeInHierarchy || (mask & (1 << go.layer)) == 0) continue;
@@ -189,12 +164,8 @@ namespace UnityEngine
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
             First(CastAll(ray, 0, maxDistance, layerMask, q), out hitInfo);
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(ray, out _, maxDistance, layerMask, q);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
             Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, q);
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(new Ray(origin, direction), out _, maxDistance, layerMask, q);
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
             CastAll(ray, 0, maxDistance, layerMask, q);
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>

@@ -180,7 +180,7 @@ namespace UnityEngine
     {
         internal static JToken Write(object v, Type t, int depth = 0)
         {
-            if (typeof(Object).IsAssignableFrom(t)) return new JObject { ["instanceID"] = v is Object o && o ? o.GetInstanceID() : 0 };
+            if (typeof(Object).IsAssignableFrom(t) && depth > 0) return new JObject { ["instanceID"] = v is Object o && o ? o.GetInstanceID() : 0 };
             if (t == typeof(string)) return (string)v ?? "";
             if (t.IsEnum) return Convert.ToInt64(v);
             if (t.IsPrimitive) return JToken.FromObject(v);
@@ -237,20 +237,14 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint) =>
-            obj == null ? "" : Json.Write(obj, obj.GetType()).ToString(prettyPrint ? Formatting.Indented : Formatting.None);
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-        public static object FromJson(string json, Type type)
+        public static string ToJson(object obj) => obj == null ? "" : Json.Write(obj, obj.GetType()).ToString(Formatting.None);
+        public static T FromJson<T>(string json)
         {
-            if (string.IsNullOrEmpty(json)) return null;
-            var o = Ser.New(type);
-            if (type.IsValueType) { Json.Overwrite(JObject.Parse(json), o, 0); return o; }
-            FromJsonOverwrite(json, o);
-            return o;
+            if (string.IsNullOrEmpty(json)) return default;
+            var o = Ser.New(typeof(T));
+            Json.Overwrite(JObject.Parse(json), o, 0);
+            return (T)o;
         }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) =>
-            Json.Overwrite(JObject.Parse(json), objectToOverwrite, 0);
     }
 
     public static class Resources
@@ -260,10 +254,9 @@ namespace UnityEngine
         internal static bool Exists(string path) => _cache.ContainsKey(path) || System.IO.File.Exists(File(path));
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
 
         /// Reads Resources/<path>.json into a new inert object (kept for later loads); null when absent.
-        public static Object Load(string path, Type type)
+        internal static Object Load(string path, Type type)
         {
             if (!_cache.TryGetValue(path, out var o))
             {
@@ -283,8 +276,6 @@ namespace UnityEngine
             if (go == null) return null;
             return type.IsInstanceOfType(go) ? go : typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
         }
-
-        public static void UnloadUnusedAssets() { }
 
         /// A GameObject from its JSON: "$name", "$active", "$tag", "$layer", "$children" (GameObjects), "$components" (each with "$type").
         internal static GameObject ReadGameObject(JObject data, string name, Transform parent, bool asset)
@@ -319,7 +310,7 @@ namespace UnityEngine
     {
         static readonly object Skip = new object();
 
-        internal static Object Instantiate(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldStays)
+        internal static Object Instantiate(Object original, Transform parent, bool worldStays)
         {
             if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var src = original as GameObject ?? (original as Component)?.gameObject;
@@ -334,9 +325,7 @@ namespace UnityEngine
             var root = CopyTree(src, map);
             root.name = src.name + "(Clone)";
             foreach (var p in map.ToArray()) if (p.Key is Component c && !(c is Transform)) CopyFields(c, p.Value, map, 0);
-            if (parent != null) root.transform.SetParent(parent, worldStays && !position.HasValue);
-            if (position.HasValue) root.transform.position = position.Value;
-            if (rotation.HasValue) root.transform.rotation = rotation.Value;
+            if (parent != null) root.transform.SetParent(parent, worldStays);
             EngineLoop.Deferred(() =>
             {
                 foreach (var go in map.Values.OfType<GameObject>())
@@ -412,10 +401,8 @@ namespace UnityEngine
         static T Get<T>(string key, T def, JTokenType type) => Data.TryGetValue(key, out var v) && v.Type == type ? v.ToObject<T>() : def;
 
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, (double)value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue, JTokenType.Integer);
-        public static float GetFloat(string key, float defaultValue = 0) => Get(key, defaultValue, JTokenType.Float);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue, JTokenType.String);
         public static bool HasKey(string key) => Data.ContainsKey(key);
         public static void DeleteKey(string key) { Data.Remove(key); Save(); }
