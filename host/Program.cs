@@ -8,6 +8,7 @@ using InteractableInterface.Installer;
 using InteractableTutorial.Installer;
 using Other;
 using Other.UISupport;
+using Survival.Components.Tags;
 using Survival.Drawers;
 using Survival.Helpers;
 using Survival.Map;
@@ -106,7 +107,9 @@ namespace Host
             Object<UIHudInterface>();
             Object<AudioPlayer>();
             Object<Movement>();
-            Object<ArmsDrawer>();
+            var arms = Object<ArmsDrawer>().transform;
+            Object<HandTag>().transform.SetParent(arms);
+            Object<FishingRodTag>().transform.SetParent(arms);
             Object<BuilderPreview>();
         }
 
@@ -127,7 +130,7 @@ namespace Host
         {
             Game.Start(args.Length > 0 ? args[0] : "Splash");
             Game.Run(args.Length > 1 ? int.Parse(args[1]) : 300);
-            Debug.Log($"[Host] {SceneManager.GetActiveScene().name} after {Time.frameCount} frames");
+            Debug.Log($"[Host] {SceneManager.GetActiveScene().name} after {Time.time:0.0} s");
             return 0;
         }
     }

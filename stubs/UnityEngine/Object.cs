@@ -82,7 +82,7 @@ namespace UnityEngine
         {
             this.name = name;
             _inScene = inScene;
-            _transform = rect ? new RectTransform() : new Transform();
+            _transform = new RectTransform(); // every object's transform is a RectTransform here, so UI code's casts hold on placeholders
             Attach(_transform);
             if (inScene) EngineLoop._objects.Add(this);
         }

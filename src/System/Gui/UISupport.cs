@@ -20,7 +20,7 @@ namespace Other.UISupport
             {
                 try
                 {
-                    DictionarySprites.Add(sprite.name, sprite);
+                    DictionarySprites[sprite.name] = sprite;
                 }
                 catch
                 {

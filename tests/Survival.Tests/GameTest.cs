@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Zenject;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Survival.Tests
+{
+    /// Starts the game as the host does, on saved data of its own, and acts as a player would.
+    public abstract class GameTest : IDisposable
+    {
+        readonly string _data = Path.Combine(Path.GetTempPath(), "survival-tests", Guid.NewGuid().ToString("N"));
+
+        protected GameTest()
+        {
+            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _data);
+        }
+
+        protected static string Scene => SceneManager.GetActiveScene().name;
+
+        protected static void Start(string scene, int frames = 5)
+        {
+            Game.Start(scene);
+            Game.Run(frames);
+        }
+
+        /// A new process: the engine and the saved-data cache are dropped, the file stays.
+        protected static void Restart(string scene, int frames = 5) => Start(scene, frames);
+
+        protected static void Run(int frames) => Game.Run(frames);
+
+        protected static void Seconds(float seconds) => Game.Run((int)Math.Ceiling(seconds / Game.Step));
+
+        protected static DiContainer Container =>
+            UnityEngine.Object.FindObjectsOfType<SceneContext>().First().Container;
+
+        protected static T Resolve<T>() => Container.Resolve<T>();
+
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+            if (Directory.Exists(_data))
+                Directory.Delete(_data, true);
+        }
+    }
+}
