@@ -126,9 +126,9 @@ namespace UnityEngine
         public Component AddComponent(Type type) => AddComponent(type, null);
         internal Component AddComponent(Type type, Newtonsoft.Json.Linq.JObject data)
         {
-            if (type == typeof(RectTransform))
+            if (typeof(Transform).IsAssignableFrom(type))
             {
-                if (!(_transform is RectTransform)) SwapTransform(new RectTransform());
+                if (type == typeof(RectTransform) && !(_transform is RectTransform)) SwapTransform(new RectTransform());
                 return _transform;
             }
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
@@ -231,7 +231,7 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopCoroutine(IEnumerator routine)
         {
-            foreach (var c in _coroutines.ToArray()) if (c._stack.Count > 0 && c._stack.First() == routine) c.Stop();
+            foreach (var c in _coroutines.ToArray()) if (c._stack.Count > 0 && c._stack.Last() == routine) c.Stop();
         }
     }
 
@@ -250,8 +250,6 @@ namespace UnityEngine
                 m = t.GetMethods(Flags).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args && !x.IsGenericMethod);
             return _cache[(type, name, args)] = m;
         }
-
-        internal static bool Has(Object o, string name, int args = 0) => Find(o.GetType(), name, args) != null;
 
         internal static void Send(Object o, string name, params object[] args)
         {

@@ -155,7 +155,7 @@ namespace UnityEngine
                 if (tok.Type == JTokenType.String)
                 {
                     var s = (string)tok;
-                    return Resources.Exists(s) ? Resources.Load(s, t) : Blank(t, Path.GetFileName(s), owner, asset, null, depth);
+                    return (Resources.Exists(s) ? Resources.Load(s, t) : null) ?? Blank(t, Path.GetFileName(s), owner, asset, null, depth);
                 }
                 return tok is JObject o ? Blank(t, o.Value<string>("$name") ?? name, owner, asset, o, depth) : null;
             }
