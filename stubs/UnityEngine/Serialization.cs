@@ -391,13 +391,15 @@ namespace UnityEngine
         }
     }
 
+    // Kept in memory, written by Save and when the app quits (EngineLoop.Reset).
     public static class PlayerPrefs
     {
         static JObject _data;
+        static bool _dirty;
         static string File => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
         static JObject Data => _data ??= System.IO.File.Exists(File) ? JObject.Parse(System.IO.File.ReadAllText(File)) : new JObject();
 
-        static void Set(string key, JToken value) { Data[key] = value; Save(); }
+        static void Set(string key, JToken value) { Data[key] = value; _dirty = true; }
         static T Get<T>(string key, T def, JTokenType type) => Data.TryGetValue(key, out var v) && v.Type == type ? v.ToObject<T>() : def;
 
         public static void SetInt(string key, int value) => Set(key, value);
@@ -405,10 +407,18 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue, JTokenType.Integer);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue, JTokenType.String);
         public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteKey(string key) { Data.Remove(key); Save(); }
-        public static void DeleteAll() { Data.RemoveAll(); Save(); }
-        public static void Save() => System.IO.File.WriteAllText(File, Data.ToString(Formatting.None));
+        public static void DeleteKey(string key) { Data.Remove(key); _dirty = true; }
+        public static void DeleteAll() { Data.RemoveAll(); _dirty = true; }
+        public static void Save()
+        {
+            if (_data != null) System.IO.File.WriteAllText(File, _data.ToString(Formatting.None));
+            _dirty = false;
+        }
 
-        internal static void ResetAll() => _data = null;
+        internal static void ResetAll()
+        {
+            if (_dirty) Save();
+            _data = null;
+        }
     }
 }
