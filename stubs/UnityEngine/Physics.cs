@@ -181,12 +181,13 @@ namespace UnityEngine
         internal static void Triggers()
         {
             var all = Colliders(AllLayers, QueryTriggerInteraction.Collide).ToArray();
+            var bounds = all.Select(c => c.bounds).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             for (var i = 0; i < all.Length; i++)
                 for (var j = i + 1; j < all.Length; j++)
                 {
                     Collider a = all[i], b = all[j];
-                    if (!a.isTrigger && !b.isTrigger || a.gameObject == b.gameObject || !a.bounds.Intersects(b.bounds)) continue;
+                    if (!a.isTrigger && !b.isTrigger || a.gameObject == b.gameObject || !bounds[i].Intersects(bounds[j])) continue;
                     now.Add(a._id < b._id ? (a, b) : (b, a));
                 }
             foreach (var p in now) if (!_pairs.Contains(p)) Send(p, "OnTriggerEnter");
