@@ -125,7 +125,8 @@ namespace UnityEngine
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
                 if (t.IsAbstract) return null;
-                var parent = (owner as Component)?.transform;
+                // the component whose data this is (through plain objects), none for an asset's own data
+                var parent = ((owner as Component) ?? _filling.LastOrDefault(x => x is Component || x is ScriptableObject) as Component)?.transform;
                 var go = Resources.ReadGameObject(data, name, parent, asset || parent == null);
                 if (t == typeof(GameObject)) return go;
                 return typeof(Transform).IsAssignableFrom(t) ? go.AddComponent(t) : go.AddComponent(t, data);
@@ -155,7 +156,7 @@ namespace UnityEngine
                 if (tok.Type == JTokenType.String)
                 {
                     var s = (string)tok;
-                    return Resources.Exists(s) ? Resources.Load(s, t) : Blank(t, Path.GetFileName(s), owner, asset, null, depth);
+                    return (Resources.Exists(s) ? Resources.Load(s, t) : null) ?? Blank(t, Path.GetFileName(s), owner, asset, null, depth);
                 }
                 return tok is JObject o ? Blank(t, o.Value<string>("$name") ?? name, owner, asset, o, depth) : null;
             }
@@ -391,13 +392,15 @@ namespace UnityEngine
         }
     }
 
+    // Kept in memory, written by Save and when the app quits (EngineLoop.Reset).
     public static class PlayerPrefs
     {
         static JObject _data;
+        static bool _dirty;
         static string File => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
         static JObject Data => _data ??= System.IO.File.Exists(File) ? JObject.Parse(System.IO.File.ReadAllText(File)) : new JObject();
 
-        static void Set(string key, JToken value) { Data[key] = value; Save(); }
+        static void Set(string key, JToken value) { Data[key] = value; _dirty = true; }
         static T Get<T>(string key, T def, JTokenType type) => Data.TryGetValue(key, out var v) && v.Type == type ? v.ToObject<T>() : def;
 
         public static void SetInt(string key, int value) => Set(key, value);
@@ -405,10 +408,18 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue, JTokenType.Integer);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue, JTokenType.String);
         public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteKey(string key) { Data.Remove(key); Save(); }
-        public static void DeleteAll() { Data.RemoveAll(); Save(); }
-        public static void Save() => System.IO.File.WriteAllText(File, Data.ToString(Formatting.None));
+        public static void DeleteKey(string key) { Data.Remove(key); _dirty = true; }
+        public static void DeleteAll() { Data.RemoveAll(); _dirty = true; }
+        public static void Save()
+        {
+            if (_data != null) System.IO.File.WriteAllText(File, _data.ToString(Formatting.None));
+            _dirty = false;
+        }
 
-        internal static void ResetAll() => _data = null;
+        internal static void ResetAll()
+        {
+            if (_dirty) Save();
+            _data = null;
+        }
     }
 }
