@@ -131,6 +131,7 @@ namespace Host
             Game.Start(args.Length > 0 ? args[0] : "Splash");
             Game.Run(args.Length > 1 ? int.Parse(args[1]) : 300);
             Debug.Log($"[Host] {SceneManager.GetActiveScene().name} after {Time.time:0.0} s");
+            EngineLoop.Reset(); // the app quits: what it saves on quit is written
             return 0;
         }
     }
