@@ -3,7 +3,7 @@ using Zenject;
 
 namespace Acme.Gui
 {
-    // Makes a control view (HUD) under the scene's UIHudController.
+    // Makes a control view (HUD) under the scene's UIHudController, shown at once.
     public class UiControllerFactory<T> : IFactory<T> where T : Object
     {
         private readonly T _prefab;
@@ -19,7 +19,9 @@ namespace Acme.Gui
 
         public T Create()
         {
-            return _factory.Create(_prefab, _root.transform);
+            var view = _factory.Create(_prefab, _root.transform);
+            ((Component)(object)view).gameObject.SetActive(true);
+            return view;
         }
     }
 }
