@@ -13,6 +13,8 @@ using Survival.Drawers;
 using Survival.Helpers;
 using Survival.Map;
 using Survival.Views;
+using Survival.Views.EventsMessage;
+using Survival.Views.TextMessage;
 using Survival.Widgets;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -111,6 +113,12 @@ namespace Host
             Object<HandTag>().transform.SetParent(arms);
             Object<FishingRodTag>().transform.SetParent(arms);
             Object<BuilderPreview>();
+            Object<UITextMessage>();
+            var events = new GameObject("EventsMessageView");
+            events.AddComponent<UnityEngine.UI.Image>();
+            events.AddComponent<Animator>();
+            events.AddComponent<EventsMessageView>();
+            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("TutorialScene"));
         }
 
         static void GameOver()
