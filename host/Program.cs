@@ -69,10 +69,10 @@ namespace Host
         static void Install<T>(SceneContext context) where T : MonoInstaller =>
             context.Installers.Add(context.gameObject.AddComponent<T>());
 
-        static void Camera()
+        static Transform Camera()
         {
             var camera = new GameObject("Main Camera") {tag = "MainCamera"};
-            camera.AddComponent<UnityEngine.Camera>();
+            return camera.AddComponent<UnityEngine.Camera>().transform;
         }
 
         static T Object<T>() where T : Component => new GameObject(typeof(T).Name).AddComponent<T>();
@@ -102,14 +102,24 @@ namespace Host
             Install<InteractableInterfaceInstaller>(context);
             Install<InteractableTutorialInstaller>(context);
             Install<DescriptionInstaller>(context);
-            Camera();
+            var camera = Camera();
             Object<UIHudController>();
             Object<UIHudInterface>();
             Object<AudioPlayer>();
-            Object<Movement>();
+            // the player stands on the starting raft; its first child is the camera at eye height, the arms in view
+            var player = Object<Movement>().transform;
+            player.tag = "Player";
+            player.position = new Vector3(0.5f, 1.1f, 0.5f);
+            camera.SetParent(player, false);
+            camera.SetAsFirstSibling();
+            camera.localPosition = new Vector3(0, 0.6f, 0);
+            var water = new GameObject("Water") {tag = "Water", layer = 4};
+            water.AddComponent<BoxCollider>().size = new Vector3(1000, 1, 1000);
+            water.transform.position = new Vector3(0, -0.5f, 0);
             var arms = Object<ArmsDrawer>().transform;
-            Object<HandTag>().transform.SetParent(arms);
-            Object<FishingRodTag>().transform.SetParent(arms);
+            arms.SetParent(camera, false);
+            Object<HandTag>().transform.SetParent(arms, false);
+            Object<FishingRodTag>().transform.SetParent(arms, false);
             Object<BuilderPreview>();
         }
 

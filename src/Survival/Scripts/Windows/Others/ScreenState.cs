@@ -8,8 +8,8 @@ namespace Survival.Windows
         Pause,
         Swimming,
         Station,
-        Game,
         Idle,
-        InputGame
+        InputGame,
+        Game = None // the HUD's state: no window open
     }
 }
