@@ -103,6 +103,7 @@ namespace Host
             Install<InteractableTutorialInstaller>(context);
             Install<DescriptionInstaller>(context);
             Camera();
+            UnityEngine.Camera.main.gameObject.AddComponent<Animator>(); // the screen shake of a shark attack
             Object<UIHudController>();
             Object<UIHudInterface>();
             Object<AudioPlayer>();
