@@ -34,6 +34,64 @@ namespace Survival.Tests
             Assert.Contains(backpack.Cells, c => c.Thing?.Uid.Uid == "CupEmpty");
         }
 
+        [Fact]
+        public void LowThirstOpensTheAlertWhoseButtonOpensTheBackpack()
+        {
+            Start("Game", 30);
+            var thirst = Resolve<PlayerStatus>().Thirst;
+            thirst.SetValue(40);
+            Run(2);
+            var alert = Find<UIThirstHungerAlertView>();
+            Assert.NotNull(alert);
+            Assert.Equal("40", Field<UnityEngine.UI.Text>(alert, "_thirstText").text);
+            Seconds(7);
+            Assert.Equal(40, thirst.Value);
+
+            Click(alert, "_inventory");
+            Run(2);
+            Assert.False(alert.gameObject.activeSelf);
+            Assert.NotNull(Find<UIInventoryPanel>());
+        }
+
+        [Fact]
+        public void StarvingHurtsAndFlashesTheScreen()
+        {
+            Start("Game", 30);
+            var status = Resolve<PlayerStatus>();
+            status.Hunger.SetValue(0);
+            Live(4);
+            Assert.InRange(status.Health.Value, 1, 99);
+            Assert.True(Field<UIAlphaDecaying>(Find<UIHudDamagePanel>(), "_damageScreen").gameObject.activeSelf);
+            Assert.True(Resolve<Statistics.StatisticsManager>().GetLocalEntry("player.damage.hunger").Total > 0);
+        }
+
+        [Fact]
+        public void DyingSavesTheDeathAndLoadsGameOver()
+        {
+            Start("Game", 30);
+            var status = Resolve<PlayerStatus>();
+            status.Thirst.SetValue(0);
+            status.Health.SetValue(2);
+            Live(2);
+            Assert.Equal("GameOver", Scene);
+            var player = Resolve<Acme.Cloud.DataService.Interfaces.IDataService>().GetObject<Save.Models.PlayerJson>("Player.Data");
+            Assert.True(player.IsDie);
+            Assert.Equal("Thirst", player.Death);
+        }
+
+        /// Runs the game for the given seconds, closing the low-status alerts as a player would.
+        static void Live(float seconds)
+        {
+            for (var t = 0f; t < seconds && Scene == "Game"; t += Host.Game.Step)
+            {
+                Run(1);
+                var thirstHunger = Find<UIThirstHungerAlertView>();
+                if (thirstHunger != null) Click(thirstHunger, "_close");
+                var hp = Find<UIHpAlertView>();
+                if (hp != null) Click(hp, "_close");
+            }
+        }
+
         static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
         static T Field<T>(object owner, string name) =>
