@@ -1,7 +1,11 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Acme.Cloud.DataService.Interfaces;
 using Containers;
+using Save.Models;
+using Survival.Controllers;
+using Survival.GameOver;
 using Survival.Models;
 using Survival.Views.Panels;
 using Survival.Views.UIView;
@@ -74,10 +78,48 @@ namespace Survival.Tests
             status.Health.SetValue(2);
             Live(2);
             Assert.Equal("GameOver", Scene);
-            var player = Resolve<Acme.Cloud.DataService.Interfaces.IDataService>().GetObject<Save.Models.PlayerJson>("Player.Data");
+            var player = Saved();
             Assert.True(player.IsDie);
             Assert.Equal("Thirst", player.Death);
         }
+
+        [Fact]
+        public void GameOverRespawnsForAVideoWithTheItemsOfTheOpenedBoxes()
+        {
+            Die();
+            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
+            Seconds(1.5f);
+            Click(Find<RespawnWindowView>(), "_respawnByVideo");
+            Seconds(2);
+            var boxes = Find<BoxesWindowView>();
+            var buttons = Field<UISimpleButton[]>(boxes, "_buttons");
+            buttons[0].OnPointerClick(null);
+            buttons[1].OnPointerClick(null);
+            Click(boxes, "_close");
+            var won = Saved().SavedItems;
+            Assert.Equal(2, won.Count);
+            Seconds(2);
+            Assert.Equal("Game", Scene);
+            Run(30);
+            Assert.False(Saved().IsDie);
+            Assert.Equal(100, Resolve<PlayerStatus>().Health.Value);
+            var backpack = Container.ResolveId<IStorage>("backpack").Cells;
+            foreach (var item in won.Select(i => i.Thing.Uid).Append("WoodenSpear"))
+                Assert.Contains(backpack, c => c.Thing?.Uid.Uid == item);
+        }
+
+        /// Starts a game and lets the player die of thirst: the GameOver scene opens.
+        static void Die()
+        {
+            Start("Game", 30);
+            var status = Resolve<PlayerStatus>();
+            status.Thirst.SetValue(0);
+            status.Health.SetValue(2);
+            Live(2);
+            Run(30);
+        }
+
+        static PlayerJson Saved() => Resolve<IDataService>().GetObject<PlayerJson>("Player.Data");
 
         /// Runs the game for the given seconds, closing the low-status alerts as a player would.
         static void Live(float seconds)
