@@ -103,7 +103,6 @@ namespace Host
             Install<InteractableTutorialInstaller>(context);
             Install<DescriptionInstaller>(context);
             Camera();
-            UnityEngine.Camera.main.gameObject.AddComponent<Animator>(); // the screen shake of a shark attack
             Object<UIHudController>();
             Object<UIHudInterface>();
             Object<AudioPlayer>();
@@ -112,6 +111,7 @@ namespace Host
             Object<HandTag>().transform.SetParent(arms);
             Object<FishingRodTag>().transform.SetParent(arms);
             Object<BuilderPreview>();
+            UnityEngine.Camera.main.gameObject.AddComponent<Animator>(); // the screen shake of a shark attack
         }
 
         static void GameOver()

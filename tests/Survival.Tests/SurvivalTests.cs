@@ -108,6 +108,37 @@ namespace Survival.Tests
                 Assert.Contains(backpack, c => c.Thing?.Uid.Uid == item);
         }
 
+        [Fact]
+        public void CaughtDublonChestPaysDublonsForAVideo()
+        {
+            Start("Game", 30);
+            var player = Resolve<SaveGameManager>().GetPlayer();
+            var before = player.Dublon;
+            var hud = Find<UIHudControlsPanel>();
+            Resolve<Survival.Signals.AddSpecialItem>().Fire("Dublon");
+            Run(2);
+            Assert.True(Field<UISimpleButton>(hud, "_buttonDubli").gameObject.activeSelf);
+
+            Click(hud, "_buttonDubli");
+            Run(2);
+            Assert.Equal(before + 150, player.Dublon);
+            Assert.False(Field<UISimpleButton>(hud, "_buttonDubli").gameObject.activeSelf);
+            Assert.Equal(150, Resolve<Statistics.StatisticsManager>().GetLocalEntry("player.collected.dublon").Total);
+        }
+
+        [Fact]
+        public void StatusBarRestoresHungerForAVideo()
+        {
+            Start("Game", 30);
+            var hunger = Resolve<PlayerStatus>().Hunger;
+            hunger.SetValue(60);
+            Click(Find<UIHudStatusBar>(), "_restoreHunger");
+            Assert.Equal(100, hunger.Value);
+            hunger.SetValue(20);
+            Click(Find<UIHudStatusBar>(), "_restoreHunger");
+            Assert.Equal(70, hunger.Value);
+        }
+
         /// Starts a game and lets the player die of thirst: the GameOver scene opens.
         static void Die()
         {
