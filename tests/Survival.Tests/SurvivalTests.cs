@@ -139,10 +139,64 @@ namespace Survival.Tests
             Assert.Equal(70, hunger.Value);
         }
 
+        [Fact]
+        public void RespawnForDublonsKeepsRaftAndItemsAndCostsMoreAfterTheNextDeath()
+        {
+            Die();
+            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
+            Seconds(1.5f);
+            var respawn = Find<RespawnWindowView>();
+            Assert.Equal("100", Field<UnityEngine.UI.Text>(respawn, "_dublonRespawn").text);
+            Click(respawn, "_respawnByDublon");
+            Run(30);
+            Assert.Equal("Game", Scene);
+            Assert.Equal(0, Saved().Dublon);
+            Assert.Equal(100, Resolve<PlayerStatus>().Health.Value);
+            Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation"));
+            Assert.Equal(8, Count("Plank"));
+
+            DieAgain();
+            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
+            Seconds(1.5f);
+            respawn = Find<RespawnWindowView>();
+            Assert.Equal("125", Field<UnityEngine.UI.Text>(respawn, "_dublonRespawn").text);
+            Click(respawn, "_respawnByDublon");
+            Run(30);
+            Assert.Equal("GameOver", Scene);
+        }
+
+        [Fact]
+        public void NewGameStartsAFreshRaftWithTheNewbieBonusAfterFourSharkDestroyedPieces()
+        {
+            Start("Game", 30);
+            for (var i = 0; i < 4; i++)
+                Resolve<Statistics.Signals.StatisticsInc>().Fire("shark.destroyBuild");
+            DieAgain();
+            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
+            Seconds(1.5f);
+            Click(Find<RespawnWindowView>(), "_newGame");
+            Seconds(2);
+            Click(Find<BoxesWindowView>(), "_close");
+            Seconds(2);
+            Assert.Equal("Game", Scene);
+            Run(30);
+            Assert.False(Saved().IsDie);
+            Assert.Equal(14, Count("Plank"));
+            Assert.Equal(2, Count("Rope"));
+        }
+
+        static int Count(string item) =>
+            Container.ResolveId<IStorage>("backpack").Cells.Where(c => c.Thing?.Uid.Uid == item).Sum(c => c.Quantity);
+
         /// Starts a game and lets the player die of thirst: the GameOver scene opens.
         static void Die()
         {
             Start("Game", 30);
+            DieAgain();
+        }
+
+        static void DieAgain()
+        {
             var status = Resolve<PlayerStatus>();
             status.Thirst.SetValue(0);
             status.Health.SetValue(2);
