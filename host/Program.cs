@@ -121,6 +121,7 @@ namespace Host
             Object<HandTag>().transform.SetParent(arms, false);
             Object<FishingRodTag>().transform.SetParent(arms, false);
             Object<BuilderPreview>();
+            UnityEngine.Camera.main.gameObject.AddComponent<Animator>(); // the screen shake of a shark attack
         }
 
         static void GameOver()
