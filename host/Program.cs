@@ -111,6 +111,7 @@ namespace Host
             Object<HandTag>().transform.SetParent(arms);
             Object<FishingRodTag>().transform.SetParent(arms);
             Object<BuilderPreview>();
+            Object<NightLight>();
         }
 
         static void GameOver()
