@@ -25,9 +25,9 @@ namespace Installers
         {
             InstallSignals();
             InstallHelpers();
+            EnterTo<MapManager>();
             InstallGui();
 
-            EnterTo<MapManager>();
         }
 
         private void InstallSignals()

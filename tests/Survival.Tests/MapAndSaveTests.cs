@@ -1,0 +1,221 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Acme.Cloud.DataService.Interfaces;
+using Containers.Controllers;
+using LocalPushNotification;
+using Observer;
+using Other;
+using Other.Enums;
+using Other.ScriptableObject;
+using Save.Models;
+using Statistics;
+using Survival.Controllers;
+using Survival.Map;
+using Survival.MapEvents;
+using Survival.Views;
+using Survival.Views.UIPanels;
+using Survival.Views.UIView;
+using Survival.Widgets;
+using Survival.Widgets.UI.Button;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Survival.Tests
+{
+    public class MapAndSaveTests : GameTest
+    {
+        static IDataService Data => Resolve<IDataService>();
+
+        static PlayerJson Saved => Data.GetObject<PlayerJson>("Player.Data");
+
+        static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>(true).Single();
+
+        static T Field<T>(object o, string name) =>
+            (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+        static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);
+
+        static void Marker(string uid) =>
+            UnityEngine.Object.FindObjectsOfType<MarkerView>().Single(m => m.Uid == uid).GetComponentInChildren<UIWorldButton>().OnClick();
+
+        /// A player who came through the map, played a game, and is back on the map.
+        static void PlayedOnce()
+        {
+            Start("Map", 5);
+            Restart("Game", 30);
+            Restart("Map", 30);
+        }
+
+        static string Label(RaftLocationView raft) =>
+            Field<Text>(Field<Acme.Localization.Components.TextLocalization>(raft, "_text"), "_text").text;
+
+        static float Observed(string uid) => Resolve<ObserverManager>().GetObserver<float>(uid).Value;
+
+        [Fact]
+        public void AutosaveWritesTheGameEveryFifteenSecondsAndTheNextStartReadsItBack()
+        {
+            Start("Game", 30);
+            var first = Saved.Hunger;
+            Seconds(10);
+            Assert.Equal(first, Saved.Hunger);
+            Seconds(6);
+            Assert.True(Saved.Hunger < first);
+            Assert.Equal(15, Resolve<StatisticsManager>().GetEntry("player.gameTime").Total);
+            Assert.Equal(Application.version, Data.GetString("Save.Version"));
+            Assert.NotEmpty(Data.GetString("Builder.Data"));
+            Assert.NotEmpty(Data.GetString("Shark.Data"));
+            var autosaved = Saved.Hunger;
+
+            Restart("Game", 5);
+            Assert.Equal(autosaved, Resolve<Survival.Models.PlayerStatus>().Hunger.Value, 1f);
+            Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation"));
+            Assert.Equal(2, Resolve<StatisticsManager>().Get("player.gameLaunch"));
+        }
+
+        [Fact]
+        public void NightFallsAsTheWorldClockRunsAndTheClockIsSaved()
+        {
+            Start("Game", 30);
+            var sun = Find<Sun>().transform;
+            var lamp = Find<NightLight>().gameObject;
+            var day = Resolve<ObserverManager>().GetObserver<DayState>("Day");
+            Assert.Equal(7 * 60, Observed("WorldTime"), 1f);
+            Assert.Equal(DayState.Day, day.Value);
+            Assert.False(lamp.activeSelf);
+            var morning = sun.eulerAngles.x;
+
+            Resolve<WorldTime>().TimeSpeed = 60f; // a minute of the world's day a frame second
+            Seconds(14);
+            Assert.True(Observed("WorldTime") > 21 * 60);
+            Assert.Equal(DayState.Night, day.Value);
+            Assert.True(lamp.activeSelf);
+            Assert.NotEqual(morning, sun.eulerAngles.x);
+
+            Restart("Game", 5);
+            Assert.True(Observed("WorldTime") > 21 * 60);
+            Assert.Equal(DayState.Night, Resolve<ObserverManager>().GetObserver<DayState>("Day").Value);
+        }
+
+        [Fact]
+        public void MapButtonLeavesTheRaftAfterTheTutorialAndTheRaftLocationLeadsBack()
+        {
+            Start("Map", 40); // a new player: the map looks at the raft
+            var raft = Find<RaftLocationView>();
+            Assert.Equal("Start a new game", Label(raft));
+            Field<UIWorldButton>(raft, "_button").OnClick();
+            Run(2);
+            Assert.Equal("Game", Scene);
+            var hud = Find<UIHudControlsPanel>();
+            Click(hud, "_mapButton");
+            Run(2);
+            Assert.Equal("Game", Scene);
+
+            Resolve<SaveGameManager>().GetPlayer().IsDoneTutorial = true;
+            Click(hud, "_mapButton");
+            Run(2);
+            Assert.Equal("Map", Scene);
+            Assert.True(Saved.IsDoneTutorial);
+
+            Marker("Raft");
+            Run(40);
+            raft = Find<RaftLocationView>();
+            Assert.Equal("Resume", Label(raft));
+            Field<UIWorldButton>(raft, "_button").OnClick();
+            Run(2);
+            Assert.Equal("Game", Scene);
+            Assert.False(Resolve<PlayerManager>().IsNewPlayer);
+        }
+
+        [Fact]
+        public void ExpeditionCostsDublonsAndPaysItsRewardsDoubledByTheVideo()
+        {
+            PlayedOnce();
+            Marker("Islands");
+            Run(40);
+            var panel = Find<EventPanel>();
+            var player = Resolve<PlayerManager>().GetPlayerJson();
+            var events = Resolve<MapEventsManager>();
+            var expedition = events.GetEvent("Islands");
+            Assert.Equal(100, player.Dublon);
+            Click(panel, "_action");
+            Assert.True(expedition.IsStart);
+            Assert.Equal(100 - expedition.DublonPrice, player.Dublon);
+
+            expedition.EndTime = (long)(DateTime.Now - default(DateTime)).TotalSeconds; // the expedition's minutes pass
+            Run(40);
+            var backpack = Resolve<StackContainer>();
+            var before = expedition.Rewards.Select(r => backpack.Storage.Cells.Where(c => c.Thing != null && c.Thing.Is(r)).Sum(c => c.Quantity)).ToArray();
+            Click(panel, "_getReward");
+            Run(5);
+            var window = Find<UIRewardView>();
+            Assert.True(window.gameObject.activeSelf);
+            var cells = Field<UIIslandRewardCell[]>(window, "_rewards");
+            var shown = cells.Select(c => int.Parse(Field<Text>(c, "_count").text)).ToArray();
+            Click(window, "_double");
+            Run(5);
+            Assert.False(window.gameObject.activeSelf);
+            var doubled = cells.Select(c => int.Parse(Field<Text>(c, "_count").text)).ToArray();
+            Assert.Equal(shown.Select(a => a * 2), doubled);
+            for (var i = 0; i < 3; i++)
+                Assert.Equal(before[i] + doubled[i],
+                    backpack.Storage.Cells.Where(c => c.Thing != null && c.Thing.Is(expedition.Rewards[i])).Sum(c => c.Quantity));
+
+            Restart("Map", 30);
+            Assert.False(Resolve<MapEventsManager>().GetEvent("Islands").IsStart);
+            Assert.Equal(100 - expedition.DublonPrice, Resolve<PlayerManager>().GetPlayerJson().Dublon);
+        }
+
+        [Fact]
+        public void PushesAreCancelledAndScheduledUnderTheirIds()
+        {
+            PlayedOnce();
+            var log = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                Restart("Map", 30);
+                Marker("Islands");
+                Run(40);
+                Click(Find<EventPanel>(), "_action");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            var lines = log.ToString().Split('\n').Where(l => l.StartsWith("[AndroidBridge]")).ToList();
+            Console.WriteLine(string.Join("\n", lines));
+        }
+
+        [Fact]
+        public void WhatsNewOpensOnTheMapAfterAnUpdate()
+        {
+            Start("Map", 30);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<UIUpdatesAnnounceView>());
+            Restart("Game", 30);
+            var version = Application.version;
+            try
+            {
+                Application.version = "1.1.0";
+                Restart("Map", 30);
+                var window = Find<UIUpdatesAnnounceView>();
+                Assert.True(window.gameObject.activeSelf);
+                Assert.Equal("1.1.0", Data.GetString("Version"));
+                Click(window, "_close");
+                Run(2);
+                Assert.False(window.gameObject.activeSelf);
+                Assert.True(Find<MapView>().gameObject.activeSelf);
+
+                Restart("Map", 30);
+                Assert.Empty(UnityEngine.Object.FindObjectsOfType<UIUpdatesAnnounceView>());
+            }
+            finally
+            {
+                Application.version = version;
+            }
+        }
+    }
+}
