@@ -1,0 +1,121 @@
+using System.Linq;
+using System.Reflection;
+using Acme.Cloud.DataService.Interfaces;
+using Construct.Model;
+using Quests;
+using Statistics;
+using Statistics.Signals;
+using Survival.Components;
+using Survival.Controllers;
+using Survival.Signals;
+using Survival.Views;
+using Survival.Views.PrimitiveView;
+using Survival.Views.UIView;
+using Survival.Widgets;
+using Tutorial;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Survival.Tests
+{
+    public class QuestsAndHudTests : GameTest
+    {
+        [Fact]
+        public void FirstLaunchHintsFollowTheMoveAndLookSteps()
+        {
+            Start("Game", 30);
+            Assert.True(Hint("Move"));
+            Assert.Single(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ColliderBarrier");
+
+            var hud = Find<UIHudControlsPanel>();
+            hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
+            Seconds(2.5f);
+            Assert.False(Hint("Move"));
+            Assert.True(Hint("Look"));
+
+            hud.LookTouchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(10, 0)});
+            Seconds(7);
+            Assert.False(Hint("Look"));
+            Assert.True(Hint("HookDrop"));
+            Assert.DoesNotContain(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ColliderBarrier");
+        }
+
+        [Fact]
+        public void TutorialQuestIsShownDoneAndFollowedByTheNext()
+        {
+            Start("Game", 30);
+            PassOnboarding();
+            Seconds(4);
+            var quests = Resolve<QuestManager>();
+            Assert.Equal("Tutorial01", quests.Started.Single().Uid);
+            Assert.Contains(Field<UIQuestButton[]>(Find<UIHudQuestPanel>(), "_buttons"), b => b.gameObject.activeSelf && b.Uid == "Tutorial01");
+            Assert.Contains(Object.FindObjectsOfType<PickableComponent>(), p => p.Uid == "TutorialBox");
+
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 8);
+            Run(2);
+            Assert.Empty(quests.Started);
+            Assert.Equal(20, Resolve<PlayerManager>().GetPlayerJson().CurrentExpirience);
+            Seconds(4.5f);
+            Assert.Equal("Tutorial02", quests.Started.Single().Uid);
+            Assert.Contains("Tutorial02", Resolve<IDataService>().GetString("Quests.Progress"));
+        }
+
+        [Fact]
+        public void GainedItemsFeedAndQuestSplashShowOnTheHud()
+        {
+            Start("Game", 30);
+            Resolve<AddItem>().Fire("Plank", 3);
+            Seconds(0.5f);
+            var feed = Field<System.Collections.Generic.List<UIConsoleElementComponent>>(Find<UIConsoleView>(), "_elements");
+            Assert.Contains(feed, e => e.gameObject.activeSelf && Field<Text>(e, "_label").text == "+3 Plank");
+
+            PassOnboarding();
+            Seconds(4);
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 1);
+            Run(2);
+            var splash = Field<SplashView>(Find<UIHudControlsPanel>(), "_itemAdd");
+            Assert.Equal("Quest complete", Field<Text>(splash, "_itemTitle").text);
+        }
+
+        [Fact]
+        public void StatisticsAreCountedAndKeptAcrossLaunches()
+        {
+            Start("Game", 30);
+            var statistics = Resolve<StatisticsManager>();
+            Assert.Equal(1, statistics.Get("player.gameLaunch"));
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 3);
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 2);
+            Assert.Equal(5, statistics.GetLocalEntry("resource.collected.all").Total);
+
+            Restart("Game", 30);
+            statistics = Resolve<StatisticsManager>();
+            Assert.Equal(2, statistics.Get("player.gameLaunch"));
+            Assert.Equal(5, statistics.GetLocalEntry("resource.collected.all").Total);
+            Assert.True(Resolve<IDataService>().Has("Player.Statistic"));
+        }
+
+        void PassOnboarding()
+        {
+            var hud = Find<UIHudControlsPanel>();
+            hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
+            Seconds(2.5f);
+            hud.MoveTouchpad.OnPointerUp(new PointerEventData(null));
+            hud.LookTouchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(10, 0)});
+            Seconds(7);
+            hud.LookTouchpad.OnEndDrag(new PointerEventData(null));
+        }
+
+        static bool Hint(string uid)
+        {
+            var elements = Field<UITutorialElement[]>(Field<UITutorialView>(Find<UIHudControlsPanel>(), "_tutorialView"), "_tutorial");
+            return Field<GameObject>(elements.Single(e => e.Uid == uid), "_element").activeSelf;
+        }
+
+        static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+        static T Field<T>(object o, string name) =>
+            (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+    }
+}
