@@ -1,8 +1,11 @@
 using System.Linq;
 using System.Reflection;
 using Acme.Cloud.DataService.Interfaces;
+using Acme.Joys;
 using Construct.Model;
+using Other;
 using Quests;
+using Setting.Models;
 using Statistics;
 using Statistics.Signals;
 using Survival.Components;
@@ -12,6 +15,7 @@ using Survival.Views;
 using Survival.Views.PrimitiveView;
 using Survival.Views.UIView;
 using Survival.Widgets;
+using Survival.Widgets.UI.Button;
 using Tutorial;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -96,6 +100,35 @@ namespace Survival.Tests
             Assert.True(Resolve<IDataService>().Has("Player.Statistic"));
         }
 
+        [Fact]
+        public void PauseStopsTheGameAndKeepsTheSettingsChosen()
+        {
+            Start("Game", 30);
+            Click(Find<UIHudControlsPanel>(), "_pauseButton");
+            Run(2);
+            var pause = Find<UIPauseView>();
+            Assert.True(pause.gameObject.activeInHierarchy);
+            Assert.True(Resolve<WorldTimeManager>().IsPaused);
+
+            Field<Slider>(pause, "_volume").value = 0.3f;
+            Field<Slider>(pause, "_sensivity").value = 0.8f;
+            Click(pause, "_vibrationOn");
+            Click(pause, "_graphicsOn");
+            Assert.True(Field<UISimpleButton>(pause, "_vibrationOff").gameObject.activeSelf);
+            Assert.Equal(1.3f, Resolve<JoysPlayer>().Sensitivity, 3);
+            Click(pause, "_close");
+            Run(2);
+            Assert.False(pause.gameObject.activeSelf);
+            Assert.False(Resolve<WorldTimeManager>().IsPaused);
+
+            Restart("Game", 30);
+            var settings = Resolve<GameSettings>();
+            Assert.Equal(0.3f, settings.Volume, 3);
+            Assert.Equal(1.3f, Resolve<JoysPlayer>().Sensitivity, 3);
+            Assert.False(settings.Vibration);
+            Assert.False(settings.Graphics);
+        }
+
         void PassOnboarding()
         {
             var hud = Find<UIHudControlsPanel>();
@@ -112,6 +145,8 @@ namespace Survival.Tests
             var elements = Field<UITutorialElement[]>(Field<UITutorialView>(Find<UIHudControlsPanel>(), "_tutorialView"), "_tutorial");
             return Field<GameObject>(elements.Single(e => e.Uid == uid), "_element").activeSelf;
         }
+
+        static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);
 
         static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
