@@ -3,6 +3,7 @@ using System.Reflection;
 using Acme.Cloud.DataService.Interfaces;
 using Acme.Joys;
 using Construct.Model;
+using InteractableDescription.Views;
 using Other;
 using Quests;
 using Setting.Models;
@@ -13,6 +14,8 @@ using Survival.Controllers;
 using Survival.Signals;
 using Survival.Views;
 using Survival.Views.PrimitiveView;
+using Survival.Views.Panels;
+using Survival.Views.UIPanels;
 using Survival.Views.UIView;
 using Survival.Widgets;
 using Survival.Widgets.UI.Button;
@@ -101,6 +104,30 @@ namespace Survival.Tests
         }
 
         [Fact]
+        public void TappingAQuestOrAStatusShowsItsDescription()
+        {
+            Start("Game", 30);
+            PassOnboarding();
+            Seconds(4.2f);
+            var description = Object.FindObjectsOfType<QuestDescription>(true).Single();
+            Assert.True(description.gameObject.activeSelf);
+            Assert.Equal("The first find", Field<Text>(description, "_title").text);
+            Assert.Equal("Pick up the box 0/1", Field<TMPro.TMP_Text>(description.Steps[0], "_text").text);
+            Assert.False(description.Steps[1].gameObject.activeSelf);
+            var button = Field<UIQuestButton[]>(Find<UIHudQuestPanel>(), "_buttons")[0];
+            Field<QuestObjectDescription>(button, "_description").OnPointerDown(null);
+            Run(2);
+            Assert.False(description.gameObject.activeSelf);
+
+            var hunger = Field<UIStatus[]>(Find<UIHudStatusBar>(), "_uiStatus").Single(s => s.Uid == "Hunger");
+            hunger.GetComponent<ObjectDescription>().OnPointerDown(null);
+            Run(2);
+            var simple = Object.FindObjectsOfType<SimpleDescription>(true).Single();
+            Assert.True(simple.gameObject.activeSelf);
+            Assert.Equal("Hunger", Field<Text>(simple, "_title").text);
+        }
+
+        [Fact]
         public void PauseStopsTheGameAndKeepsTheSettingsChosen()
         {
             Start("Game", 30);
@@ -133,10 +160,11 @@ namespace Survival.Tests
         {
             var hud = Find<UIHudControlsPanel>();
             hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
-            Seconds(2.5f);
+            Seconds(2.1f);
             hud.MoveTouchpad.OnPointerUp(new PointerEventData(null));
-            hud.LookTouchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(10, 0)});
-            Seconds(7);
+            hud.LookTouchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(20, 0)});
+            for (var i = 0; i < 300 && Hint("Look"); i++)
+                Run(1);
             hud.LookTouchpad.OnEndDrag(new PointerEventData(null));
         }
 
