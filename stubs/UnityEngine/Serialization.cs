@@ -125,8 +125,8 @@ namespace UnityEngine
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
                 if (t.IsAbstract) return null;
-                // the component whose data this is (through plain objects), none for an asset's own data
-                var parent = ((owner as Component) ?? _filling.LastOrDefault(x => x is Component || x is ScriptableObject) as Component)?.transform;
+                // the component whose data this is (through plain objects), none for an asset's own data (a loaded one too)
+                var parent = owner == null ? null : ((owner as Component) ?? _filling.LastOrDefault(x => x is Component || x is ScriptableObject) as Component)?.transform;
                 var go = Resources.ReadGameObject(data, name, parent, asset || parent == null);
                 if (t == typeof(GameObject)) return go;
                 return typeof(Transform).IsAssignableFrom(t) ? go.AddComponent(t) : go.AddComponent(t, data);

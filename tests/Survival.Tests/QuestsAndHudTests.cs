@@ -4,6 +4,8 @@ using Acme.Cloud.DataService.Interfaces;
 using Acme.Joys;
 using Construct.Model;
 using InteractableDescription.Views;
+using InteractableInterface.StandartView;
+using InteractableInterface.View;
 using Other;
 using Quests;
 using Setting.Models;
@@ -128,6 +130,33 @@ namespace Survival.Tests
         }
 
         [Fact]
+        public void TutorialFingerLeadsThroughTheCraftingSteps()
+        {
+            Start("Game", 30);
+            PassOnboarding();
+            Seconds(4.2f);
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 1);
+            Seconds(4.5f);
+            Assert.Equal("Tutorial02", Resolve<QuestManager>().Started.Single().Uid);
+            var finger = Field<InteractableSelecter>(Find<InteractableView>(), "_selecter");
+            Assert.True(finger.gameObject.activeSelf);
+            var crafting = Highlight("Crafting");
+            Assert.True(crafting.IsSelected);
+
+            Click(Find<UIHudControlsPanel>(), "_craftingButton");
+            crafting.OnPointerClick(null);
+            Run(3);
+            Assert.True(Find<UICraftingView>().gameObject.activeSelf);
+            Assert.True(Highlight("Fishingrod").IsSelected);
+            Assert.True(finger.gameObject.activeSelf);
+
+            Highlight("Fishingrod").OnPointerClick(null);
+            Run(3);
+            Assert.True(Highlight("Craft").IsSelected);
+            Assert.Contains("\"I\":0", Resolve<IDataService>().GetString("Interactable.Tutorial"));
+        }
+
+        [Fact]
         public void PauseStopsTheGameAndKeepsTheSettingsChosen()
         {
             Start("Game", 30);
@@ -173,6 +202,9 @@ namespace Survival.Tests
             var elements = Field<UITutorialElement[]>(Field<UITutorialView>(Find<UIHudControlsPanel>(), "_tutorialView"), "_tutorial");
             return Field<GameObject>(elements.Single(e => e.Uid == uid), "_element").activeSelf;
         }
+
+        static InteractableComponent Highlight(string uid) =>
+            Object.FindObjectsOfType<InteractableComponent>().Single(c => c.ComponentUid == uid);
 
         static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);
 
