@@ -175,19 +175,35 @@ namespace Survival.Tests
             var log = new StringWriter();
             var console = Console.Out;
             Console.SetOut(log);
+            EventData expedition;
+            DateTime now;
             try
             {
+                now = DateTime.UtcNow;
                 Restart("Map", 30);
                 Marker("Islands");
                 Run(40);
                 Click(Find<EventPanel>(), "_action");
+                expedition = Resolve<MapEventsManager>().GetEvent("Islands");
             }
             finally
             {
                 Console.SetOut(console);
             }
-            var lines = log.ToString().Split('\n').Where(l => l.StartsWith("[AndroidBridge]")).ToList();
-            Console.WriteLine(string.Join("\n", lines));
+            var calls = log.ToString().Split('\n').Where(l => l.StartsWith("[AndroidBridge] "))
+                .Select(l => l.Substring(16).Split(' ', 2)).Select(c => (c[0], int.Parse(c[1].Split(',')[0]))).ToList();
+            var settings = Resolve<LocalPushManager.Settings>();
+            bool Prime(DateTime t) => t.Hour >= settings.MinHour && t.Hour <= settings.MaxHour;
+            var minutes = (int)(new DateTime().AddSeconds(expedition.EndTime) - DateTime.Now).TotalMinutes;
+
+            Assert.All(calls, c => Assert.InRange(c.Item2, 201, 206));
+            var expected = Enumerable.Range(201, 6).Select(id => ("StopPush", id)).ToList();
+            if (Prime(now.AddHours(settings.FirstPushTime))) expected.Add(("StartPushInTime", 201));
+            if (Prime(now.AddHours(settings.SecondPushTime))) expected.Add(("StartPushInTime", 202));
+            expected.Add(("StopPush", 203));
+            if (Prime(now.AddMinutes(minutes))) expected.Add(("StartPush", 203));
+            Assert.Equal(expected, calls);
+            Assert.InRange(minutes, 4, 15);
         }
 
         [Fact]
