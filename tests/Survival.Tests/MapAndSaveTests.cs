@@ -97,6 +97,9 @@ namespace Survival.Tests
             Restart("Game", 5);
             Assert.True(Observed("WorldTime") > 21 * 60);
             Assert.Equal(DayState.Night, Resolve<ObserverManager>().GetObserver<DayState>("Day").Value);
+
+            Restart("Map", 30); // nothing steps the map's clock: it shows the morning
+            Assert.Equal(7 * 60, Observed("WorldTime"), 1f);
         }
 
         [Fact]
@@ -166,6 +169,47 @@ namespace Survival.Tests
             Restart("Map", 30);
             Assert.False(Resolve<MapEventsManager>().GetEvent("Islands").IsStart);
             Assert.Equal(100 - expedition.DublonPrice, Resolve<PlayerManager>().GetPlayerJson().Dublon);
+        }
+
+        [Fact]
+        public void ExpeditionNeedsEnoughDublonsAndOnlyOneRunsAtATime()
+        {
+            PlayedOnce();
+            Marker("Islands");
+            Run(40);
+            var panel = Find<EventPanel>();
+            var player = Resolve<PlayerManager>().GetPlayerJson();
+            player.Dublon = 1;
+            Click(panel, "_action");
+            Assert.False(Resolve<MapEventsManager>().IsEventStarted());
+            Assert.Equal(1, player.Dublon);
+
+            player.Dublon = 100;
+            Click(panel, "_action");
+            Assert.True(Resolve<MapEventsManager>().GetEvent("Islands").IsStart);
+            Assert.True(Field<GameObject>(panel, "_timer").activeSelf);
+
+            Restart("Map", 30);
+            Marker("Temple");
+            Run(40);
+            panel = Find<EventPanel>();
+            Assert.True(Field<GameObject>(panel, "_closed").activeSelf);
+            Assert.False(Field<UISimpleButton>(panel, "_action").gameObject.activeSelf);
+            Assert.True(Resolve<MapEventsManager>().GetEvent("Islands").IsStart);
+        }
+
+        [Fact]
+        public void ADeadPlayerWhoHasNotRespawnedStartsAtGameOver()
+        {
+            Start("Map", 5);
+            Restart("Game", 30);
+            Resolve<Survival.Signals.Die>().Fire("Hunger");
+            Run(2);
+            Assert.Equal("GameOver", Scene);
+            Assert.True(Saved.IsDie);
+
+            Restart("Game", 5);
+            Assert.Equal("GameOver", Scene);
         }
 
         [Fact]
