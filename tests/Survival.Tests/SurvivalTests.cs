@@ -1,0 +1,229 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Acme.Cloud.DataService.Interfaces;
+using Containers;
+using Save.Models;
+using Survival.Controllers;
+using Survival.GameOver;
+using Survival.Models;
+using Survival.Views.Panels;
+using Survival.Views.UIView;
+using Survival.Widgets;
+using Survival.Widgets.UI.Button;
+using Xunit;
+
+namespace Survival.Tests
+{
+    public class SurvivalTests : GameTest
+    {
+        [Fact]
+        public void DrinkingFromTheBackpackQuenchesThirstAndLeavesAnEmptyCup()
+        {
+            Start("Game", 30);
+            var thirst = Resolve<PlayerStatus>().Thirst;
+            thirst.SetValue(60);
+            var backpack = Container.ResolveId<IStorage>("backpack");
+            var index = Array.FindIndex(backpack.Cells, c => c.Thing?.Uid.Uid == "CupFreshWater");
+
+            Click(Find<UIHudControlsPanel>(), "_backpackButton");
+            Run(2);
+            var inventory = Find<UIInventoryPanel>();
+            Field<UIDragContainerDisplay>(inventory, "_inventory")._cells[index].OnPointerDown(null);
+            Click(inventory, "_use");
+            Run(2);
+
+            Assert.Equal(90, thirst.Value);
+            Assert.Equal(1, backpack.Cells.Where(c => c.Thing?.Uid.Uid == "CupFreshWater").Sum(c => c.Quantity));
+            Assert.Contains(backpack.Cells, c => c.Thing?.Uid.Uid == "CupEmpty");
+        }
+
+        [Fact]
+        public void LowThirstOpensTheAlertWhoseButtonOpensTheBackpack()
+        {
+            Start("Game", 30);
+            var thirst = Resolve<PlayerStatus>().Thirst;
+            thirst.SetValue(40);
+            Run(2);
+            var alert = Find<UIThirstHungerAlertView>();
+            Assert.NotNull(alert);
+            Assert.Equal("40", Field<UnityEngine.UI.Text>(alert, "_thirstText").text);
+            Seconds(7);
+            Assert.Equal(40, thirst.Value);
+
+            Click(alert, "_inventory");
+            Run(2);
+            Assert.False(alert.gameObject.activeSelf);
+            Assert.NotNull(Find<UIInventoryPanel>());
+        }
+
+        [Fact]
+        public void StarvingHurtsAndFlashesTheScreen()
+        {
+            Start("Game", 30);
+            var status = Resolve<PlayerStatus>();
+            status.Hunger.SetValue(0);
+            Live(4);
+            Assert.InRange(status.Health.Value, 1, 99);
+            Assert.True(Field<UIAlphaDecaying>(Find<UIHudDamagePanel>(), "_damageScreen").gameObject.activeSelf);
+            Assert.True(Resolve<Statistics.StatisticsManager>().GetLocalEntry("player.damage.hunger").Total > 0);
+        }
+
+        [Fact]
+        public void DyingSavesTheDeathAndLoadsGameOver()
+        {
+            Start("Game", 30);
+            var status = Resolve<PlayerStatus>();
+            status.Thirst.SetValue(0);
+            status.Health.SetValue(2);
+            Live(2);
+            Assert.Equal("GameOver", Scene);
+            var player = Saved();
+            Assert.True(player.IsDie);
+            Assert.Equal("Thirst", player.Death);
+        }
+
+        [Fact]
+        public void GameOverRespawnsForAVideoWithTheItemsOfTheOpenedBoxes()
+        {
+            Die();
+            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
+            Seconds(1.5f);
+            Click(Find<RespawnWindowView>(), "_respawnByVideo");
+            Seconds(2);
+            var boxes = Find<BoxesWindowView>();
+            var buttons = Field<UISimpleButton[]>(boxes, "_buttons");
+            buttons[0].OnPointerClick(null);
+            buttons[1].OnPointerClick(null);
+            Click(boxes, "_close");
+            var won = Saved().SavedItems;
+            Assert.Equal(2, won.Count);
+            Seconds(2);
+            Assert.Equal("Game", Scene);
+            Run(30);
+            Assert.False(Saved().IsDie);
+            Assert.Equal(100, Resolve<PlayerStatus>().Health.Value);
+            var backpack = Container.ResolveId<IStorage>("backpack").Cells;
+            foreach (var item in won.Select(i => i.Thing.Uid).Append("WoodenSpear"))
+                Assert.Contains(backpack, c => c.Thing?.Uid.Uid == item);
+        }
+
+        [Fact]
+        public void CaughtDublonChestPaysDublonsForAVideo()
+        {
+            Start("Game", 30);
+            var player = Resolve<SaveGameManager>().GetPlayer();
+            var before = player.Dublon;
+            var hud = Find<UIHudControlsPanel>();
+            Resolve<Survival.Signals.AddSpecialItem>().Fire("Dublon");
+            Run(2);
+            Assert.True(Field<UISimpleButton>(hud, "_buttonDubli").gameObject.activeSelf);
+
+            Click(hud, "_buttonDubli");
+            Run(2);
+            Assert.Equal(before + 150, player.Dublon);
+            Assert.False(Field<UISimpleButton>(hud, "_buttonDubli").gameObject.activeSelf);
+            Assert.Equal(150, Resolve<Statistics.StatisticsManager>().GetLocalEntry("player.collected.dublon").Total);
+        }
+
+        [Fact]
+        public void StatusBarRestoresHungerForAVideo()
+        {
+            Start("Game", 30);
+            var hunger = Resolve<PlayerStatus>().Hunger;
+            hunger.SetValue(60);
+            Click(Find<UIHudStatusBar>(), "_restoreHunger");
+            Assert.Equal(100, hunger.Value);
+            hunger.SetValue(20);
+            Click(Find<UIHudStatusBar>(), "_restoreHunger");
+            Assert.Equal(70, hunger.Value);
+        }
+
+        [Fact]
+        public void RespawnForDublonsKeepsRaftAndItemsAndCostsMoreAfterTheNextDeath()
+        {
+            Die();
+            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
+            Seconds(1.5f);
+            var respawn = Find<RespawnWindowView>();
+            Assert.Equal("100", Field<UnityEngine.UI.Text>(respawn, "_dublonRespawn").text);
+            Click(respawn, "_respawnByDublon");
+            Run(30);
+            Assert.Equal("Game", Scene);
+            Assert.Equal(0, Saved().Dublon);
+            Assert.Equal(100, Resolve<PlayerStatus>().Health.Value);
+            Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation"));
+            Assert.Equal(8, Count("Plank"));
+
+            DieAgain();
+            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
+            Seconds(1.5f);
+            respawn = Find<RespawnWindowView>();
+            Assert.Equal("125", Field<UnityEngine.UI.Text>(respawn, "_dublonRespawn").text);
+            Click(respawn, "_respawnByDublon");
+            Run(30);
+            Assert.Equal("GameOver", Scene);
+        }
+
+        [Fact]
+        public void NewGameStartsAFreshRaftWithTheNewbieBonusAfterFourSharkDestroyedPieces()
+        {
+            Start("Game", 30);
+            for (var i = 0; i < 4; i++)
+                Resolve<Statistics.Signals.StatisticsInc>().Fire("shark.destroyBuild");
+            DieAgain();
+            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
+            Seconds(1.5f);
+            Click(Find<RespawnWindowView>(), "_newGame");
+            Seconds(2);
+            Click(Find<BoxesWindowView>(), "_close");
+            Seconds(2);
+            Assert.Equal("Game", Scene);
+            Run(30);
+            Assert.False(Saved().IsDie);
+            Assert.Equal(14, Count("Plank"));
+            Assert.Equal(2, Count("Rope"));
+        }
+
+        static int Count(string item) =>
+            Container.ResolveId<IStorage>("backpack").Cells.Where(c => c.Thing?.Uid.Uid == item).Sum(c => c.Quantity);
+
+        /// Starts a game and lets the player die of thirst: the GameOver scene opens.
+        static void Die()
+        {
+            Start("Game", 30);
+            DieAgain();
+        }
+
+        static void DieAgain()
+        {
+            var status = Resolve<PlayerStatus>();
+            status.Thirst.SetValue(0);
+            status.Health.SetValue(2);
+            Live(2);
+            Run(30);
+        }
+
+        static PlayerJson Saved() => Resolve<IDataService>().GetObject<PlayerJson>("Player.Data");
+
+        /// Runs the game for the given seconds, closing the low-status alerts as a player would.
+        static void Live(float seconds)
+        {
+            for (var t = 0f; t < seconds && Scene == "Game"; t += Host.Game.Step)
+            {
+                Run(1);
+                var thirstHunger = Find<UIThirstHungerAlertView>();
+                if (thirstHunger != null) Click(thirstHunger, "_close");
+                var hp = Find<UIHpAlertView>();
+                if (hp != null) Click(hp, "_close");
+            }
+        }
+
+        static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+        static T Field<T>(object owner, string name) =>
+            (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+
+        static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);
+    }
+}
