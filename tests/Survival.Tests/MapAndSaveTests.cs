@@ -55,7 +55,7 @@ namespace Survival.Tests
         static float Observed(string uid) => Resolve<ObserverManager>().GetObserver<float>(uid).Value;
 
         [Fact]
-        public void AutosaveWritesTheGameEveryFifteenSecondsAndTheNextStartReadsItBack()
+        public void AutosaveAndQuitSaveTheGameAndTheNextStartReadsItBack()
         {
             Start("Game", 30);
             var first = Saved.Hunger;
@@ -67,10 +67,12 @@ namespace Survival.Tests
             Assert.Equal(Application.version, Data.GetString("Save.Version"));
             Assert.NotEmpty(Data.GetString("Builder.Data"));
             Assert.NotEmpty(Data.GetString("Shark.Data"));
-            var autosaved = Saved.Hunger;
+            Seconds(9);
+            var hunger = Resolve<Survival.Models.PlayerStatus>().Hunger.Value;
+            Assert.True(hunger < Saved.Hunger);
 
-            Restart("Game", 5);
-            Assert.Equal(autosaved, Resolve<Survival.Models.PlayerStatus>().Hunger.Value, 1f);
+            Restart("Game", 5); // quitting saved what the autosave had not
+            Assert.Equal(hunger, Resolve<Survival.Models.PlayerStatus>().Hunger.Value, 0.5f);
             Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation"));
             Assert.Equal(2, Resolve<StatisticsManager>().Get("player.gameLaunch"));
         }
