@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Construct.Model;
 using Containers;
@@ -14,6 +16,25 @@ namespace Survival.Tests
         {
             Start("Splash", 30);
             Assert.Equal("Map", Scene);
+        }
+
+        [Fact]
+        public void MapAndGameStartFromTheirDataWithoutAnErrorInTheLog()
+        {
+            var log = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                Start("Map", 60);
+                Start("Game", 60);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.DoesNotContain("[Exception]", log.ToString());
+            Assert.DoesNotContain("[Error]", log.ToString());
         }
 
         [Fact]
