@@ -27,7 +27,6 @@ namespace Installers
             InstallHelpers();
             EnterTo<MapManager>();
             InstallGui();
-
         }
 
         private void InstallSignals()
