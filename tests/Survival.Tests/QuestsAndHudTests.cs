@@ -8,6 +8,7 @@ using InteractableInterface.StandartView;
 using InteractableInterface.View;
 using Other;
 using Quests;
+using Quests.Enums;
 using Setting.Models;
 using Statistics;
 using Statistics.Signals;
@@ -16,6 +17,7 @@ using Survival.Controllers;
 using Survival.Signals;
 using Survival.Views;
 using Survival.Views.PrimitiveView;
+using Survival.Views.EventsMessage;
 using Survival.Views.Panels;
 using Survival.Views.UIPanels;
 using Survival.Views.UIView;
@@ -49,6 +51,54 @@ namespace Survival.Tests
             Assert.False(Hint("Look"));
             Assert.True(Hint("HookDrop"));
             Assert.DoesNotContain(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ColliderBarrier");
+
+            Restart("Game", 30);
+            Assert.False(UITutorialView.IsStart);
+            Assert.False(Hint("Move"));
+        }
+
+        [Fact]
+        public void QuestCountsOnlyWhatCameAfterItsStartAndResumesAfterARestart()
+        {
+            Start("Game", 30);
+            PassOnboarding();
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 5);
+            Seconds(4.2f);
+            Assert.Equal(QuestState.Awake, Resolve<QuestManager>().Started.Single().State);
+
+            Restart("Game", 30);
+            Assert.Equal("Tutorial01", Resolve<QuestManager>().Started.Single().Uid);
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 1);
+            Run(2);
+            Assert.Empty(Resolve<QuestManager>().Started);
+
+            Restart("Game", 30);
+            Seconds(4.2f);
+            Assert.Equal("Tutorial02", Resolve<QuestManager>().Started.Single().Uid);
+        }
+
+        [Fact]
+        public void FullBackpackShowsTheBannerInsteadOfTheFeed()
+        {
+            Start("Game", 30);
+            Resolve<AddItem>().Fire("Plank", 10000);
+            Seconds(0.5f);
+            Assert.DoesNotContain(Field<System.Collections.Generic.List<UIConsoleElementComponent>>(Find<UIConsoleView>(), "_elements"), e => e.gameObject.activeSelf);
+            Assert.Equal("The backpack is full", Field<Text>(Find<EventsMessageView>(), "_text1").text);
+        }
+
+        [Fact]
+        public void DeathMergesTheGamesStatisticsIntoTheGlobalOnes()
+        {
+            Start("Game", 30);
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 3);
+            Resolve<Die>().Fire("Hunger");
+            Run(3);
+            Assert.Equal("GameOver", Scene);
+            var statistics = Resolve<StatisticsManager>();
+            Assert.Equal(3, statistics.GetGlobalEntry("resource.collected.all").Total);
+            Assert.Equal(1, statistics.GetGlobalEntry("player.death").Total);
+            Assert.True(Resolve<IDataService>().Has("Player.GlobalStatistic"));
         }
 
         [Fact]
