@@ -210,8 +210,13 @@ namespace Survival.Tests
         public void PauseStopsTheGameAndKeepsTheSettingsChosen()
         {
             Start("Game", 30);
+            var log = new System.IO.StringWriter();
+            var stdout = System.Console.Out;
+            System.Console.SetOut(log);
             Click(Find<UIHudControlsPanel>(), "_pauseButton");
             Run(2);
+            System.Console.SetOut(stdout);
+            Assert.Contains("[Ads] Interstitial watched Pause", log.ToString());
             var pause = Find<UIPauseView>();
             Assert.True(pause.gameObject.activeInHierarchy);
             Assert.True(Resolve<WorldTimeManager>().IsPaused);
@@ -233,6 +238,21 @@ namespace Survival.Tests
             Assert.Equal(1.3f, Resolve<JoysPlayer>().Sensitivity, 3);
             Assert.False(settings.Vibration);
             Assert.False(settings.Graphics);
+        }
+
+        [Fact]
+        public void MapSidePanelOpensTheSettings()
+        {
+            Start("Map", 30);
+            Field<Button>(Find<Survival.Map.SidePanel>(), "_settings").onClick.Invoke();
+            Run(2);
+            var settings = Find<UIPauseView>();
+            Assert.True(settings.gameObject.activeInHierarchy);
+            Field<Slider>(settings, "_volume").value = 0.5f;
+            Click(settings, "_close");
+            Run(2);
+            Assert.False(settings.gameObject.activeSelf);
+            Assert.Contains("\"Volume\":0.5", Resolve<IDataService>().GetString("Settings.All"));
         }
 
         void PassOnboarding()
