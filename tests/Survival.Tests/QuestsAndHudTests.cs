@@ -204,6 +204,11 @@ namespace Survival.Tests
             Run(3);
             Assert.True(Highlight("Craft").IsSelected);
             Assert.Contains("\"I\":0", Resolve<IDataService>().GetString("Interactable.Tutorial"));
+            Assert.True(Resolve<IDataService>().Has("Interactable.Tutorial.Analytic.Tutorial02"));
+
+            Restart("Game", 30);
+            Assert.True(Highlight("Crafting").IsSelected);
+            Assert.True(Field<InteractableSelecter>(Find<InteractableView>(), "_selecter").gameObject.activeSelf);
         }
 
         [Fact]
