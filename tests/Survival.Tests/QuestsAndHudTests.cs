@@ -19,6 +19,7 @@ using Survival.Views;
 using Survival.Views.PrimitiveView;
 using Survival.Views.EventsMessage;
 using Survival.Views.Panels;
+using Survival.Views.TextMessage;
 using Survival.Views.UIPanels;
 using Survival.Views.UIView;
 using Survival.Widgets;
@@ -136,6 +137,8 @@ namespace Survival.Tests
             Run(2);
             var splash = Field<SplashView>(Find<UIHudControlsPanel>(), "_itemAdd");
             Assert.Equal("Quest complete", Field<Text>(splash, "_itemTitle").text);
+            Seconds(1.5f);
+            Assert.Equal("Something floats by the raft. Look at it and pick it up.", Field<Text>(Find<UITextMessage>(), "_text").text);
         }
 
         [Fact]
