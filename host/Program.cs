@@ -121,6 +121,7 @@ namespace Host
             Object<HandTag>().transform.SetParent(arms, false);
             Object<FishingRodTag>().transform.SetParent(arms, false);
             Object<BuilderPreview>();
+            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Rock")).name = "Rock"; // a resource node by the raft
         }
 
         static void GameOver()
