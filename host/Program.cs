@@ -122,6 +122,7 @@ namespace Host
             Object<FishingRodTag>().transform.SetParent(arms, false);
             Object<BuilderPreview>();
             UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Rock")).name = "Rock"; // a resource node by the raft
+            UnityEngine.Camera.main.gameObject.AddComponent<Animator>(); // the screen shake of a shark attack
         }
 
         static void GameOver()
@@ -142,6 +143,7 @@ namespace Host
             Game.Start(args.Length > 0 ? args[0] : "Splash");
             Game.Run(args.Length > 1 ? int.Parse(args[1]) : 300);
             Debug.Log($"[Host] {SceneManager.GetActiveScene().name} after {Time.time:0.0} s");
+            EngineLoop.Reset(); // the app quits: what it saves on quit is written
             return 0;
         }
     }
