@@ -1,0 +1,234 @@
+using System;
+using System.Linq;
+using Acme.Joys;
+using Containers;
+using Statistics;
+using Survival.Components;
+using Survival.Signals;
+using Survival.Views;
+using Survival.Views.Panels;
+using Survival.Widgets;
+using Survival.Widgets.UI.Button;
+using Survival.Widgets.UI.Controll;
+using Survival.Ux;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Survival.Tests
+{
+    /// Jobs 1-8: walk, look and swim; the action button; the belt; pick up; floating debris; hook; rod; pickaxe.
+    public class MovementAndToolsTests : GameTest
+    {
+        [Fact]
+        public void TouchpadTurnsTheViewAndTheStickWalksThePlayerOffTheRaftToSwim()
+        {
+            Start("Game", 30);
+            var player = UnityEngine.Object.FindObjectOfType<Movement>();
+            var touchpad = UnityEngine.Object.FindObjectOfType<UITouchpad>();
+            touchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(100, 0)});
+            Run(3);
+            touchpad.OnEndDrag(null);
+            Assert.InRange(player.transform.eulerAngles.y, 10f, 90f);
+
+            Resolve<PlayerLookAt>().Fire(new Vector3(0.5f, 1.7f, 10f));
+            var stick = UnityEngine.Object.FindObjectOfType<UIStick>();
+            stick.OnPointerDown(new PointerEventData(null));
+            stick.OnDrag(new PointerEventData(null) {position = new Vector2(0, 80)});
+            Seconds(4);
+            stick.OnPointerUp(null);
+            Assert.True(player.transform.position.z > 3f);
+            Assert.True(player.IsSwimming());
+            Assert.True(Resolve<StatisticsManager>().GetLocalEntry("player.swimDistance").Total > 1);
+        }
+
+        [Fact]
+        public void ActionButtonShowsTheActivityOfTheHeldToolAndWhatIsLookedAt()
+        {
+            Start("Game", 30);
+            var icon = UnityEngine.Object.FindObjectsOfType<Image>().First(i => i.name == "_actionImage");
+            Assert.Equal("function_icon_05", icon.sprite.name); // the hook on the belt
+
+            var item = NextItem();
+            LookAt(item.transform.position);
+            Assert.Equal("function_icon_06", icon.sprite.name); // pick up beats the hook
+
+            LookAt(new Vector3(0.5f, 1.7f, 10f));
+            Assert.Equal("function_icon_05", icon.sprite.name);
+        }
+
+        [Fact]
+        public void TappingABeltSlotSelectsItsItemAndAnEmptySlotKeepsTheTool()
+        {
+            Start("Game", 30);
+            var belt = Container.ResolveId<IStorage>("belt");
+            Assert.True(belt.Cells[0].Selected);
+
+            BeltSlot(1);
+            Assert.True(belt.Cells[1].Selected);
+            Assert.False(belt.Cells[0].Selected);
+
+            BeltSlot(4);
+            Assert.True(belt.Cells[1].Selected);
+            Assert.False(belt.Cells[4].Selected);
+        }
+
+        [Fact]
+        public void LookingAtANearbyFloatingItemAndPressingPutsItInTheBackpack()
+        {
+            Start("Game", 30);
+            var item = NextItem();
+            var before = Total();
+            LookAt(item.transform.position);
+            Press();
+            Run(2);
+            Assert.True(Total() > before);
+            Assert.False(item.gameObject.activeSelf);
+            Assert.True(Resolve<StatisticsManager>().GetLocalEntry("resource.collected.all").Total > 0);
+        }
+
+        [Fact]
+        public void DebrisDriftsPastTheRaftAndADublonChestComesAfterThreeMinutes()
+        {
+            Start("Game", 30);
+            var item = NextItem();
+            var z = item.transform.position.z;
+            Seconds(2);
+            Assert.True(item.transform.position.z < z - 1.5f);
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<PickableComponent>(), p => p.Special);
+
+            for (var i = 0; i < 190; i++)
+                EngineLoop.Frame(1f);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<PickableComponent>(), p => p.Special && p.Uid == "Dublon");
+        }
+
+        [Fact]
+        public void ThrownHookReelsInTheFloatingItemItTouches()
+        {
+            Start("Game", 30);
+            var item = NextItem();
+            var before = Total();
+            Seconds(4);
+            LookAt(item.transform.position + Vector3.up * 1.7f); // toward the item, level
+            var button = Button("_actionButton");
+            button.OnPointerDown(new PointerEventData(null));
+            Run(20);
+            button.OnPointerUp(null);
+            Seconds(6);
+            Assert.True(Total() > before);
+            Assert.True(Resolve<StatisticsManager>().GetLocalEntry("hook.dropDistance").Total > 10);
+        }
+
+        [Fact]
+        public void RodCastIntoTheWaterCatchesAFishWhenTappedAsTheCircleCloses()
+        {
+            Start("Game", 30);
+            Resolve<AddItem>().Fire("Fishingrod", 1);
+            ToBelt("Fishingrod", 2);
+            BeltSlot(2);
+            LookAt(new Vector3(0.5f, 1.7f, 10f));
+            Press();
+            Seconds(5);
+            Press();
+            Run(2);
+            Assert.Equal(1, Count("FishFresh"));
+            Assert.Equal(1, Resolve<StatisticsManager>().Get("player.fishCaught"));
+        }
+
+        [Fact]
+        public void PickaxeMinesTheRockUntilItIsEmptyAndTheRockRegrows()
+        {
+            Start("Game", 30);
+            Resolve<AddItem>().Fire("Pickaxe", 1);
+            ToBelt("Pickaxe", 2);
+            BeltSlot(2);
+            var rock = UnityEngine.Object.FindObjectOfType<ResourcesId>();
+            var full = rock.transform.Find("_full").gameObject;
+            LookAt(rock.transform.position);
+            Hit(2);
+            Assert.Equal(0, Count("Stone"));
+            Hit(1);
+            var stone = Count("Stone");
+            Assert.InRange(stone, 1, 3);
+            Assert.False(full.activeSelf);
+
+            Hit(3);
+            Assert.Equal(stone, Count("Stone"));
+
+            for (var i = 0; i < 125; i++)
+                EngineLoop.Frame(1f);
+            Assert.True(full.activeSelf);
+            Hit(3);
+            Assert.True(Count("Stone") > stone);
+        }
+
+        static UISimpleButton Button(string name) => UnityEngine.Object.FindObjectsOfType<UISimpleButton>().First(b => b.name == name);
+
+        static int Count(string uid) =>
+            Container.ResolveId<IStorage>("backpack").Cells.Where(c => c.Thing?.Uid.Uid == uid).Sum(c => c.Quantity);
+
+        static int Total() => Container.ResolveId<IStorage>("backpack").Cells.Sum(c => c.Quantity);
+
+        static void LookAt(Vector3 point)
+        {
+            Resolve<PlayerLookAt>().Fire(point);
+            Run(2);
+        }
+
+        /// Presses and lets go of the action button.
+        static void Press()
+        {
+            var button = Button("_actionButton");
+            button.OnPointerDown(new PointerEventData(null));
+            Run(1);
+            button.OnPointerUp(null);
+            Run(1);
+        }
+
+        static void Hit(int times)
+        {
+            for (var i = 0; i < times; i++)
+            {
+                Press();
+                Run(8);
+            }
+        }
+
+        static void BeltSlot(int slot)
+        {
+            UnityEngine.Object.FindObjectOfType<UIHudBeltPanel>().GetComponentInChildren<UIContainerDisplay>()._cells[slot].OnPointerClick(null);
+            Run(2);
+        }
+
+        /// The first debris that drifts up, in line with the raft's middle.
+        static PickableComponent NextItem()
+        {
+            PickableComponent item = null;
+            while (item == null)
+            {
+                Run(10);
+                item = UnityEngine.Object.FindObjectsOfType<PickableComponent>().FirstOrDefault();
+            }
+            var p = item.transform.position;
+            item.transform.position = new Vector3(0.5f, p.y, p.z);
+            return item;
+        }
+
+        /// Opens the backpack, drags the item onto the belt slot and closes the backpack.
+        static void ToBelt(string uid, int slot)
+        {
+            Button("_backpackButton").OnPointerClick(null);
+            Run(2);
+            var displays = UnityEngine.Object.FindObjectOfType<UIInventoryPanel>().GetComponentsInChildren<UIDragContainerDisplay>();
+            var inventory = displays.First(d => d.name == "_inventory");
+            var belt = displays.First(d => d.name == "_belt");
+            var index = Array.FindIndex(Container.ResolveId<IStorage>("backpack").Cells, c => c.Thing?.Uid.Uid == uid);
+            inventory._cells[index].OnPointerDown(new PointerEventData(null));
+            inventory._cells[index].OnEndDrag(new PointerEventData(null) {pointerEnter = belt._cells[slot].gameObject});
+            Run(1);
+            Button("_close").OnPointerClick(null);
+            Run(2);
+        }
+    }
+}
