@@ -163,6 +163,64 @@ namespace Survival.Tests
             Assert.True(Count("Stone") > stone);
         }
 
+        [Fact]
+        public void SwimmingPutsTheToolAwayAndKeepsTheBackpackShut()
+        {
+            Start("Game", 30);
+            var icon = UnityEngine.Object.FindObjectsOfType<Image>().First(i => i.name == "_actionImage");
+            Resolve<PlayerLookAt>().Fire(new Vector3(0.5f, 1.7f, 10f));
+            var stick = UnityEngine.Object.FindObjectOfType<UIStick>();
+            stick.OnPointerDown(new PointerEventData(null));
+            stick.OnDrag(new PointerEventData(null) {position = new Vector2(0, 80)});
+            Seconds(2);
+            stick.OnPointerUp(null);
+            Assert.Equal("icon-empty", icon.sprite.name);
+
+            Button("_backpackButton").OnPointerClick(null);
+            Run(2);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<UIInventoryPanel>());
+        }
+
+        [Fact]
+        public void RodCastOntoTheRockMissesAndATapBeforeTheCircleClosesLosesTheFish()
+        {
+            Start("Game", 30);
+            var messages = new System.Collections.Generic.List<string>();
+            Resolve<EventMessage>().Listen((key, type) => messages.Add(key));
+            Resolve<AddItem>().Fire("Fishingrod", 1);
+            ToBelt("Fishingrod", 2);
+            BeltSlot(2);
+            LookAt(UnityEngine.Object.FindObjectOfType<ResourcesId>().transform.position);
+            Press();
+            Seconds(1);
+            Assert.Contains("RodNotEnoughDistance", messages);
+
+            LookAt(new Vector3(0.5f, 1.7f, 10f));
+            Press();
+            Seconds(1);
+            Press();
+            Seconds(4);
+            Assert.Equal(0, Count("FishFresh"));
+        }
+
+        [Fact]
+        public void PickupIntoAFullBackpackSaysThereIsNoSpace()
+        {
+            Start("Game", 30);
+            var messages = new System.Collections.Generic.List<string>();
+            Resolve<EventMessage>().Listen((key, type) => messages.Add(key));
+            foreach (var uid in new[] {"Plank", "Leaf", "Plastic"})
+                Resolve<AddItem>().Fire(uid, 999);
+            Assert.Contains("BackpackNotEnoughSpace", messages);
+            messages.Clear();
+
+            var item = NextItem();
+            LookAt(item.transform.position);
+            Press();
+            Run(2);
+            Assert.Contains("BackpackNotEnoughSpace", messages);
+        }
+
         static UISimpleButton Button(string name) => UnityEngine.Object.FindObjectsOfType<UISimpleButton>().First(b => b.name == name);
 
         static int Count(string uid) =>
