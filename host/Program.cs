@@ -123,6 +123,7 @@ namespace Host
             Object<BuilderPreview>();
             UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Rock")).name = "Rock"; // a resource node by the raft
             UnityEngine.Camera.main.gameObject.AddComponent<Animator>(); // the screen shake of a shark attack
+            Object<NightLight>();
         }
 
         static void GameOver()
