@@ -30,6 +30,7 @@ namespace Survival.Tests
             touchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(100, 0)});
             Run(3);
             touchpad.OnEndDrag(null);
+            Run(1);
             Assert.InRange(player.transform.eulerAngles.y, 10f, 90f);
 
             Resolve<PlayerLookAt>().Fire(new Vector3(0.5f, 1.7f, 10f));
