@@ -45,6 +45,34 @@ namespace Survival.Tests
         }
 
         [Fact]
+        public void ADoorSwingsOpenAsThePlayerWalksThroughAndALadderLiftsThemOutOfTheWater()
+        {
+            Start("Game", 30);
+            Resolve<AddItem>().Fire("Ladder", 1);
+            Resolve<AddItem>().Fire("Door", 1);
+            ToBelt("Ladder", 2);
+            ToBelt("Door", 3);
+            BeltSlot(2);
+            Build(new Vector3(1f, 0.1f, -0.5f)); // the raft's south edge
+            BeltSlot(3);
+            Build(new Vector3(1.5f, 0.1f, 0f)); // the east edge
+            Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "Door" || c.Element == "Ladder"));
+            var player = UnityEngine.Object.FindObjectOfType<Movement>();
+            var door = UnityEngine.Object.FindObjectOfType<Survival.Controllers.DoorController>().transform;
+
+            Walk(new Vector3(3f, 1.7f, 0.5f), 0.5f);
+            Assert.InRange(door.localEulerAngles.y, 20f, 90.1f); // swinging open
+            Walk(new Vector3(3f, 1.7f, 0.5f), 1.5f);
+            Seconds(1);
+            Assert.True(player.IsSwimming());
+            Assert.Equal(0f, door.localEulerAngles.y, 1);
+
+            var y = player.transform.position.y;
+            Walk(new Vector3(1f, 1.7f, -0.5f), 1.5f); // swim to the ladder and climb
+            Assert.True(player.transform.position.y > y + 0.5f);
+        }
+
+        [Fact]
         public void ActionButtonShowsTheActivityOfTheHeldToolAndWhatIsLookedAt()
         {
             Start("Game", 30);
@@ -252,6 +280,29 @@ namespace Survival.Tests
                 Press();
                 Run(8);
             }
+        }
+
+        /// Turns toward the point and pushes the stick forward for the seconds.
+        static void Walk(Vector3 toward, float seconds)
+        {
+            Resolve<PlayerLookAt>().Fire(toward);
+            var stick = UnityEngine.Object.FindObjectOfType<UIStick>();
+            stick.OnPointerDown(new PointerEventData(null));
+            stick.OnDrag(new PointerEventData(null) {position = new Vector2(0, 80)});
+            Seconds(seconds);
+            stick.OnPointerUp(null);
+            Run(1);
+        }
+
+        /// Holds the action button on the spot looked at and lets go.
+        static void Build(Vector3 at)
+        {
+            LookAt(at);
+            var button = Button("_actionButton");
+            button.OnPointerDown(new PointerEventData(null));
+            Run(3);
+            button.OnPointerUp(null);
+            Run(3);
         }
 
         static void BeltSlot(int slot)
