@@ -33,12 +33,7 @@ namespace Survival.Tests
             Run(1);
             Assert.InRange(player.transform.eulerAngles.y, 10f, 90f);
 
-            Resolve<PlayerLookAt>().Fire(new Vector3(0.5f, 1.7f, 10f));
-            var stick = UnityEngine.Object.FindObjectOfType<UIStick>();
-            stick.OnPointerDown(new PointerEventData(null));
-            stick.OnDrag(new PointerEventData(null) {position = new Vector2(0, 80)});
-            Seconds(4);
-            stick.OnPointerUp(null);
+            Walk(new Vector3(0.5f, 1.7f, 10f), 4);
             Assert.True(player.transform.position.z > 3f);
             Assert.True(player.IsSwimming());
             Assert.True(Resolve<StatisticsManager>().GetLocalEntry("player.swimDistance").Total > 1);
@@ -197,12 +192,7 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             var icon = UnityEngine.Object.FindObjectsOfType<Image>().First(i => i.name == "_actionImage");
-            Resolve<PlayerLookAt>().Fire(new Vector3(0.5f, 1.7f, 10f));
-            var stick = UnityEngine.Object.FindObjectOfType<UIStick>();
-            stick.OnPointerDown(new PointerEventData(null));
-            stick.OnDrag(new PointerEventData(null) {position = new Vector2(0, 80)});
-            Seconds(2);
-            stick.OnPointerUp(null);
+            Walk(new Vector3(0.5f, 1.7f, 10f), 2);
             Assert.Equal("icon-empty", icon.sprite.name);
 
             Button("_backpackButton").OnPointerClick(null);
