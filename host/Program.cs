@@ -73,6 +73,7 @@ namespace Host
         {
             var camera = new GameObject("Main Camera") {tag = "MainCamera"};
             camera.AddComponent<UnityEngine.Camera>();
+            camera.AddComponent<Animator>();
         }
 
         static T Object<T>() where T : Component => new GameObject(typeof(T).Name).AddComponent<T>();

@@ -33,6 +33,7 @@ namespace UnityEngine
                     }
                 foreach (var b in all) if (Runs(b) && b._started) Messages.Send(b, "Update");
                 RunCoroutines(Coroutine.When.Frame);
+                Animator.Events();
                 foreach (var b in Behaviours()) if (Runs(b) && b._started) Messages.Send(b, "LateUpdate");
                 foreach (var b in Behaviours()) if (Runs(b) && b._started) Messages.Send(b, "FixedUpdate");
                 RunCoroutines(Coroutine.When.Fixed);

@@ -88,6 +88,12 @@ namespace UnityEngine
                     if (tok != null) f.SetValue(o, Read(tok, f.FieldType, f.Name, o, asset, depth));
                     else if (engine) continue;
                     else if (f.GetValue(o) == null) f.SetValue(o, Make(f.FieldType, f.Name, o, asset, depth));
+                    else if (f.FieldType.IsValueType && !f.FieldType.IsPrimitive && !f.FieldType.IsEnum)
+                    {
+                        var v = f.GetValue(o); // a struct's strings too are ""
+                        Fill(v, asset, null, depth + 1);
+                        f.SetValue(o, v);
+                    }
                     else if (!f.FieldType.IsValueType && Ser.Element(f.FieldType) == null && !typeof(Object).IsAssignableFrom(f.FieldType))
                         Fill(f.GetValue(o), asset, null, depth + 1);
                 }
