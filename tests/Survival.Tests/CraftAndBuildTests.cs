@@ -1,8 +1,10 @@
-using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Construct.Model;
 using Containers;
 using Containers.Controllers;
+using Survival.Signals;
 using Survival.Views;
 using Survival.Views.Panels;
 using Survival.Views.UIView;
@@ -11,45 +13,90 @@ using Survival.Widgets.Craft;
 using Survival.Widgets.UI.Button;
 using Things.Models;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Survival.Tests
 {
     public class CraftAndBuildTests : GameTest
     {
-        readonly ITestOutputHelper _out;
-        public CraftAndBuildTests(ITestOutputHelper o) { _out = o; }
-
         [Fact]
-        public void Probe()
+        public void BackpackMovesStacksSplitsRemovesAndEquipsItems()
         {
             Start("Game", 30);
-            Craft("Rope", "Rope", "ThatchFoundation");
-            Dump();
-            Look(new Vector3(0, 1.6f, 0), new Vector3(2, 0, 0));
-            Run(3);
-            var action = Field<UISimpleButton>(View<UIHudControlsPanel>(), "_actionButton");
-            action.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
-            Run(3);
-            action.OnPointerUp(null);
-            Run(3);
-            Dump();
-            _out.WriteLine("found " + UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation"));
+            Resolve<AddItem>().Fire("StrawHat", 1);
+            Resolve<AddItem>().Fire("Plank", 3);
+            Click(Field<UISimpleButton>(View<UIHudControlsPanel>(), "_backpackButton"));
+            Run(2);
+            var panel = View<UIInventoryPanel>();
+            var backpack = Field<UIDragContainerDisplay>(panel, "_inventory");
+            var belt = Field<UIDragContainerDisplay>(panel, "_belt");
+            var equipment = Field<UIDragContainerDisplay>(View<UIInventoryInfoPanel>(), "_items");
+            Assert.Equal("Plankx11", Cell("backpack", 0));
+            Assert.Equal("StrawHatx1", Cell("backpack", 5));
+
+            Drag(backpack, 0, belt, 2);                       // move
+            Assert.Equal("Plankx11", Cell("belt", 2));
+            Assert.Equal("-", Cell("backpack", 0));
+            Click(belt, 2);                                   // split
+            Click(Field<UISimpleButton>(panel, "_split"));
+            Assert.Equal("Plankx6", Cell("belt", 2));
+            Assert.Equal(5, Count("Plank") - 6);
+            var half = Cells("backpack").Concat(Cells("belt")).ToList().FindLastIndex(c => c == "Plankx5");
+            Assert.True(half >= 0);
+            Drag(belt, 2, backpack, 0);                       // move back
+            Assert.Equal("Plankx6", Cell("backpack", 0));
+            Drag(backpack, 5, equipment, 1);                  // a hat is no cape
+            Assert.Equal("-", Cell("equipment", 1));
+            Drag(backpack, 5, equipment, 0);                  // equip the hat
+            Assert.Equal("StrawHatx1", Cell("equipment", 0));
+            Assert.Equal("-", Cell("backpack", 5));
+            Click(backpack, 1);                               // remove the leaves
+            Click(Field<UISimpleButton>(panel, "_remove"));
+            Assert.Equal(0, Count("Leaf"));
+
+            Click(Field<UISimpleButton>(View<UIBackpackView>(), "_close"));
+            Run(2);
+            Restart("Game", 30);
+            Assert.Equal("StrawHatx1", Cell("equipment", 0));
+            Assert.Equal(11, Count("Plank"));
         }
 
-        void Dump()
+        [Fact]
+        public void CraftingTurnsIngredientsIntoTheRecipesResult()
         {
-            foreach (var id in new[]{"belt","backpack"}) _out.WriteLine(id + ": " + string.Join(",", Container.ResolveId<IStorage>(id).Cells.Select(c => c.Thing == null ? "-" : c.Thing.Uid + "x" + c.Quantity + (c.Selected ? "*" : ""))));
+            Start("Game", 30);
+            Craft("Rope");
+            Assert.Equal(4, Count("Leaf"));
+            Assert.Equal(1, Count("Rope"));
+            Assert.Equal(1, Resolve<Statistics.StatisticsManager>().Get("craft.item.Rope"));
         }
+
+        [Fact]
+        public void AFoundationBuiltBesideTheRaftIsThereAfterARestart()
+        {
+            Start("Game", 30);
+            Craft("Rope", "Rope", "ThatchFoundation");        // crafting selects it on the belt
+            Build(new Vector3(2, 0, 0));
+            Assert.Equal(0, Count("ThatchFoundation"));
+            Assert.Equal(1, Resolve<Statistics.StatisticsManager>().Get("build.item.ThatchFoundation"));
+            Assert.Contains(Foundations(), p => p == new Vector3(2, 0, 0));
+
+            Restart("Game", 30);
+            Assert.Equal(5, Foundations().Length);
+            Assert.Contains(Foundations(), p => p == new Vector3(2, 0, 0));
+        }
+
+        static Vector3[] Foundations() => Object.FindObjectsOfType<ConstructionInstance>()
+            .Where(c => c.Element == "ThatchFoundation").Select(c => c.transform.position).ToArray();
 
         // Opens Crafting from the HUD, crafts each recipe in turn and closes the window.
         static void Craft(params string[] uids)
         {
             Click(Field<UISimpleButton>(View<UIHudControlsPanel>(), "_craftingButton"));
             Run(2);
-            var recipes = Resolve<Things.Models.Items>().Recipes.Where(r => r.IsVisible).OrderBy(r => r.Order).Select(r => r.Uid).ToList();
-            var slots = Field<System.Collections.Generic.List<UIRecipeSlot>>(View<UIRecipesPanel>(), "_recipes");
+            var recipes = Resolve<Items>().Recipes.Where(r => r.IsVisible).OrderBy(r => r.Order).Select(r => r.Uid).ToList();
+            var slots = Field<List<UIRecipeSlot>>(View<UIRecipesPanel>(), "_recipes");
             foreach (var uid in uids)
             {
                 slots[recipes.IndexOf(uid)].OnPointerClick(null);
@@ -61,7 +108,18 @@ namespace Survival.Tests
             Run(2);
         }
 
-        // The player turns the view from `from` toward `at`.
+        // Looks from beside the raft's first piece at `at` on the water and presses and releases the action button.
+        static void Build(Vector3 at)
+        {
+            Look(new Vector3(0, 1.6f, 0), at);
+            Run(3);
+            var action = Field<UISimpleButton>(View<UIHudControlsPanel>(), "_actionButton");
+            action.OnPointerDown(new PointerEventData(null));
+            Run(3);
+            action.OnPointerUp(null);
+            Run(3);
+        }
+
         static void Look(Vector3 from, Vector3 at)
         {
             var camera = Camera.main.transform;
@@ -69,12 +127,28 @@ namespace Survival.Tests
             camera.rotation = Quaternion.LookRotation(at - from);
         }
 
-        static ThingType Thing(string uid) => new ThingType {Uid = uid};
+        static void Drag(UIDragContainerDisplay from, int i, UIDragContainerDisplay to, int j)
+        {
+            var cell = from._cells[i];
+            cell.OnPointerDown(null);
+            var e = new PointerEventData(null) {pointerEnter = to._cells[j].gameObject};
+            cell.OnBeginDrag(e);
+            cell.OnEndDrag(e);
+        }
 
-        static T View<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>(true).FirstOrDefault();
+        static void Click(UIDragContainerDisplay display, int i) => display._cells[i].OnPointerDown(null);
 
-        static T Field<T>(object owner, string name) =>
-            (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        static int Count(string uid) => Resolve<StackContainer>().Count(new ThingType {Uid = uid});
+
+        static string[] Cells(string storage) => Container.ResolveId<IStorage>(storage).Cells
+            .Select(c => c.Thing == null ? "-" : c.Thing.Uid + "x" + c.Quantity).ToArray();
+
+        static string Cell(string storage, int i) => Cells(storage)[i];
+
+        static T View<T>() where T : Object => Object.FindObjectsOfType<T>(true).FirstOrDefault();
+
+        static T Field<T>(object owner, string name) => (T)owner.GetType()
+            .GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
 
         static void Click(UISimpleButton button) => button.OnPointerClick(null);
     }
