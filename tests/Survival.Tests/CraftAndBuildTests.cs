@@ -87,6 +87,57 @@ namespace Survival.Tests
             Assert.Contains(Foundations(), p => p == new Vector3(2, 0, 0));
         }
 
+        [Fact]
+        public void AChestBuiltOnTheRaftOpensAndKeepsItemsInCellsAVideoUnlocks()
+        {
+            Start("Game", 30);
+            Hold("Chest");
+            Build(Vector3.zero);
+            Open(Vector3.zero);
+            var chest = View<UIChestPanel>();
+            Assert.True(chest.gameObject.activeInHierarchy);
+            Drag(Field<UIDragContainerDisplay>(View<UIInventoryPanel>(), "_inventory"), 0, Field<UIDragContainerDisplay>(chest, "_inventory"), 0);
+            var instance = Resolve<Survival.Controllers.StationManager>().Current;
+            Assert.Equal("Plank", instance.StorageInput.Cells[0].Thing.Uid.Uid);
+            Field<UIBlinkButton[]>(chest, "_videos")[1].OnPointerClick(null);
+            Assert.Equal(1, instance.Data.First(d => d.Key == "Cell1").Value);
+            Close();
+
+            Restart("Game", 30);
+            Open(Vector3.zero);
+            instance = Resolve<Survival.Controllers.StationManager>().Current;
+            Assert.Equal("Plank", instance.StorageInput.Cells[0].Thing.Uid.Uid);
+            Assert.Equal(1, instance.Data.First(d => d.Key == "Cell1").Value);
+        }
+
+        // Picks up a build item and drags it from the backpack onto the belt, which selects it.
+        static void Hold(string uid)
+        {
+            Resolve<AddItem>().Fire(uid, 1);
+            Click(Field<UISimpleButton>(View<UIHudControlsPanel>(), "_backpackButton"));
+            Run(2);
+            var panel = View<UIInventoryPanel>();
+            Drag(Field<UIDragContainerDisplay>(panel, "_inventory"), System.Array.IndexOf(Cells("backpack"), uid + "x1"),
+                Field<UIDragContainerDisplay>(panel, "_belt"), 4);
+            Close();
+        }
+
+        // Looks at a station from close by and taps the action button.
+        static void Open(Vector3 at)
+        {
+            Look(at);
+            var action = Field<UISimpleButton>(View<UIHudControlsPanel>(), "_actionButton");
+            action.OnPointerDown(new PointerEventData(null));
+            action.OnPointerUp(null);
+            Run(2);
+        }
+
+        static void Close()
+        {
+            Click(Field<UISimpleButton>(View<UIBackpackView>(), "_close"));
+            Run(2);
+        }
+
         static Vector3[] Foundations() => Object.FindObjectsOfType<ConstructionInstance>()
             .Where(c => c.Element == "ThatchFoundation").Select(c => c.transform.position).ToArray();
 
@@ -108,11 +159,10 @@ namespace Survival.Tests
             Run(2);
         }
 
-        // Looks from beside the raft's first piece at `at` on the water and presses and releases the action button.
+        // Looks at `at` from the middle of the raft and presses and releases the action button.
         static void Build(Vector3 at)
         {
-            Look(new Vector3(0, 1.6f, 0), at);
-            Run(3);
+            Look(at);
             var action = Field<UISimpleButton>(View<UIHudControlsPanel>(), "_actionButton");
             action.OnPointerDown(new PointerEventData(null));
             Run(3);
@@ -120,11 +170,10 @@ namespace Survival.Tests
             Run(3);
         }
 
-        static void Look(Vector3 from, Vector3 at)
+        static void Look(Vector3 at)
         {
-            var camera = Camera.main.transform;
-            camera.position = from;
-            camera.rotation = Quaternion.LookRotation(at - from);
+            Resolve<PlayerLookAt>().Fire(at);
+            Run(3);
         }
 
         static void Drag(UIDragContainerDisplay from, int i, UIDragContainerDisplay to, int j)
