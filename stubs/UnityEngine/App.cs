@@ -20,7 +20,7 @@ namespace UnityEngine
                 return p;
             }
         }
-        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
+        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork; // online, as the ad mocks play
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
     }
 

@@ -110,6 +110,31 @@ namespace Survival.Tests
             Assert.Equal(1, instance.Data.First(d => d.Key == "Cell1").Value);
         }
 
+        [Fact]
+        public void ACampfireCooksAFishFasterWithASpeedUpAndTheMealIsCollected()
+        {
+            Start("Game", 30);
+            Hold("Bonfire");
+            Build(Vector3.zero);
+            Resolve<AddItem>().Fire("FishFresh", 1);
+            Open(Vector3.zero);
+            var panel = View<UIManufacturePanel>();
+            Assert.True(panel.gameObject.activeInHierarchy);
+            Click(Field<UnityEngine.UI.GridLayoutGroup>(panel, "_gridReciepts").GetComponentInChildren<UISimpleButton>());   // fish
+            Drag(Field<UIDragContainerDisplay>(View<UIInventoryPanel>(), "_inventory"), System.Array.IndexOf(Cells("backpack"), "FishFreshx1"),
+                Field<UIDragItemCell[]>(Field<System.Collections.IDictionary>(panel, "_containers")["Input"], "Cells"), 0);
+            var station = Resolve<Survival.Controllers.StationManager>().Current;
+            Assert.Equal("FishFresh", station.StorageInput.Cells[0].Thing.Uid.Uid);
+            Seconds(2);
+            Assert.Null(station.StorageOutput.Cells[0].Thing);
+            Click(Field<UISimpleButton>(panel, "_speedUp"));   // +30 s, the first one free
+            Seconds(2);
+            Assert.Equal("FishCooked", station.StorageOutput.Cells[0].Thing.Uid.Uid);
+            Click(Field<UISimpleButton>(panel, "_advertise")); // collect
+            Assert.Equal(1, Count("FishCooked"));
+            Assert.Equal(0, Count("FishFresh"));
+        }
+
         // Picks up a build item and drags it from the backpack onto the belt, which selects it.
         static void Hold(string uid)
         {
@@ -176,11 +201,13 @@ namespace Survival.Tests
             Run(3);
         }
 
-        static void Drag(UIDragContainerDisplay from, int i, UIDragContainerDisplay to, int j)
+        static void Drag(UIDragContainerDisplay from, int i, UIDragContainerDisplay to, int j) => Drag(from, i, to._cells.ToArray(), j);
+
+        static void Drag(UIDragContainerDisplay from, int i, UIDragItemCell[] to, int j)
         {
             var cell = from._cells[i];
             cell.OnPointerDown(null);
-            var e = new PointerEventData(null) {pointerEnter = to._cells[j].gameObject};
+            var e = new PointerEventData(null) {pointerEnter = to[j].gameObject};
             cell.OnBeginDrag(e);
             cell.OnEndDrag(e);
         }

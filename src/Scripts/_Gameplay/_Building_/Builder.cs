@@ -67,7 +67,7 @@ namespace Construct.Model
             var station = obj.GetComponentInChildren<UIStationComponent>();
             if (station != null)
             {
-                station.Uid = "_" + section.Uid;
+                station.Uid = "." + section.Uid; // storages "Input.<uid>": the station panels key their cells by the part before the dot
                 foreach (var collector in obj.GetComponentsInChildren<CollectorController>())
                 {
                     collector.Uid = station.Uid;
