@@ -4,9 +4,11 @@ using System.Reflection;
 using Construct.Model;
 using Containers;
 using Containers.Controllers;
+using Survival.Components;
 using Survival.Signals;
 using Survival.Views;
 using Survival.Views.Panels;
+using Survival.Views.UIPanels;
 using Survival.Views.UIView;
 using Survival.Widgets;
 using Survival.Widgets.Craft;
@@ -135,6 +137,108 @@ namespace Survival.Tests
             Assert.Equal(0, Count("FishFresh"));
         }
 
+        [Fact]
+        public void ANetInTheWaterCatchesDriftingDebrisThatIsCollected()
+        {
+            Start("Game", 30);
+            Hold("Net");
+            Build(new Vector3(0, 0, -1));
+            PickableComponent item = null;
+            while (item == null)
+            {
+                Run(10);
+                item = Object.FindObjectsOfType<PickableComponent>().FirstOrDefault();
+            }
+            item.transform.position = new Vector3(0, 0, 0.5f);   // it drifts into the net
+            Seconds(2);
+            Assert.False(item.gameObject.activeSelf);
+            Open(new Vector3(0, 0, -1));
+            var caught = Resolve<Survival.Controllers.StationManager>().Current.StorageOutput.Cells[0];
+            var uid = caught.Thing.Uid.Uid;
+            var before = Count(uid);
+            var amount = caught.Quantity;
+            Click(Field<UISimpleButton>(View<UICollectorPanel>(), "_advertise"));
+            Assert.Equal(before + amount, Count(uid));
+        }
+
+        [Fact]
+        public void ARainCatcherFillsWithTimeAndAVideoDoublesWhatIsCollected()
+        {
+            Start("Game", 30);
+            Hold("RainCatcher");
+            Build(Vector3.zero);
+            Open(Vector3.zero);
+            Seconds(2);
+            var station = Resolve<Survival.Controllers.StationManager>().Current;
+            Assert.Null(station.StorageOutput.Cells[0].Thing);
+            station.Data.First(d => d.Key == "Timestamp").Value -= 60;   // a minute passes on the device's clock
+            Seconds(2);
+            Assert.Equal("CupFreshWaterx1", Cells(station.StorageOutput)[0]);
+            var panel = View<UIFabricPanel>();
+            Click(Field<UISimpleButton>(panel, "_videoButton"));          // double
+            Assert.Equal("CupFreshWaterx2", Cells(station.StorageOutput)[0]);
+            Click(Field<UISimpleButton>(panel, "_advertise"));            // collect
+            Assert.Equal(4, Count("CupFreshWater"));
+        }
+
+        [Fact]
+        public void AChristmasTreeHungWithToysGivesGiftsAndDublons()
+        {
+            Start("Game", 30);
+            Hold("ChristmasTree");
+            Build(Vector3.zero);
+            Resolve<AddItem>().Fire("ChristmasToy", 3);
+            Open(Vector3.zero);
+            var panel = View<UIChristmasPanel>();
+            var backpack = Field<UIDragContainerDisplay>(View<UIInventoryPanel>(), "_inventory");
+            var toys = Field<UIDragItemCell[]>(Field<System.Collections.IDictionary>(panel, "_containers")["Input"], "Cells");
+            for (var i = 0; i < 3; i++)
+            {
+                var stack = System.Array.FindIndex(Cells("backpack"), c => c.StartsWith("ChristmasToy"));
+                if (i < 2)
+                {
+                    Click(backpack, stack);
+                    Click(Field<UISimpleButton>(View<UIInventoryPanel>(), "_split"));
+                    stack = System.Array.IndexOf(Cells("backpack"), "ChristmasToyx1");
+                }
+                Drag(backpack, stack, toys, i);
+            }
+            var tree = Resolve<Survival.Controllers.StationManager>().Current;
+            Assert.All(tree.StorageInput.Cells, c => Assert.Equal(1, c.Quantity));
+            var dublons = Resolve<Survival.Controllers.PlayerManager>().GetPlayerJson().Dublon;
+
+            Click(Field<UISimpleButton>(panel, "_advertise"));                      // collect the gifts
+            var won = (int)tree.Data.First(d => d.Key == "Dublons").Value;
+            var gift = tree.StorageOutput.Cells[0].Thing.Uid.Uid;
+            var expected = Count(gift) + tree.StorageOutput.Cells[0].Quantity;
+            Assert.InRange(won, 50, 150);
+            Assert.All(tree.StorageInput.Cells, c => Assert.Null(c.Thing));
+            Field<UISimpleButton[]>(panel, "_videoButtons")[0].OnPointerClick(null); // a video unlocks the Dublons
+            Seconds(1);
+            Click(Field<UISimpleButton>(panel, "_takeGiftsAndClose"));
+            Run(2);
+            Assert.Equal(dublons + won, Resolve<Survival.Controllers.PlayerManager>().GetPlayerJson().Dublon);
+            Assert.Equal(expected, Count(gift));
+            Assert.False(View<UIBackpackView>().gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void ExperienceRaisesTheLevelWhichUnlocksRecipes()
+        {
+            Start("Game", 30);
+            var player = Resolve<Survival.Controllers.PlayerManager>().GetPlayerJson();
+            Resolve<AddItem>().Fire("Rope", 1);
+            Craft("Chest");                                   // a level 1 recipe
+            Assert.Equal(0, Count("Chest"));
+            Resolve<AddExpirience>().Fire(60);
+            Assert.Equal(0, player.Level);
+            Resolve<AddExpirience>().Fire(60);
+            Assert.Equal(1, player.Level);
+            Assert.Equal(20, player.CurrentExpirience);
+            Craft("Chest");
+            Assert.Equal(1, Count("Chest"));
+        }
+
         // Picks up a build item and drags it from the backpack onto the belt, which selects it.
         static void Hold(string uid)
         {
@@ -216,7 +320,9 @@ namespace Survival.Tests
 
         static int Count(string uid) => Resolve<StackContainer>().Count(new ThingType {Uid = uid});
 
-        static string[] Cells(string storage) => Container.ResolveId<IStorage>(storage).Cells
+        static string[] Cells(string storage) => Cells(Container.ResolveId<IStorage>(storage));
+
+        static string[] Cells(IStorage storage) => storage.Cells
             .Select(c => c.Thing == null ? "-" : c.Thing.Uid + "x" + c.Quantity).ToArray();
 
         static string Cell(string storage, int i) => Cells(storage)[i];
