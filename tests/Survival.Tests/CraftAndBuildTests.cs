@@ -267,6 +267,60 @@ namespace Survival.Tests
             Run(2);
         }
 
+        [Fact]
+        public void CraftingNeedsTheIngredientsTheToolAndNoSecondOfATool()
+        {
+            Start("Game", 30);
+            Craft("Fishingrod");                              // no rope
+            Assert.Equal(0, Count("Fishingrod"));
+            Resolve<AddItem>().Fire("Rope", 1);
+            Craft("Hook");                                    // one is on the belt already
+            Assert.Equal(1, Count("Hook"));
+            Assert.True(Field<UnityEngine.UI.Text>(View<UICraftInfoPanel>(), "_toolExistLabel").gameObject.activeSelf);
+            Assert.Equal(1, Count("Rope"));
+
+            Click(Field<UISimpleButton>(View<UIHudControlsPanel>(), "_backpackButton"));
+            Run(2);
+            Click(Field<UIDragContainerDisplay>(View<UIInventoryPanel>(), "_belt"), 1);
+            Click(Field<UISimpleButton>(View<UIInventoryPanel>(), "_remove"));   // the hammer
+            Close();
+            Craft("ThatchWall");                              // built with a hammer
+            Assert.Equal(0, Count("ThatchWall"));
+            Assert.Equal(8, Count("Plank"));
+        }
+
+        [Fact]
+        public void PiecesAreBuiltOnlyWhereSomethingHoldsThem()
+        {
+            Start("Game", 30);
+            Hold("ThatchWall");
+            Build(new Vector3(2.5f, 0, 0));                   // in open water
+            Assert.Equal(1, Count("ThatchWall"));
+            Assert.DoesNotContain(Container.ResolveId<IStorage>("belt").Cells, c => c.Selected);
+            Belt(4);
+            Build(new Vector3(1.5f, 0, 0));                   // on the raft's edge
+            Assert.Equal(0, Count("ThatchWall"));
+            Assert.Contains(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ThatchWall");
+
+            Hold("Bonfire");
+            Build(new Vector3(2, 0, 1));                      // nothing under it
+            Assert.Equal(1, Count("Bonfire"));
+            Belt(4);
+            Build(new Vector3(1, 0, 1));                      // on a raft piece
+            Assert.Equal(0, Count("Bonfire"));
+
+            Hold("ThatchFoundation");
+            Build(Vector3.zero);                              // taken
+            Assert.Equal(1, Count("ThatchFoundation"));
+            Assert.Equal(4, Foundations().Length);
+        }
+
+        static void Belt(int slot)
+        {
+            Object.FindObjectOfType<UIHudBeltPanel>().GetComponentInChildren<UIContainerDisplay>()._cells[slot].OnPointerClick(null);
+            Run(2);
+        }
+
         static Vector3[] Foundations() => Object.FindObjectsOfType<ConstructionInstance>()
             .Where(c => c.Element == "ThatchFoundation").Select(c => c.transform.position).ToArray();
 
