@@ -55,7 +55,7 @@ namespace Survival.Tests
         static float Observed(string uid) => Resolve<ObserverManager>().GetObserver<float>(uid).Value;
 
         [Fact]
-        public void AutosaveWritesTheGameEveryFifteenSecondsAndTheNextStartReadsItBack()
+        public void AutosaveAndQuitSaveTheGameAndTheNextStartReadsItBack()
         {
             Start("Game", 30);
             var first = Saved.Hunger;
@@ -67,10 +67,12 @@ namespace Survival.Tests
             Assert.Equal(Application.version, Data.GetString("Save.Version"));
             Assert.NotEmpty(Data.GetString("Builder.Data"));
             Assert.NotEmpty(Data.GetString("Shark.Data"));
-            var autosaved = Saved.Hunger;
+            Seconds(9);
+            var hunger = Resolve<Survival.Models.PlayerStatus>().Hunger.Value;
+            Assert.True(hunger < Saved.Hunger);
 
-            Restart("Game", 5);
-            Assert.Equal(autosaved, Resolve<Survival.Models.PlayerStatus>().Hunger.Value, 1f);
+            Restart("Game", 5); // quitting saved what the autosave had not
+            Assert.Equal(hunger, Resolve<Survival.Models.PlayerStatus>().Hunger.Value, 0.5f);
             Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation"));
             Assert.Equal(2, Resolve<StatisticsManager>().Get("player.gameLaunch"));
         }
@@ -97,6 +99,9 @@ namespace Survival.Tests
             Restart("Game", 5);
             Assert.True(Observed("WorldTime") > 21 * 60);
             Assert.Equal(DayState.Night, Resolve<ObserverManager>().GetObserver<DayState>("Day").Value);
+
+            Restart("Map", 30); // nothing steps the map's clock: it shows the morning
+            Assert.Equal(7 * 60, Observed("WorldTime"), 1f);
         }
 
         [Fact]
@@ -169,25 +174,82 @@ namespace Survival.Tests
         }
 
         [Fact]
+        public void ExpeditionNeedsEnoughDublonsAndOnlyOneRunsAtATime()
+        {
+            PlayedOnce();
+            Marker("Islands");
+            Run(40);
+            var panel = Find<EventPanel>();
+            var player = Resolve<PlayerManager>().GetPlayerJson();
+            player.Dublon = 1;
+            Click(panel, "_action");
+            Assert.False(Resolve<MapEventsManager>().IsEventStarted());
+            Assert.Equal(1, player.Dublon);
+
+            player.Dublon = 100;
+            Click(panel, "_action");
+            Assert.True(Resolve<MapEventsManager>().GetEvent("Islands").IsStart);
+            Assert.True(Field<GameObject>(panel, "_timer").activeSelf);
+
+            Restart("Map", 30);
+            Marker("Temple");
+            Run(40);
+            panel = Find<EventPanel>();
+            Assert.True(Field<GameObject>(panel, "_closed").activeSelf);
+            Assert.False(Field<UISimpleButton>(panel, "_action").gameObject.activeSelf);
+            Assert.True(Resolve<MapEventsManager>().GetEvent("Islands").IsStart);
+        }
+
+        [Fact]
+        public void ADeadPlayerWhoHasNotRespawnedStartsAtGameOver()
+        {
+            Start("Map", 5);
+            Restart("Game", 30);
+            Resolve<Survival.Signals.Die>().Fire("Hunger");
+            Run(2);
+            Assert.Equal("GameOver", Scene);
+            Assert.True(Saved.IsDie);
+
+            Restart("Game", 5);
+            Assert.Equal("GameOver", Scene);
+        }
+
+        [Fact]
         public void PushesAreCancelledAndScheduledUnderTheirIds()
         {
             PlayedOnce();
             var log = new StringWriter();
             var console = Console.Out;
             Console.SetOut(log);
+            EventData expedition;
+            DateTime now;
             try
             {
+                now = DateTime.UtcNow;
                 Restart("Map", 30);
                 Marker("Islands");
                 Run(40);
                 Click(Find<EventPanel>(), "_action");
+                expedition = Resolve<MapEventsManager>().GetEvent("Islands");
             }
             finally
             {
                 Console.SetOut(console);
             }
-            var lines = log.ToString().Split('\n').Where(l => l.StartsWith("[AndroidBridge]")).ToList();
-            Console.WriteLine(string.Join("\n", lines));
+            var calls = log.ToString().Split('\n').Where(l => l.StartsWith("[AndroidBridge] "))
+                .Select(l => l.Substring(16).Split(' ', 2)).Select(c => (c[0], int.Parse(c[1].Split(',')[0]))).ToList();
+            var settings = Resolve<LocalPushManager.Settings>();
+            bool Prime(DateTime t) => t.Hour >= settings.MinHour && t.Hour <= settings.MaxHour;
+            var minutes = (int)(new DateTime().AddSeconds(expedition.EndTime) - DateTime.Now).TotalMinutes;
+
+            Assert.All(calls, c => Assert.InRange(c.Item2, 201, 206));
+            var expected = Enumerable.Range(201, 6).Select(id => ("StopPush", id)).ToList();
+            if (Prime(now.AddHours(settings.FirstPushTime))) expected.Add(("StartPushInTime", 201));
+            if (Prime(now.AddHours(settings.SecondPushTime))) expected.Add(("StartPushInTime", 202));
+            expected.Add(("StopPush", 203));
+            if (Prime(now.AddMinutes(minutes))) expected.Add(("StartPush", 203));
+            Assert.Equal(expected, calls);
+            Assert.InRange(minutes, 4, 15);
         }
 
         [Fact]
