@@ -43,11 +43,10 @@ namespace Survival.Tests
             Click(belt, 2);                                   // split
             Click(Field<UISimpleButton>(panel, "_split"));
             Assert.Equal("Plankx6", Cell("belt", 2));
-            Assert.Equal(5, Count("Plank") - 6);
-            var half = Cells("backpack").Concat(Cells("belt")).ToList().FindLastIndex(c => c == "Plankx5");
-            Assert.True(half >= 0);
-            Drag(belt, 2, backpack, 0);                       // move back
-            Assert.Equal("Plankx6", Cell("backpack", 0));
+            var half = System.Array.IndexOf(Cells("backpack"), "Plankx5");
+            Drag(backpack, half, belt, 2);                    // stack
+            Assert.Equal("Plankx11", Cell("belt", 2));
+            Assert.Equal("-", Cell("backpack", half));
             Drag(backpack, 5, equipment, 1);                  // a hat is no cape
             Assert.Equal("-", Cell("equipment", 1));
             Drag(backpack, 5, equipment, 0);                  // equip the hat
@@ -132,6 +131,12 @@ namespace Survival.Tests
             Click(Field<UISimpleButton>(panel, "_speedUp"));   // +30 s, the first one free
             Seconds(2);
             Assert.Equal("FishCooked", station.StorageOutput.Cells[0].Thing.Uid.Uid);
+            Click(Field<UISimpleButton>(panel, "_reciepts"));  // another recipe while the meal waits
+            var alert = View<UIAlertPopup>();
+            Assert.True(alert.gameObject.activeInHierarchy);
+            Assert.Equal("Still cooking", Field<UnityEngine.UI.Text>(alert, "_header").text);
+            Click(Field<UISimpleButton>(alert, "_okButton"));
+            Run(2);
             Click(Field<UISimpleButton>(panel, "_advertise")); // collect
             Assert.Equal(1, Count("FishCooked"));
             Assert.Equal(0, Count("FishFresh"));
