@@ -56,8 +56,7 @@ namespace Survival.Tests
             Click(Field<UISimpleButton>(panel, "_remove"));
             Assert.Equal(0, Count("Leaf"));
 
-            Click(Field<UISimpleButton>(View<UIBackpackView>(), "_close"));
-            Run(2);
+            Close();
             Restart("Game", 30);
             Assert.Equal("StrawHatx1", Cell("equipment", 0));
             Assert.Equal(11, Count("Plank"));
@@ -149,7 +148,7 @@ namespace Survival.Tests
             Hold("Net");
             Build(new Vector3(0, 0, -1));
             PickableComponent item = null;
-            while (item == null)
+            for (var i = 0; i < 100 && item == null; i++)
             {
                 Run(10);
                 item = Object.FindObjectsOfType<PickableComponent>().FirstOrDefault();
