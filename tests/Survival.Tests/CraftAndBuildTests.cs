@@ -157,12 +157,18 @@ namespace Survival.Tests
             Seconds(2);
             Assert.False(item.gameObject.activeSelf);
             Open(new Vector3(0, 0, -1));
-            var caught = Resolve<Survival.Controllers.StationManager>().Current.StorageOutput.Cells[0];
-            var uid = caught.Thing.Uid.Uid;
-            var before = Count(uid);
-            var amount = caught.Quantity;
-            Click(Field<UISimpleButton>(View<UICollectorPanel>(), "_advertise"));
-            Assert.Equal(before + amount, Count(uid));
+            var net = Resolve<Survival.Controllers.StationManager>().Current;
+            var caught = net.StorageOutput.Cells[0].Quantity;
+            Assert.True(caught > 0);
+            var panel = View<UICollectorPanel>();
+            Field<UISimpleButton[]>(panel, "_videos")[0].OnPointerClick(null);   // a video unlocks the third cell
+            Assert.Equal(1, net.Data.First(d => d.Key == "Cell0").Value);
+            Click(Field<UISimpleButton>(panel, "_videoButton"));                  // a video doubles the catch
+            Assert.Equal(2 * caught, net.StorageOutput.Cells[0].Quantity);
+            var expected = Total() + net.StorageOutput.Cells.Sum(c => c.Quantity);
+            Click(Field<UISimpleButton>(panel, "_advertise"));                    // collect
+            Assert.Equal(expected, Total());
+            Assert.All(net.StorageOutput.Cells, c => Assert.Null(c.Thing));
         }
 
         [Fact]
@@ -377,6 +383,8 @@ namespace Survival.Tests
         static void Click(UIDragContainerDisplay display, int i) => display._cells[i].OnPointerDown(null);
 
         static int Count(string uid) => Resolve<StackContainer>().Count(new ThingType {Uid = uid});
+
+        static int Total() => Resolve<StackContainer>().Storage.Cells.Sum(c => c.Quantity);
 
         static string[] Cells(string storage) => Cells(Container.ResolveId<IStorage>(storage));
 
