@@ -188,6 +188,60 @@ namespace Survival.Tests
         static int Count(string item) =>
             Container.ResolveId<IStorage>("backpack").Cells.Where(c => c.Thing?.Uid.Uid == item).Sum(c => c.Quantity);
 
+        [Fact]
+        public void AxeDismantlesABuiltPieceForHalfItsIngredients()
+        {
+            Start("Game", 30);
+            Hold("Axe");
+            Look(0, -24);
+            var pieces = Pieces();
+            Press();
+            Press();
+            Assert.Equal(pieces, Pieces());
+            Press();
+            Assert.Equal(pieces - 1, Pieces());
+            Assert.Equal(8 + 2, Count("Plank"));
+            Assert.Equal(1, Count("Rope"));
+            Restart("Game", 30);
+            Assert.Equal(pieces - 1, Pieces());
+        }
+
+        static int Pieces() => UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation");
+
+        /// Puts the item on the third belt slot and taps the slot.
+        static void Hold(string item)
+        {
+            var belt = Container.ResolveId<IStorage>("belt");
+            belt.Cells[2].Put(Resolve<Things.Models.Items>().Get(item));
+            belt.Fire();
+            Field<UIContainerDisplay>(Find<UIHudBeltPanel>(), "_belt")._cells[2].OnPointerClick(null);
+            Run(2);
+        }
+
+        /// Drags the look touchpad for as many frames as given (negative pitch looks down).
+        static void Look(int yaw, int pitch)
+        {
+            var joys = Resolve<Acme.Joys.JoysPlayer>();
+            for (var i = 0; i < Math.Max(Math.Abs(yaw), Math.Abs(pitch)); i++)
+            {
+                joys.Yaw.Value = Math.Sign(yaw) * (i < Math.Abs(yaw) ? 1 : 0);
+                joys.Pitch.Value = Math.Sign(pitch) * (i < Math.Abs(pitch) ? 1 : 0);
+                Run(1);
+            }
+            joys.Yaw.Value = joys.Pitch.Value = 0;
+            Run(2);
+        }
+
+        /// Presses and releases the action button.
+        static void Press()
+        {
+            var button = Field<UISimpleButton>(Find<UIHudControlsPanel>(), "_actionButton");
+            button.OnPointerDown(null);
+            Run(1);
+            button.OnPointerUp(null);
+            Run(5);
+        }
+
         /// Starts a game and lets the player die of thirst: the GameOver scene opens.
         static void Die()
         {
