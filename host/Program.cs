@@ -115,7 +115,7 @@ namespace Host
             camera.localPosition = new Vector3(0, 0.6f, 0);
             var water = new GameObject("Water") {tag = "Water", layer = 4};
             water.AddComponent<BoxCollider>().size = new Vector3(1000, 1, 1000);
-            water.transform.position = new Vector3(0, -0.5f, 0);
+            water.transform.position = new Vector3(0, -2f, 0); // a swimmer floats below sea level (y < 0: the shark hunts him)
             var arms = Object<ArmsDrawer>().transform;
             arms.SetParent(camera, false);
             Object<HandTag>().transform.SetParent(arms, false);

@@ -206,6 +206,46 @@ namespace Survival.Tests
             Assert.Equal(pieces - 1, Pieces());
         }
 
+        [Fact]
+        public void SharkAttacksTheRaftIsDrivenOffWithTheSpearThenBitesASwimmer()
+        {
+            Start("Game", 30);
+            Hold("WoodenSpear");
+            Resolve<Statistics.Signals.StatisticsInc>().Fire("craft.item.WoodenSpear"); // as crafting the spear does
+            var statistics = Resolve<Statistics.StatisticsManager>();
+            for (var t = 0; t < 40 && statistics.Get("shark.event") == 0; t++)
+                Seconds(1);
+            Assert.Equal(1, statistics.Get("shark.event"));
+
+            var shark = Resolve<Survival.Ai.Shark>();
+            LookAt(shark.transform.position);
+            Press();
+            Assert.Equal(1, statistics.Get("player.damage.shark"));
+            Assert.Equal(4, Pieces());
+
+            var joys = Resolve<Acme.Joys.JoysPlayer>();
+            joys.Straight.Value = 1;
+            Run(40);
+            joys.Straight.Value = 0;
+            var health = Resolve<PlayerStatus>().Health;
+            for (var t = 0; t < 20 && health.Value == 100; t++)
+                Seconds(1);
+            Assert.True(Find<Survival.Views.Movement>().transform.position.y < 0);
+            Assert.Equal(95, health.Value);
+            Assert.True(Resolve<Survival.Ai.SharkManager>().GetJson().BitesCount > 0);
+            Assert.Equal(0, statistics.Get("shark.destroyBuild"));
+        }
+
+        /// Drags the look touchpad until the camera looks at the point.
+        static void LookAt(UnityEngine.Vector3 point)
+        {
+            var camera = UnityEngine.Camera.main.transform;
+            var d = point - camera.position;
+            var yaw = (Math.Atan2(d.x, d.z) - Math.Atan2(camera.forward.x, camera.forward.z)) * 180 / Math.PI;
+            var pitch = (Math.Atan2(d.y, Math.Sqrt(d.x * d.x + d.z * d.z)) - Math.Asin(camera.forward.y)) * 180 / Math.PI;
+            Look((int)Math.Round(yaw / 6), (int)Math.Round(pitch / 3));
+        }
+
         static int Pieces() => UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation");
 
         /// Puts the item on the third belt slot and taps the slot.
@@ -218,7 +258,7 @@ namespace Survival.Tests
             Run(2);
         }
 
-        /// Drags the look touchpad for as many frames as given (negative pitch looks down).
+        /// Drags the look touchpad for as many frames as given (6 degrees of yaw, 3 of pitch a frame; negative looks down).
         static void Look(int yaw, int pitch)
         {
             var joys = Resolve<Acme.Joys.JoysPlayer>();
