@@ -58,6 +58,37 @@ namespace Survival.Tests
         }
 
         [Fact]
+        public void EatingFromTheBeltWithTheActionButtonUsesUpTheFood()
+        {
+            Start("Game", 30);
+            var hunger = Resolve<PlayerStatus>().Hunger;
+            hunger.SetValue(70);
+            Hold("Potato");
+            Press();
+            Assert.Equal(85, hunger.Value);
+            Assert.Equal(1, Count("Potato") + Container.ResolveId<IStorage>("belt").Cells.Count(c => c.Thing?.Uid.Uid == "Potato"));
+            Assert.Equal(1, Resolve<Statistics.StatisticsManager>().Get("item.use.Potato"));
+        }
+
+        [Fact]
+        public void LowHealthOpensItsAlertAndLowStatusesGiveHints()
+        {
+            Start("Game", 30);
+            var hints = new System.Collections.Generic.List<string>();
+            Resolve<Survival.Signals.EventMessage>().Listen((key, type) => hints.Add(key + type));
+            var status = Resolve<PlayerStatus>();
+            status.Health.SetValue(20);
+            Run(2);
+            Assert.Equal("20", Field<UnityEngine.UI.Text>(Find<UIHpAlertView>(), "_hpText").text);
+            Click(Find<UIHpAlertView>(), "_close");
+            status.Hunger.SetValue(25);
+            status.Thirst.SetValue(0);
+            Live(1);
+            Assert.Contains("HungerLow" + Survival.Windows.EventMessageType.Timer, hints);
+            Assert.Contains("Thirst0" + Survival.Windows.EventMessageType.Start, hints);
+        }
+
+        [Fact]
         public void StarvingHurtsAndFlashesTheScreen()
         {
             Start("Game", 30);
@@ -87,6 +118,7 @@ namespace Survival.Tests
         public void GameOverRespawnsForAVideoWithTheItemsOfTheOpenedBoxes()
         {
             Die();
+            Assert.Equal("DIED OF THIRST", Field<UnityEngine.UI.Text>(Find<StatisticsWindowView>(), "_heading").text);
             Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
             Seconds(1.5f);
             Click(Find<RespawnWindowView>(), "_respawnByVideo");
