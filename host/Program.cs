@@ -122,6 +122,7 @@ namespace Host
             Object<FishingRodTag>().transform.SetParent(arms, false);
             Object<BuilderPreview>();
             UnityEngine.Camera.main.gameObject.AddComponent<Animator>(); // the screen shake of a shark attack
+            Object<NightLight>();
         }
 
         static void GameOver()

@@ -25,9 +25,8 @@ namespace Installers
         {
             InstallSignals();
             InstallHelpers();
-            InstallGui();
-
             EnterTo<MapManager>();
+            InstallGui();
         }
 
         private void InstallSignals()
