@@ -208,7 +208,9 @@ namespace Survival.Tests
             Seconds(1.5f);
             Click(Find<RespawnWindowView>(), "_newGame");
             Seconds(2);
-            Click(Find<BoxesWindowView>(), "_close");
+            var boxes = Find<BoxesWindowView>();
+            Field<UISimpleButton[]>(boxes, "_buttons")[2].OnPointerClick(null); // the boxes open in order: this one stays shut
+            Click(boxes, "_close");
             Seconds(2);
             Assert.Equal("Game", Scene);
             Run(30);
