@@ -103,11 +103,7 @@ namespace Survival.Tests
         [Fact]
         public void DyingSavesTheDeathAndLoadsGameOver()
         {
-            Start("Game", 30);
-            var status = Resolve<PlayerStatus>();
-            status.Thirst.SetValue(0);
-            status.Health.SetValue(2);
-            Live(2);
+            Die();
             Assert.Equal("GameOver", Scene);
             var player = Saved();
             Assert.True(player.IsDie);
@@ -119,8 +115,7 @@ namespace Survival.Tests
         {
             Die();
             Assert.Equal("DIED OF THIRST", Field<UnityEngine.UI.Text>(Find<StatisticsWindowView>(), "_heading").text);
-            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
-            Seconds(1.5f);
+            Next();
             Click(Find<RespawnWindowView>(), "_respawnByVideo");
             Seconds(2);
             var boxes = Find<BoxesWindowView>();
@@ -175,8 +170,7 @@ namespace Survival.Tests
         public void RespawnForDublonsKeepsRaftAndItemsAndCostsMoreAfterTheNextDeath()
         {
             Die();
-            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
-            Seconds(1.5f);
+            Next();
             var respawn = Find<RespawnWindowView>();
             Assert.Equal("100", Field<UnityEngine.UI.Text>(respawn, "_dublonRespawn").text);
             Click(respawn, "_respawnByDublon");
@@ -184,12 +178,11 @@ namespace Survival.Tests
             Assert.Equal("Game", Scene);
             Assert.Equal(0, Saved().Dublon);
             Assert.Equal(100, Resolve<PlayerStatus>().Health.Value);
-            Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation"));
+            Assert.Equal(4, Pieces());
             Assert.Equal(8, Count("Plank"));
 
             DieAgain();
-            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
-            Seconds(1.5f);
+            Next();
             respawn = Find<RespawnWindowView>();
             Assert.Equal("125", Field<UnityEngine.UI.Text>(respawn, "_dublonRespawn").text);
             Click(respawn, "_respawnByDublon");
@@ -204,8 +197,7 @@ namespace Survival.Tests
             for (var i = 0; i < 4; i++)
                 Resolve<Statistics.Signals.StatisticsInc>().Fire("shark.destroyBuild");
             DieAgain();
-            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
-            Seconds(1.5f);
+            Next();
             Click(Find<RespawnWindowView>(), "_newGame");
             Seconds(2);
             var boxes = Find<BoxesWindowView>();
@@ -218,9 +210,6 @@ namespace Survival.Tests
             Assert.Equal(14, Count("Plank"));
             Assert.Equal(2, Count("Rope"));
         }
-
-        static int Count(string item) =>
-            Container.ResolveId<IStorage>("backpack").Cells.Where(c => c.Thing?.Uid.Uid == item).Sum(c => c.Quantity);
 
         [Fact]
         public void AxeDismantlesABuiltPieceForHalfItsIngredients()
@@ -280,6 +269,9 @@ namespace Survival.Tests
             Look((int)Math.Round(yaw / 6), (int)Math.Round(pitch / 3));
         }
 
+        static int Count(string item) =>
+            Container.ResolveId<IStorage>("backpack").Cells.Where(c => c.Thing?.Uid.Uid == item).Sum(c => c.Quantity);
+
         static int Pieces() => UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation");
 
         /// Puts the item on the third belt slot and taps the slot.
@@ -330,6 +322,13 @@ namespace Survival.Tests
             status.Health.SetValue(2);
             Live(2);
             Run(30);
+        }
+
+        /// Leaves the game-over statistics for the respawn window.
+        static void Next()
+        {
+            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
+            Seconds(1.5f);
         }
 
         static PlayerJson Saved() => Resolve<IDataService>().GetObject<PlayerJson>("Player.Data");
