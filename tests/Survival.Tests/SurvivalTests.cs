@@ -239,6 +239,7 @@ namespace Survival.Tests
             for (var t = 0; t < 40 && statistics.Get("shark.event") == 0; t++)
                 Seconds(1);
             Assert.Equal(1, statistics.Get("shark.event"));
+            Assert.Contains(Field<System.Collections.Generic.List<Markers.Models.Marker>>(Find<Markers.UIHudMarkerView>(), "_markers"), m => m.Uid == "shark");
 
             var shark = Resolve<Survival.Ai.Shark>();
             LookAt(shark.transform.position);
