@@ -260,6 +260,25 @@ namespace Survival.Tests
             Assert.Equal(0, statistics.Get("shark.destroyBuild"));
         }
 
+        [Fact]
+        public void SharkDestroysAnUnguardedPieceOnceItsFirstAttackIsPast()
+        {
+            Start("Game", 30);
+            Resolve<Statistics.Signals.StatisticsInc>().Fire("craft.item.WoodenSpear"); // as crafting the spear does
+            var statistics = Resolve<Statistics.StatisticsManager>();
+            for (var t = 0; t < 40 && statistics.Get("shark.event") == 0; t++)
+                Seconds(1);
+            DieAgain();
+            Next();
+            Click(Find<RespawnWindowView>(), "_respawnByDublon");
+            Run(30);
+            Assert.Equal(4, Pieces());
+            for (var t = 0; t < 80 && statistics.Get("shark.destroyBuild") == 0; t++)
+                Seconds(1);
+            Assert.Equal(1, statistics.Get("shark.destroyBuild"));
+            Assert.Equal(3, Pieces());
+        }
+
         /// Drags the look touchpad until the camera looks at the point.
         static void LookAt(UnityEngine.Vector3 point)
         {
