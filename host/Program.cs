@@ -13,6 +13,8 @@ using Survival.Drawers;
 using Survival.Helpers;
 using Survival.Map;
 using Survival.Views;
+using Survival.Views.EventsMessage;
+using Survival.Views.TextMessage;
 using Survival.Widgets;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -122,6 +124,12 @@ namespace Host
             Object<FishingRodTag>().transform.SetParent(arms, false);
             Object<BuilderPreview>();
             UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Rock")).name = "Rock"; // a resource node by the raft
+            Object<UITextMessage>();
+            var events = new GameObject("EventsMessageView");
+            events.AddComponent<UnityEngine.UI.Image>();
+            events.AddComponent<Animator>();
+            events.AddComponent<EventsMessageView>();
+            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("TutorialScene"));
             UnityEngine.Camera.main.gameObject.AddComponent<Animator>(); // the screen shake of a shark attack
             Object<NightLight>();
         }

@@ -1,0 +1,266 @@
+using System.Linq;
+using System.Reflection;
+using Acme.Cloud.DataService.Interfaces;
+using Acme.Joys;
+using Construct.Model;
+using InteractableDescription.Views;
+using InteractableInterface.StandartView;
+using InteractableInterface.View;
+using Other;
+using Quests;
+using Quests.Enums;
+using Setting.Models;
+using Statistics;
+using Statistics.Signals;
+using Survival.Components;
+using Survival.Controllers;
+using Survival.Signals;
+using Survival.Views;
+using Survival.Views.PrimitiveView;
+using Survival.Views.EventsMessage;
+using Survival.Views.Panels;
+using Survival.Views.UIPanels;
+using Survival.Views.UIView;
+using Survival.Widgets;
+using Survival.Widgets.UI.Button;
+using Tutorial;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Survival.Tests
+{
+    public class QuestsAndHudTests : GameTest
+    {
+        [Fact]
+        public void FirstLaunchHintsFollowTheMoveAndLookSteps()
+        {
+            Start("Game", 30);
+            Assert.True(Hint("Move"));
+            Assert.Single(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ColliderBarrier");
+
+            var hud = Find<UIHudControlsPanel>();
+            hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
+            Seconds(2.5f);
+            Assert.False(Hint("Move"));
+            Assert.True(Hint("Look"));
+
+            hud.LookTouchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(10, 0)});
+            Seconds(7);
+            Assert.False(Hint("Look"));
+            Assert.True(Hint("HookDrop"));
+            Assert.DoesNotContain(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ColliderBarrier");
+
+            Restart("Game", 30);
+            Assert.False(UITutorialView.IsStart);
+            Assert.False(Hint("Move"));
+        }
+
+        [Fact]
+        public void QuestCountsOnlyWhatCameAfterItsStartAndResumesAfterARestart()
+        {
+            Start("Game", 30);
+            PassOnboarding();
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 5);
+            Seconds(4.2f);
+            Assert.Equal(QuestState.Awake, Resolve<QuestManager>().Started.Single().State);
+
+            Restart("Game", 30);
+            Assert.Equal("Tutorial01", Resolve<QuestManager>().Started.Single().Uid);
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 1);
+            Run(2);
+            Assert.Empty(Resolve<QuestManager>().Started);
+
+            Restart("Game", 30);
+            Seconds(4.2f);
+            Assert.Equal("Tutorial02", Resolve<QuestManager>().Started.Single().Uid);
+        }
+
+        [Fact]
+        public void FullBackpackShowsTheBannerInsteadOfTheFeed()
+        {
+            Start("Game", 30);
+            Resolve<AddItem>().Fire("Plank", 10000);
+            Seconds(0.5f);
+            Assert.DoesNotContain(Field<System.Collections.Generic.List<UIConsoleElementComponent>>(Find<UIConsoleView>(), "_elements"), e => e.gameObject.activeSelf);
+            Assert.Equal("The backpack is full", Field<Text>(Find<EventsMessageView>(), "_text1").text);
+        }
+
+        [Fact]
+        public void DeathMergesTheGamesStatisticsIntoTheGlobalOnes()
+        {
+            Start("Game", 30);
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 3);
+            Resolve<Die>().Fire("Hunger");
+            Run(3);
+            Assert.Equal("GameOver", Scene);
+            var statistics = Resolve<StatisticsManager>();
+            Assert.Equal(3, statistics.GetGlobalEntry("resource.collected.all").Total);
+            Assert.Equal(1, statistics.GetGlobalEntry("player.death").Total);
+            Assert.True(Resolve<IDataService>().Has("Player.GlobalStatistic"));
+        }
+
+        [Fact]
+        public void TutorialQuestIsShownDoneAndFollowedByTheNext()
+        {
+            Start("Game", 30);
+            PassOnboarding();
+            Seconds(4);
+            var quests = Resolve<QuestManager>();
+            Assert.Equal("Tutorial01", quests.Started.Single().Uid);
+            Assert.Contains(Field<UIQuestButton[]>(Find<UIHudQuestPanel>(), "_buttons"), b => b.gameObject.activeSelf && b.Uid == "Tutorial01");
+            Assert.Contains(Object.FindObjectsOfType<PickableComponent>(), p => p.Uid == "TutorialBox");
+
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 8);
+            Run(2);
+            Assert.Empty(quests.Started);
+            Assert.Equal(20, Resolve<PlayerManager>().GetPlayerJson().CurrentExpirience);
+            Seconds(4.5f);
+            Assert.Equal("Tutorial02", quests.Started.Single().Uid);
+            Assert.Contains("Tutorial02", Resolve<IDataService>().GetString("Quests.Progress"));
+        }
+
+        [Fact]
+        public void GainedItemsFeedAndQuestSplashShowOnTheHud()
+        {
+            Start("Game", 30);
+            Resolve<AddItem>().Fire("Plank", 3);
+            Seconds(0.5f);
+            var feed = Field<System.Collections.Generic.List<UIConsoleElementComponent>>(Find<UIConsoleView>(), "_elements");
+            Assert.Contains(feed, e => e.gameObject.activeSelf && Field<Text>(e, "_label").text == "+3 Plank");
+
+            PassOnboarding();
+            Seconds(4);
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 1);
+            Run(2);
+            var splash = Field<SplashView>(Find<UIHudControlsPanel>(), "_itemAdd");
+            Assert.Equal("Quest complete", Field<Text>(splash, "_itemTitle").text);
+        }
+
+        [Fact]
+        public void StatisticsAreCountedAndKeptAcrossLaunches()
+        {
+            Start("Game", 30);
+            var statistics = Resolve<StatisticsManager>();
+            Assert.Equal(1, statistics.Get("player.gameLaunch"));
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 3);
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 2);
+            Assert.Equal(5, statistics.GetLocalEntry("resource.collected.all").Total);
+
+            Restart("Game", 30);
+            statistics = Resolve<StatisticsManager>();
+            Assert.Equal(2, statistics.Get("player.gameLaunch"));
+            Assert.Equal(5, statistics.GetLocalEntry("resource.collected.all").Total);
+            Assert.True(Resolve<IDataService>().Has("Player.Statistic"));
+        }
+
+        [Fact]
+        public void TappingAQuestOrAStatusShowsItsDescription()
+        {
+            Start("Game", 30);
+            PassOnboarding();
+            Seconds(4.2f);
+            var description = Object.FindObjectsOfType<QuestDescription>(true).Single();
+            Assert.True(description.gameObject.activeSelf);
+            Assert.Equal("The first find", Field<Text>(description, "_title").text);
+            Assert.Equal("Pick up the box 0/1", Field<TMPro.TMP_Text>(description.Steps[0], "_text").text);
+            Assert.False(description.Steps[1].gameObject.activeSelf);
+            var button = Field<UIQuestButton[]>(Find<UIHudQuestPanel>(), "_buttons")[0];
+            Field<QuestObjectDescription>(button, "_description").OnPointerDown(null);
+            Run(2);
+            Assert.False(description.gameObject.activeSelf);
+
+            var hunger = Field<UIStatus[]>(Find<UIHudStatusBar>(), "_uiStatus").Single(s => s.Uid == "Hunger");
+            hunger.GetComponent<ObjectDescription>().OnPointerDown(null);
+            Run(2);
+            var simple = Object.FindObjectsOfType<SimpleDescription>(true).Single();
+            Assert.True(simple.gameObject.activeSelf);
+            Assert.Equal("Hunger", Field<Text>(simple, "_title").text);
+        }
+
+        [Fact]
+        public void TutorialFingerLeadsThroughTheCraftingSteps()
+        {
+            Start("Game", 30);
+            PassOnboarding();
+            Seconds(4.2f);
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 1);
+            Seconds(4.5f);
+            Assert.Equal("Tutorial02", Resolve<QuestManager>().Started.Single().Uid);
+            var finger = Field<InteractableSelecter>(Find<InteractableView>(), "_selecter");
+            Assert.True(finger.gameObject.activeSelf);
+            var crafting = Highlight("Crafting");
+            Assert.True(crafting.IsSelected);
+
+            Click(Find<UIHudControlsPanel>(), "_craftingButton");
+            crafting.OnPointerClick(null);
+            Run(3);
+            Assert.True(Find<UICraftingView>().gameObject.activeSelf);
+            Assert.True(Highlight("Fishingrod").IsSelected);
+            Assert.True(finger.gameObject.activeSelf);
+
+            Highlight("Fishingrod").OnPointerClick(null);
+            Run(3);
+            Assert.True(Highlight("Craft").IsSelected);
+            Assert.Contains("\"I\":0", Resolve<IDataService>().GetString("Interactable.Tutorial"));
+        }
+
+        [Fact]
+        public void PauseStopsTheGameAndKeepsTheSettingsChosen()
+        {
+            Start("Game", 30);
+            Click(Find<UIHudControlsPanel>(), "_pauseButton");
+            Run(2);
+            var pause = Find<UIPauseView>();
+            Assert.True(pause.gameObject.activeInHierarchy);
+            Assert.True(Resolve<WorldTimeManager>().IsPaused);
+
+            Field<Slider>(pause, "_volume").value = 0.3f;
+            Field<Slider>(pause, "_sensivity").value = 0.8f;
+            Click(pause, "_vibrationOn");
+            Click(pause, "_graphicsOn");
+            Assert.True(Field<UISimpleButton>(pause, "_vibrationOff").gameObject.activeSelf);
+            Assert.Equal(1.3f, Resolve<JoysPlayer>().Sensitivity, 3);
+            Click(pause, "_close");
+            Run(2);
+            Assert.False(pause.gameObject.activeSelf);
+            Assert.False(Resolve<WorldTimeManager>().IsPaused);
+
+            Restart("Game", 30);
+            var settings = Resolve<GameSettings>();
+            Assert.Equal(0.3f, settings.Volume, 3);
+            Assert.Equal(1.3f, Resolve<JoysPlayer>().Sensitivity, 3);
+            Assert.False(settings.Vibration);
+            Assert.False(settings.Graphics);
+        }
+
+        void PassOnboarding()
+        {
+            var hud = Find<UIHudControlsPanel>();
+            hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
+            Seconds(2.1f);
+            hud.MoveTouchpad.OnPointerUp(new PointerEventData(null));
+            hud.LookTouchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(20, 0)});
+            for (var i = 0; i < 300 && Hint("Look"); i++)
+                Run(1);
+            hud.LookTouchpad.OnEndDrag(new PointerEventData(null));
+        }
+
+        static bool Hint(string uid)
+        {
+            var elements = Field<UITutorialElement[]>(Field<UITutorialView>(Find<UIHudControlsPanel>(), "_tutorialView"), "_tutorial");
+            return Field<GameObject>(elements.Single(e => e.Uid == uid), "_element").activeSelf;
+        }
+
+        static InteractableComponent Highlight(string uid) =>
+            Object.FindObjectsOfType<InteractableComponent>().Single(c => c.ComponentUid == uid);
+
+        static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);
+
+        static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+        static T Field<T>(object o, string name) =>
+            (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+    }
+}
