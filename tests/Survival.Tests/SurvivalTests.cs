@@ -58,6 +58,37 @@ namespace Survival.Tests
         }
 
         [Fact]
+        public void EatingFromTheBeltWithTheActionButtonUsesUpTheFood()
+        {
+            Start("Game", 30);
+            var hunger = Resolve<PlayerStatus>().Hunger;
+            hunger.SetValue(70);
+            Hold("Potato");
+            Press();
+            Assert.Equal(85, hunger.Value);
+            Assert.Equal(1, Count("Potato") + Container.ResolveId<IStorage>("belt").Cells.Count(c => c.Thing?.Uid.Uid == "Potato"));
+            Assert.Equal(1, Resolve<Statistics.StatisticsManager>().Get("item.use.Potato"));
+        }
+
+        [Fact]
+        public void LowHealthOpensItsAlertAndLowStatusesGiveHints()
+        {
+            Start("Game", 30);
+            var hints = new System.Collections.Generic.List<string>();
+            Resolve<Survival.Signals.EventMessage>().Listen((key, type) => hints.Add(key + type));
+            var status = Resolve<PlayerStatus>();
+            status.Health.SetValue(20);
+            Run(2);
+            Assert.Equal("20", Field<UnityEngine.UI.Text>(Find<UIHpAlertView>(), "_hpText").text);
+            Click(Find<UIHpAlertView>(), "_close");
+            status.Hunger.SetValue(25);
+            status.Thirst.SetValue(0);
+            Live(1);
+            Assert.Contains("HungerLow" + Survival.Windows.EventMessageType.Timer, hints);
+            Assert.Contains("Thirst0" + Survival.Windows.EventMessageType.Start, hints);
+        }
+
+        [Fact]
         public void StarvingHurtsAndFlashesTheScreen()
         {
             Start("Game", 30);
@@ -72,11 +103,7 @@ namespace Survival.Tests
         [Fact]
         public void DyingSavesTheDeathAndLoadsGameOver()
         {
-            Start("Game", 30);
-            var status = Resolve<PlayerStatus>();
-            status.Thirst.SetValue(0);
-            status.Health.SetValue(2);
-            Live(2);
+            Die();
             Assert.Equal("GameOver", Scene);
             var player = Saved();
             Assert.True(player.IsDie);
@@ -87,8 +114,8 @@ namespace Survival.Tests
         public void GameOverRespawnsForAVideoWithTheItemsOfTheOpenedBoxes()
         {
             Die();
-            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
-            Seconds(1.5f);
+            Assert.Equal("DIED OF THIRST", Field<UnityEngine.UI.Text>(Find<StatisticsWindowView>(), "_heading").text);
+            Next();
             Click(Find<RespawnWindowView>(), "_respawnByVideo");
             Seconds(2);
             var boxes = Find<BoxesWindowView>();
@@ -143,8 +170,7 @@ namespace Survival.Tests
         public void RespawnForDublonsKeepsRaftAndItemsAndCostsMoreAfterTheNextDeath()
         {
             Die();
-            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
-            Seconds(1.5f);
+            Next();
             var respawn = Find<RespawnWindowView>();
             Assert.Equal("100", Field<UnityEngine.UI.Text>(respawn, "_dublonRespawn").text);
             Click(respawn, "_respawnByDublon");
@@ -152,12 +178,11 @@ namespace Survival.Tests
             Assert.Equal("Game", Scene);
             Assert.Equal(0, Saved().Dublon);
             Assert.Equal(100, Resolve<PlayerStatus>().Health.Value);
-            Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation"));
+            Assert.Equal(4, Pieces());
             Assert.Equal(8, Count("Plank"));
 
             DieAgain();
-            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
-            Seconds(1.5f);
+            Next();
             respawn = Find<RespawnWindowView>();
             Assert.Equal("125", Field<UnityEngine.UI.Text>(respawn, "_dublonRespawn").text);
             Click(respawn, "_respawnByDublon");
@@ -172,11 +197,12 @@ namespace Survival.Tests
             for (var i = 0; i < 4; i++)
                 Resolve<Statistics.Signals.StatisticsInc>().Fire("shark.destroyBuild");
             DieAgain();
-            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
-            Seconds(1.5f);
+            Next();
             Click(Find<RespawnWindowView>(), "_newGame");
             Seconds(2);
-            Click(Find<BoxesWindowView>(), "_close");
+            var boxes = Find<BoxesWindowView>();
+            Field<UISimpleButton[]>(boxes, "_buttons")[2].OnPointerClick(null); // the boxes open in order: this one stays shut
+            Click(boxes, "_close");
             Seconds(2);
             Assert.Equal("Game", Scene);
             Run(30);
@@ -185,8 +211,122 @@ namespace Survival.Tests
             Assert.Equal(2, Count("Rope"));
         }
 
+        [Fact]
+        public void AxeDismantlesABuiltPieceForHalfItsIngredients()
+        {
+            Start("Game", 30);
+            Hold("Axe");
+            Look(0, -24);
+            var pieces = Pieces();
+            Press();
+            Press();
+            Assert.Equal(pieces, Pieces());
+            Press();
+            Assert.Equal(pieces - 1, Pieces());
+            Assert.Equal(8 + 2, Count("Plank"));
+            Assert.Equal(1, Count("Rope"));
+            Restart("Game", 30);
+            Assert.Equal(pieces - 1, Pieces());
+        }
+
+        [Fact]
+        public void SharkAttacksTheRaftIsDrivenOffWithTheSpearThenBitesASwimmer()
+        {
+            Start("Game", 30);
+            Hold("WoodenSpear");
+            Resolve<Statistics.Signals.StatisticsInc>().Fire("craft.item.WoodenSpear"); // as crafting the spear does
+            var statistics = Resolve<Statistics.StatisticsManager>();
+            for (var t = 0; t < 40 && statistics.Get("shark.event") == 0; t++)
+                Seconds(1);
+            Assert.Equal(1, statistics.Get("shark.event"));
+            Assert.Contains(Field<System.Collections.Generic.List<Markers.Models.Marker>>(Find<Markers.UIHudMarkerView>(), "_markers"), m => m.Uid == "shark");
+
+            var shark = Resolve<Survival.Ai.Shark>();
+            LookAt(shark.transform.position);
+            Press();
+            Assert.Equal(1, statistics.Get("player.damage.shark"));
+            Assert.Equal(4, Pieces());
+
+            var joys = Resolve<Acme.Joys.JoysPlayer>();
+            joys.Straight.Value = 1;
+            Run(40);
+            joys.Straight.Value = 0;
+            var health = Resolve<PlayerStatus>().Health;
+            for (var t = 0; t < 20 && health.Value == 100; t++)
+                Seconds(1);
+            Assert.True(Find<Survival.Views.Movement>().transform.position.y < 0);
+            Assert.Equal(95, health.Value);
+            Assert.True(Resolve<Survival.Ai.SharkManager>().GetJson().BitesCount > 0);
+            Assert.Equal(0, statistics.Get("shark.destroyBuild"));
+        }
+
+        [Fact]
+        public void SharkDestroysAnUnguardedPieceOnceItsFirstAttackIsPast()
+        {
+            Start("Game", 30);
+            Resolve<Statistics.Signals.StatisticsInc>().Fire("craft.item.WoodenSpear"); // as crafting the spear does
+            var statistics = Resolve<Statistics.StatisticsManager>();
+            for (var t = 0; t < 40 && statistics.Get("shark.event") == 0; t++)
+                Seconds(1);
+            DieAgain();
+            Next();
+            Click(Find<RespawnWindowView>(), "_respawnByDublon");
+            Run(30);
+            Assert.Equal(4, Pieces());
+            for (var t = 0; t < 80 && statistics.Get("shark.destroyBuild") == 0; t++)
+                Seconds(1);
+            Assert.Equal(1, statistics.Get("shark.destroyBuild"));
+            Assert.Equal(3, Pieces());
+        }
+
+        /// Drags the look touchpad until the camera looks at the point.
+        static void LookAt(UnityEngine.Vector3 point)
+        {
+            var camera = UnityEngine.Camera.main.transform;
+            var d = point - camera.position;
+            var yaw = (Math.Atan2(d.x, d.z) - Math.Atan2(camera.forward.x, camera.forward.z)) * 180 / Math.PI;
+            var pitch = (Math.Atan2(d.y, Math.Sqrt(d.x * d.x + d.z * d.z)) - Math.Asin(camera.forward.y)) * 180 / Math.PI;
+            Look((int)Math.Round(yaw / 6), (int)Math.Round(pitch / 3));
+        }
+
         static int Count(string item) =>
             Container.ResolveId<IStorage>("backpack").Cells.Where(c => c.Thing?.Uid.Uid == item).Sum(c => c.Quantity);
+
+        static int Pieces() => UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation");
+
+        /// Puts the item on the third belt slot and taps the slot.
+        static void Hold(string item)
+        {
+            var belt = Container.ResolveId<IStorage>("belt");
+            belt.Cells[2].Put(Resolve<Things.Models.Items>().Get(item));
+            belt.Fire();
+            Field<UIContainerDisplay>(Find<UIHudBeltPanel>(), "_belt")._cells[2].OnPointerClick(null);
+            Run(2);
+        }
+
+        /// Drags the look touchpad for as many frames as given (6 degrees of yaw, 3 of pitch a frame; negative looks down).
+        static void Look(int yaw, int pitch)
+        {
+            var joys = Resolve<Acme.Joys.JoysPlayer>();
+            for (var i = 0; i < Math.Max(Math.Abs(yaw), Math.Abs(pitch)); i++)
+            {
+                joys.Yaw.Value = Math.Sign(yaw) * (i < Math.Abs(yaw) ? 1 : 0);
+                joys.Pitch.Value = Math.Sign(pitch) * (i < Math.Abs(pitch) ? 1 : 0);
+                Run(1);
+            }
+            joys.Yaw.Value = joys.Pitch.Value = 0;
+            Run(2);
+        }
+
+        /// Presses and releases the action button.
+        static void Press()
+        {
+            var button = Field<UISimpleButton>(Find<UIHudControlsPanel>(), "_actionButton");
+            button.OnPointerDown(null);
+            Run(1);
+            button.OnPointerUp(null);
+            Run(5);
+        }
 
         /// Starts a game and lets the player die of thirst: the GameOver scene opens.
         static void Die()
@@ -202,6 +342,13 @@ namespace Survival.Tests
             status.Health.SetValue(2);
             Live(2);
             Run(30);
+        }
+
+        /// Leaves the game-over statistics for the respawn window.
+        static void Next()
+        {
+            Field<UnityEngine.UI.Button>(Find<StatisticsWindowView>(), "_next").onClick.Invoke();
+            Seconds(1.5f);
         }
 
         static PlayerJson Saved() => Resolve<IDataService>().GetObject<PlayerJson>("Player.Data");
