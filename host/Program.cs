@@ -105,7 +105,7 @@ namespace Host
             Install<InteractableTutorialInstaller>(context);
             Install<DescriptionInstaller>(context);
             var camera = Camera();
-            Object<UIHudController>();
+            Object<UIHudController>().gameObject.AddComponent<Canvas>();
             Object<UIHudInterface>();
             Object<AudioPlayer>();
             // the player stands on the starting raft; its first child is the camera at eye height, the arms in view

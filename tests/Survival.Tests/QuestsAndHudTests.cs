@@ -183,6 +183,26 @@ namespace Survival.Tests
         }
 
         [Fact]
+        public void DescriptionLinksShowAnItemOrOpenItsRecipe()
+        {
+            Start("Game", 30);
+            PassOnboarding();
+            Seconds(4.2f);
+            var quest = Object.FindObjectsOfType<QuestDescription>(true).Single();
+            var link = Resolve<LinkObjectDescription>();
+            link.Show("Description.Plank", quest);
+            Run(2);
+            var item = Object.FindObjectsOfType<LinkDescription>(true).Single();
+            Assert.True(item.gameObject.activeSelf);
+            Assert.Equal("Plank", Field<Text>(item, "_title").text);
+
+            link.Show("Craft.Fishingrod", quest);
+            Run(2);
+            Assert.False(quest.gameObject.activeSelf);
+            Assert.True(Find<UICraftingView>().gameObject.activeSelf);
+        }
+
+        [Fact]
         public void TutorialFingerLeadsThroughTheCraftingSteps()
         {
             Start("Game", 30);
