@@ -9,6 +9,7 @@ using InteractableInterface.View;
 using Other;
 using Quests;
 using Quests.Enums;
+using Quests.Signals;
 using Setting.Models;
 using Statistics;
 using Statistics.Signals;
@@ -76,6 +77,24 @@ namespace Survival.Tests
             Restart("Game", 30);
             Seconds(4.2f);
             Assert.Equal("Tutorial02", Resolve<QuestManager>().Started.Single().Uid);
+        }
+
+        [Fact]
+        public void InventoryConditionIsMetByTheBackpackCountAndRewarded()
+        {
+            Start("Game", 30);
+            var stack = Resolve<Containers.Controllers.StackContainer>();
+            Resolve<QuestAwake>().Fire("Tutorial14");
+            Resolve<AddItem>().Fire("Plank", 9 - stack.Count(new Things.Models.ThingType("Plank")));
+            Run(2);
+            Assert.Equal("Tutorial14", Resolve<QuestManager>().Started.Single().Uid);
+            var rope = stack.Count(new Things.Models.ThingType("Rope"));
+
+            Resolve<AddItem>().Fire("Plank", 1);
+            Run(2);
+            Assert.Empty(Resolve<QuestManager>().Started);
+            Assert.Equal(rope + 1, stack.Count(new Things.Models.ThingType("Rope")));
+            Assert.Equal(30, Resolve<PlayerManager>().GetPlayerJson().CurrentExpirience);
         }
 
         [Fact]
