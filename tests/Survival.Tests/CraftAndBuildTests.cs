@@ -151,7 +151,7 @@ namespace Survival.Tests
             for (var i = 0; i < 100 && item == null; i++)
             {
                 Run(10);
-                item = Object.FindObjectsOfType<PickableComponent>().FirstOrDefault();
+                item = Object.FindObjectsOfType<PickableComponent>().FirstOrDefault(p => p.GetComponent<FloatingItemComponent>());
             }
             item.transform.position = new Vector3(0, 0, 0.5f);   // it drifts into the net
             Seconds(2);

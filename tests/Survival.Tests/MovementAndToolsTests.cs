@@ -151,7 +151,7 @@ namespace Survival.Tests
             Resolve<AddItem>().Fire("Fishingrod", 1);
             ToBelt("Fishingrod", 2);
             BeltSlot(2);
-            LookAt(new Vector3(0.5f, 1.7f, 10f));
+            LookAt(new Vector3(-4f, 1.7f, 10f));
             Press();
             Seconds(5);
             Press();
@@ -308,7 +308,7 @@ namespace Survival.Tests
             while (item == null)
             {
                 Run(10);
-                item = UnityEngine.Object.FindObjectsOfType<PickableComponent>().FirstOrDefault();
+                item = UnityEngine.Object.FindObjectsOfType<PickableComponent>().FirstOrDefault(p => p.GetComponent<FloatingItemComponent>());
             }
             var p = item.transform.position;
             item.transform.position = new Vector3(0.5f, p.y, p.z);
