@@ -40,6 +40,7 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             Assert.True(Hint("Move"));
+            Assert.Equal("Drag the left stick to move", Field<Text>(Find<UITextMessage>(), "_text").text);
             Assert.Single(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ColliderBarrier");
 
             var hud = Find<UIHudControlsPanel>();
