@@ -1,25 +1,17 @@
 using UnityEngine;
-using Zenject;
 
 namespace Acme.Gui
 {
-    // Makes a control view (HUD) under the scene's UIHudController, shown at once.
-    public class UiControllerFactory<T> : IFactory<T> where T : Object
+    // Makes a control view (HUD) under the scene's UIHudController; a HUD view is shown as soon as it is made.
+    public class UiControllerFactory<T> : UiInterfaceFactory<T> where T : Object
     {
-        private readonly T _prefab;
-        private readonly UIHudController _root;
-        private readonly PrefabsFactory _factory;
-
-        public UiControllerFactory(T prefab, UIHudController root, PrefabsFactory factory)
+        public UiControllerFactory(T prefab, UIHudController root, PrefabsFactory factory) : base(prefab, root.transform, factory)
         {
-            _prefab = prefab;
-            _root = root;
-            _factory = factory;
         }
 
-        public T Create()
+        public override T Create()
         {
-            var view = _factory.Create(_prefab, _root.transform);
+            var view = base.Create();
             ((Component)(object)view).gameObject.SetActive(true);
             return view;
         }

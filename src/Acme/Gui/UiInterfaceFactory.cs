@@ -7,19 +7,24 @@ namespace Acme.Gui
     public class UiInterfaceFactory<T> : IFactory<T> where T : Object
     {
         private readonly T _prefab;
-        private readonly UIHudInterface _root;
+        private readonly Transform _root;
         private readonly PrefabsFactory _factory;
 
-        public UiInterfaceFactory(T prefab, UIHudInterface root, PrefabsFactory factory)
+        [Inject]
+        public UiInterfaceFactory(T prefab, UIHudInterface root, PrefabsFactory factory) : this(prefab, root.transform, factory)
+        {
+        }
+
+        protected UiInterfaceFactory(T prefab, Transform root, PrefabsFactory factory)
         {
             _prefab = prefab;
             _root = root;
             _factory = factory;
         }
 
-        public T Create()
+        public virtual T Create()
         {
-            return _factory.Create(_prefab, _root.transform);
+            return _factory.Create(_prefab, _root);
         }
     }
 }
