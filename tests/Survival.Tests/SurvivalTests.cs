@@ -233,8 +233,7 @@ namespace Survival.Tests
         public void SharkAttacksTheRaftIsDrivenOffWithTheSpearThenBitesASwimmer()
         {
             Start("Game", 30);
-            Hold("WoodenSpear");
-            Resolve<Statistics.Signals.StatisticsInc>().Fire("craft.item.WoodenSpear"); // as crafting the spear does
+            Craft("Rope", "Rope", "WoodenSpear"); // crafting selects the spear on the belt
             var statistics = Resolve<Statistics.StatisticsManager>();
             for (var t = 0; t < 40 && statistics.Get("shark.event") == 0; t++)
                 Seconds(1);
@@ -264,7 +263,7 @@ namespace Survival.Tests
         public void SharkDestroysAnUnguardedPieceOnceItsFirstAttackIsPast()
         {
             Start("Game", 30);
-            Resolve<Statistics.Signals.StatisticsInc>().Fire("craft.item.WoodenSpear"); // as crafting the spear does
+            Craft("Rope", "Rope", "WoodenSpear");
             var statistics = Resolve<Statistics.StatisticsManager>();
             for (var t = 0; t < 40 && statistics.Get("shark.event") == 0; t++)
                 Seconds(1);
@@ -277,6 +276,24 @@ namespace Survival.Tests
                 Seconds(1);
             Assert.Equal(1, statistics.Get("shark.destroyBuild"));
             Assert.Equal(3, Pieces());
+        }
+
+        /// Opens Crafting from the HUD, crafts each recipe in turn and closes the window.
+        static void Craft(params string[] recipes)
+        {
+            Click(Find<UIHudControlsPanel>(), "_craftingButton");
+            Run(2);
+            var order = Resolve<Things.Models.Items>().Recipes.Where(r => r.IsVisible).OrderBy(r => r.Order).Select(r => r.Uid).ToList();
+            var slots = Field<System.Collections.Generic.List<UIRecipeSlot>>(Find<UIRecipesPanel>(), "_recipes");
+            foreach (var recipe in recipes)
+            {
+                slots[order.IndexOf(recipe)].OnPointerClick(null);
+                Run(2);
+                Click(Find<UICraftInfoPanel>(), "_craftButton");
+                Seconds(1);
+            }
+            Click(Find<Survival.Views.UICraftingView>(), "_close");
+            Run(2);
         }
 
         /// Drags the look touchpad until the camera looks at the point.
