@@ -9,6 +9,7 @@ using InteractableInterface.View;
 using Other;
 using Quests;
 using Quests.Enums;
+using Quests.Signals;
 using Setting.Models;
 using Statistics;
 using Statistics.Signals;
@@ -19,6 +20,7 @@ using Survival.Views;
 using Survival.Views.PrimitiveView;
 using Survival.Views.EventsMessage;
 using Survival.Views.Panels;
+using Survival.Views.TextMessage;
 using Survival.Views.UIPanels;
 using Survival.Views.UIView;
 using Survival.Widgets;
@@ -38,6 +40,7 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             Assert.True(Hint("Move"));
+            Assert.Equal("Drag the left stick to move", Field<Text>(Find<UITextMessage>(), "_text").text);
             Assert.Single(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ColliderBarrier");
 
             var hud = Find<UIHudControlsPanel>();
@@ -75,6 +78,24 @@ namespace Survival.Tests
             Restart("Game", 30);
             Seconds(4.2f);
             Assert.Equal("Tutorial02", Resolve<QuestManager>().Started.Single().Uid);
+        }
+
+        [Fact]
+        public void InventoryConditionIsMetByTheBackpackCountAndRewarded()
+        {
+            Start("Game", 30);
+            var stack = Resolve<Containers.Controllers.StackContainer>();
+            Resolve<QuestAwake>().Fire("Tutorial14");
+            Resolve<AddItem>().Fire("Plank", 9 - stack.Count(new Things.Models.ThingType("Plank")));
+            Run(2);
+            Assert.Equal("Tutorial14", Resolve<QuestManager>().Started.Single().Uid);
+            var rope = stack.Count(new Things.Models.ThingType("Rope"));
+
+            Resolve<AddItem>().Fire("Plank", 1);
+            Run(2);
+            Assert.Empty(Resolve<QuestManager>().Started);
+            Assert.Equal(rope + 1, stack.Count(new Things.Models.ThingType("Rope")));
+            Assert.Equal(30, Resolve<PlayerManager>().GetPlayerJson().CurrentExpirience);
         }
 
         [Fact]
@@ -136,6 +157,8 @@ namespace Survival.Tests
             Run(2);
             var splash = Field<SplashView>(Find<UIHudControlsPanel>(), "_itemAdd");
             Assert.Equal("Quest complete", Field<Text>(splash, "_itemTitle").text);
+            Seconds(1.5f);
+            Assert.Equal("Something floats by the raft. Look at it and pick it up.", Field<Text>(Find<UITextMessage>(), "_text").text);
         }
 
         [Fact]
@@ -180,6 +203,26 @@ namespace Survival.Tests
         }
 
         [Fact]
+        public void DescriptionLinksShowAnItemOrOpenItsRecipe()
+        {
+            Start("Game", 30);
+            PassOnboarding();
+            Seconds(4.2f);
+            var quest = Object.FindObjectsOfType<QuestDescription>(true).Single();
+            var link = Resolve<LinkObjectDescription>();
+            link.Show("Description.Plank", quest);
+            Run(2);
+            var item = Object.FindObjectsOfType<LinkDescription>(true).Single();
+            Assert.True(item.gameObject.activeSelf);
+            Assert.Equal("Plank", Field<Text>(item, "_title").text);
+
+            link.Show("Craft.Fishingrod", quest);
+            Run(2);
+            Assert.False(quest.gameObject.activeSelf);
+            Assert.True(Find<UICraftingView>().gameObject.activeSelf);
+        }
+
+        [Fact]
         public void TutorialFingerLeadsThroughTheCraftingSteps()
         {
             Start("Game", 30);
@@ -204,14 +247,24 @@ namespace Survival.Tests
             Run(3);
             Assert.True(Highlight("Craft").IsSelected);
             Assert.Contains("\"I\":0", Resolve<IDataService>().GetString("Interactable.Tutorial"));
+            Assert.True(Resolve<IDataService>().Has("Interactable.Tutorial.Analytic.Tutorial02"));
+
+            Restart("Game", 30);
+            Assert.True(Highlight("Crafting").IsSelected);
+            Assert.True(Field<InteractableSelecter>(Find<InteractableView>(), "_selecter").gameObject.activeSelf);
         }
 
         [Fact]
         public void PauseStopsTheGameAndKeepsTheSettingsChosen()
         {
             Start("Game", 30);
+            var log = new System.IO.StringWriter();
+            var stdout = System.Console.Out;
+            System.Console.SetOut(log);
             Click(Find<UIHudControlsPanel>(), "_pauseButton");
             Run(2);
+            System.Console.SetOut(stdout);
+            Assert.Contains("[Ads] Interstitial watched Pause", log.ToString());
             var pause = Find<UIPauseView>();
             Assert.True(pause.gameObject.activeInHierarchy);
             Assert.True(Resolve<WorldTimeManager>().IsPaused);
@@ -233,6 +286,21 @@ namespace Survival.Tests
             Assert.Equal(1.3f, Resolve<JoysPlayer>().Sensitivity, 3);
             Assert.False(settings.Vibration);
             Assert.False(settings.Graphics);
+        }
+
+        [Fact]
+        public void MapSidePanelOpensTheSettings()
+        {
+            Start("Map", 30);
+            Field<Button>(Find<Survival.Map.SidePanel>(), "_settings").onClick.Invoke();
+            Run(2);
+            var settings = Find<UIPauseView>();
+            Assert.True(settings.gameObject.activeInHierarchy);
+            Field<Slider>(settings, "_volume").value = 0.5f;
+            Click(settings, "_close");
+            Run(2);
+            Assert.False(settings.gameObject.activeSelf);
+            Assert.Contains("\"Volume\":0.5", Resolve<IDataService>().GetString("Settings.All"));
         }
 
         void PassOnboarding()
