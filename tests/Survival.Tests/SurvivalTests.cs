@@ -243,7 +243,7 @@ namespace Survival.Tests
             var shark = Resolve<Survival.Ai.Shark>();
             LookAt(shark.transform.position);
             Press();
-            Assert.Equal(1, statistics.Get("player.damage.shark"));
+            Assert.Equal(1, statistics.Get("player.sharkKills"));
             Assert.Equal(4, Pieces());
 
             var joys = Resolve<Acme.Joys.JoysPlayer>();

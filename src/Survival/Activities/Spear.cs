@@ -107,7 +107,7 @@ namespace Survival.Activities
         {
             if (_isCheck)
             {
-                _statisticsInc.Fire ("player.damage.shark");
+                _statisticsInc.Fire ("player.sharkKills");
                 _shark.ApplyDamage ();
                 PlayRandomActionAudio ();
                 _settings.HandleVibration();

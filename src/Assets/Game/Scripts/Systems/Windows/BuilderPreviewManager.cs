@@ -71,7 +71,7 @@ namespace Survival.Windows
             }
 
             var door = false;
-            if (Physics.Raycast(position, hit, out var obj, distance))
+            if (Physics.Raycast(position, hit - position, out var obj, distance))
             {
                 var name = obj.transform.gameObject.name;
                 door = name != null && name.Contains("Door");
