@@ -41,6 +41,23 @@ namespace Survival.Tests
 
         protected static T Resolve<T>() => Container.Resolve<T>();
 
+        /// What the game writes to its log while `play` runs.
+        protected static string Log(Action play)
+        {
+            var log = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                play();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return log.ToString();
+        }
+
         public void Dispose()
         {
             EngineLoop.Reset();

@@ -218,25 +218,17 @@ namespace Survival.Tests
         public void PushesAreCancelledAndScheduledUnderTheirIds()
         {
             PlayedOnce();
-            var log = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(log);
-            EventData expedition;
-            DateTime now;
-            try
+            EventData expedition = null;
+            var now = DateTime.UtcNow;
+            var log = Log(() =>
             {
-                now = DateTime.UtcNow;
                 Restart("Map", 30);
                 Marker("Islands");
                 Run(40);
                 Click(Find<EventPanel>(), "_action");
                 expedition = Resolve<MapEventsManager>().GetEvent("Islands");
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            var calls = log.ToString().Split('\n').Where(l => l.StartsWith("[AndroidBridge] "))
+            });
+            var calls = log.Split('\n').Where(l => l.StartsWith("[AndroidBridge] "))
                 .Select(l => l.Substring(16).Split(' ', 2)).Select(c => (c[0], int.Parse(c[1].Split(',')[0]))).ToList();
             var settings = Resolve<LocalPushManager.Settings>();
             bool Prime(DateTime t) => t.Hour >= settings.MinHour && t.Hour <= settings.MaxHour;

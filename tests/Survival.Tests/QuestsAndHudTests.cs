@@ -258,13 +258,12 @@ namespace Survival.Tests
         public void PauseStopsTheGameAndKeepsTheSettingsChosen()
         {
             Start("Game", 30);
-            var log = new System.IO.StringWriter();
-            var stdout = System.Console.Out;
-            System.Console.SetOut(log);
-            Click(Find<UIHudControlsPanel>(), "_pauseButton");
-            Run(2);
-            System.Console.SetOut(stdout);
-            Assert.Contains("[Ads] Interstitial watched Pause", log.ToString());
+            var log = Log(() =>
+            {
+                Click(Find<UIHudControlsPanel>(), "_pauseButton");
+                Run(2);
+            });
+            Assert.Contains("[Ads] Interstitial watched Pause", log);
             var pause = Find<UIPauseView>();
             Assert.True(pause.gameObject.activeInHierarchy);
             Assert.True(Resolve<WorldTimeManager>().IsPaused);

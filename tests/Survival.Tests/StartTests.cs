@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Construct.Model;
 using Containers;
@@ -21,20 +19,13 @@ namespace Survival.Tests
         [Fact]
         public void MapAndGameStartFromTheirDataWithoutAnErrorInTheLog()
         {
-            var log = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(log);
-            try
+            var log = Log(() =>
             {
                 Start("Map", 60);
                 Start("Game", 60);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.DoesNotContain("[Exception]", log.ToString());
-            Assert.DoesNotContain("[Error]", log.ToString());
+            });
+            Assert.DoesNotContain("[Exception]", log);
+            Assert.DoesNotContain("[Error]", log);
         }
 
         [Fact]
@@ -43,6 +34,7 @@ namespace Survival.Tests
             Start("Game", 30);
             Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<ConstructionInstance>().Count(c => c.Element == "ThatchFoundation"));
             Assert.Contains(Container.ResolveId<IStorage>("belt").Cells, c => !c.IsEmpty());
+            Assert.Contains(Container.ResolveId<IStorage>("backpack").Cells, c => !c.IsEmpty());
             Assert.True(UnityEngine.Object.FindObjectOfType<HudPanelView>().gameObject.activeInHierarchy);
             var hunger = Resolve<PlayerStatus>().Hunger;
             var before = hunger.Value;

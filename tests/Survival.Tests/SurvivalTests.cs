@@ -103,8 +103,14 @@ namespace Survival.Tests
         [Fact]
         public void DyingSavesTheDeathAndLoadsGameOver()
         {
-            Die();
+            var log = Log(() =>
+            {
+                Die();
+                Run(30);
+            });
             Assert.Equal("GameOver", Scene);
+            Assert.DoesNotContain("[Exception]", log);
+            Assert.DoesNotContain("[Error]", log);
             var player = Saved();
             Assert.True(player.IsDie);
             Assert.Equal("Thirst", player.Death);
