@@ -395,8 +395,6 @@ namespace Survival.Tests
 
         static T View<T>() where T : Object => Object.FindObjectsOfType<T>(true).FirstOrDefault();
 
-        static T Field<T>(object owner, string name) => (T)owner.GetType()
-            .GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
 
         static void Click(UISimpleButton button) => button.OnPointerClick(null);
     }

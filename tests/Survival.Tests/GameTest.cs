@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Host;
+using Survival.Widgets.UI.Button;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -40,6 +42,12 @@ namespace Survival.Tests
             UnityEngine.Object.FindObjectsOfType<SceneContext>().First().Container;
 
         protected static T Resolve<T>() => Container.Resolve<T>();
+
+        protected static T Field<T>(object owner, string name) =>
+            (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+
+        /// Taps the button a view holds in the field named `button`.
+        protected static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);
 
         /// What the game writes to its log while `play` runs.
         protected static string Log(Action play)

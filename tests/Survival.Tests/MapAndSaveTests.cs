@@ -33,10 +33,7 @@ namespace Survival.Tests
 
         static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>(true).Single();
 
-        static T Field<T>(object o, string name) =>
-            (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
-        static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);
 
         static void Marker(string uid) =>
             UnityEngine.Object.FindObjectsOfType<MarkerView>().Single(m => m.Uid == uid).GetComponentInChildren<UIWorldButton>().OnClick();

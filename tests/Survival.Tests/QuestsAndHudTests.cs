@@ -323,11 +323,8 @@ namespace Survival.Tests
         static InteractableComponent Highlight(string uid) =>
             Object.FindObjectsOfType<InteractableComponent>().Single(c => c.ComponentUid == uid);
 
-        static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);
 
         static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
-        static T Field<T>(object o, string name) =>
-            (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
     }
 }

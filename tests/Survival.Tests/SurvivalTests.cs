@@ -391,9 +391,6 @@ namespace Survival.Tests
 
         static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
-        static T Field<T>(object owner, string name) =>
-            (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
 
-        static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);
     }
 }
