@@ -1,4 +1,7 @@
+using System.Diagnostics;
 using System.Linq;
+using Acme.Cloud.DataService.Interfaces;
+using Save.Models;
 using Construct.Model;
 using Containers;
 using Survival.Models;
@@ -29,7 +32,7 @@ namespace Survival.Tests
         }
 
         [Fact]
-        public void NewPlayerStartsOnTheRaftAndIsFoundOnTheNextStart()
+        public void NewPlayerStartsOnTheRaftAndTheNextProcessFindsIt()
         {
             Start("Game", 30);
             Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<ConstructionInstance>().Count(c => c.Element == "ThatchFoundation"));
@@ -41,10 +44,17 @@ namespace Survival.Tests
             Seconds(120);
             Assert.True(hunger.Value < before);
 
-            Restart("Game", 30);
-            Assert.Equal("Game", Scene);
-            Assert.False(Resolve<Survival.Controllers.PlayerManager>().IsNewPlayer);
-            Assert.True(Resolve<PlayerStatus>().Hunger.Value < before);
+            UnityEngine.EngineLoop.Reset(); // the app quits
+
+            var host = Process.Start(new ProcessStartInfo("dotnet", $"\"{typeof(Host.Game).Assembly.Location}\" Game 30")
+                {RedirectStandardOutput = true});
+            host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            Assert.Equal(0, host.ExitCode);
+            Restart("Game", 1);
+            var player = Resolve<IDataService>().GetObject<PlayerJson>("Player.Data");
+            Assert.True(player.TotalPlayerTime > 120);
+            Assert.True(player.Hunger < before);
         }
     }
 }
