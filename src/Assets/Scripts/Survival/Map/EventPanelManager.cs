@@ -91,7 +91,7 @@ namespace Survival.Map
 
             _localPushManager.CancelPush(LocalPushIDs.Third);
             DateTime now = DateTime.UtcNow;
-            int minutes = (int)(new DateTime().AddSeconds(_active.EndTime) - DateTime.Now).TotalMinutes;
+            int minutes = (int)(new DateTime().AddSeconds(_active.EndTime) - now.ToLocalTime()).TotalMinutes;
             _localPushManager.CreatePushByIndex(LocalPushIDs.Third, _localPushSetting.JourneyPushIndex, minutes);
 
             var paramEvent = new Dictionary<string, object>() { { "name", _active.Uid } };
