@@ -130,7 +130,7 @@ namespace Host
             events.AddComponent<Animator>();
             events.AddComponent<EventsMessageView>();
             UnityEngine.Object.Instantiate(Resources.Load<GameObject>("TutorialScene"));
-            UnityEngine.Camera.main.gameObject.AddComponent<Animator>(); // the screen shake of a shark attack
+            camera.gameObject.AddComponent<Animator>(); // the screen shake of a shark attack
             Object<NightLight>();
         }
 
