@@ -54,8 +54,14 @@ namespace UnityEngine
             catch (MissingMethodException) { return RuntimeHelpers.GetUninitializedObject(t); }
         }
 
-        internal static IList List(Type t, int count) =>
-            t.IsArray ? Array.CreateInstance(t.GetElementType(), count) : (IList)Activator.CreateInstance(t);
+        /// An array or List of type t holding the values.
+        internal static IList List(Type t, IList<object> values)
+        {
+            var list = t.IsArray ? Array.CreateInstance(t.GetElementType(), values.Count) : (IList)Activator.CreateInstance(t);
+            for (var i = 0; i < values.Count; i++)
+                if (t.IsArray) list[i] = values[i]; else list.Add(values[i]);
+            return list;
+        }
 
         internal static Type FindType(string name)
         {
@@ -168,16 +174,7 @@ namespace UnityEngine
             }
             var e = Ser.Element(t);
             if (e != null)
-            {
-                var items = tok as JArray ?? new JArray();
-                var list = Ser.List(t, items.Count);
-                for (var i = 0; i < items.Count; i++)
-                {
-                    var v = Read(items[i], e, name, owner, asset, depth);
-                    if (t.IsArray) list[i] = v; else list.Add(v);
-                }
-                return list;
-            }
+                return Ser.List(t, (tok as JArray ?? new JArray()).Select(x => Read(x, e, name, owner, asset, depth)).ToList());
             return Json.Read(tok, t, null, depth, (jo, v) => Fill(v, asset, jo, depth + 1));
         }
     }
@@ -212,16 +209,7 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(t)) return into;
             var e = Ser.Element(t);
             if (e != null)
-            {
-                var items = tok as JArray ?? new JArray();
-                var list = Ser.List(t, items.Count);
-                for (var i = 0; i < items.Count; i++)
-                {
-                    var v = Read(items[i], e, null, depth + 1, fill);
-                    if (t.IsArray) list[i] = v; else list.Add(v);
-                }
-                return list;
-            }
+                return Ser.List(t, (tok as JArray ?? new JArray()).Select(x => Read(x, e, null, depth + 1, fill)).ToList());
             var target = into ?? Ser.New(t);
             if (tok is JObject jo && depth <= 10)
             {
@@ -382,14 +370,7 @@ namespace UnityEngine
             if (v is Object o) return map.TryGetValue(o, out var c) ? c : o;
             var t = v.GetType();
             if (Ser.Element(t) != null)
-            {
-                var items = ((IList)v).Cast<object>().Select(x => Copy(x, map, depth)).ToArray();
-                var list = Ser.List(t, items.Length);
-                for (var i = 0; i < items.Length; i++)
-                    if (t.IsArray) list[i] = items[i] == Skip ? null : items[i];
-                    else list.Add(items[i] == Skip ? null : items[i]);
-                return list;
-            }
+                return Ser.List(t, ((IList)v).Cast<object>().Select(x => Copy(x, map, depth)).Select(x => x == Skip ? null : x).ToList());
             if (!Ser.Serializable(t) && !t.IsValueType || depth > 10) return Skip;
             if (t.IsValueType && !t.IsDefined(typeof(SerializableAttribute), false)) return v;
             var copy = t.IsValueType ? v : Ser.New(t);
