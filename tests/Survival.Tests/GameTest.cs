@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Containers;
 using Host;
 using Survival.Widgets.UI.Button;
 using UnityEngine;
@@ -42,6 +43,12 @@ namespace Survival.Tests
             UnityEngine.Object.FindObjectsOfType<SceneContext>().First().Container;
 
         protected static T Resolve<T>() => Container.Resolve<T>();
+
+        protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+        /// How many of the item the backpack holds.
+        protected static int InBackpack(string uid) =>
+            Container.ResolveId<IStorage>("backpack").Cells.Where(c => c.Thing?.Uid.Uid == uid).Sum(c => c.Quantity);
 
         protected static T Field<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);

@@ -31,7 +31,7 @@ namespace Survival.Tests
 
         static PlayerJson Saved => Data.GetObject<PlayerJson>("Player.Data");
 
-        static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>(true).Single();
+        new static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>(true).Single();
 
 
 

@@ -156,7 +156,7 @@ namespace Survival.Tests
             Seconds(5);
             Press();
             Run(2);
-            Assert.Equal(1, Count("FishFresh"));
+            Assert.Equal(1, InBackpack("FishFresh"));
             Assert.Equal(1, Resolve<StatisticsManager>().Get("player.fishCaught"));
         }
 
@@ -171,20 +171,20 @@ namespace Survival.Tests
             var full = rock.transform.Find("_full").gameObject;
             LookAt(rock.transform.position);
             Hit(2);
-            Assert.Equal(0, Count("Stone"));
+            Assert.Equal(0, InBackpack("Stone"));
             Hit(1);
-            var stone = Count("Stone");
+            var stone = InBackpack("Stone");
             Assert.InRange(stone, 1, 3);
             Assert.False(full.activeSelf);
 
             Hit(3);
-            Assert.Equal(stone, Count("Stone"));
+            Assert.Equal(stone, InBackpack("Stone"));
 
             for (var i = 0; i < 125; i++)
                 EngineLoop.Frame(1f);
             Assert.True(full.activeSelf);
             Hit(3);
-            Assert.True(Count("Stone") > stone);
+            Assert.True(InBackpack("Stone") > stone);
         }
 
         [Fact]
@@ -219,7 +219,7 @@ namespace Survival.Tests
             Seconds(1);
             Press();
             Seconds(4);
-            Assert.Equal(0, Count("FishFresh"));
+            Assert.Equal(0, InBackpack("FishFresh"));
         }
 
         [Fact]
@@ -242,8 +242,6 @@ namespace Survival.Tests
 
         static UISimpleButton Button(string name) => UnityEngine.Object.FindObjectsOfType<UISimpleButton>().First(b => b.name == name);
 
-        static int Count(string uid) =>
-            Container.ResolveId<IStorage>("backpack").Cells.Where(c => c.Thing?.Uid.Uid == uid).Sum(c => c.Quantity);
 
         static int Total() => Container.ResolveId<IStorage>("backpack").Cells.Sum(c => c.Quantity);
 

@@ -324,7 +324,6 @@ namespace Survival.Tests
             Object.FindObjectsOfType<InteractableComponent>().Single(c => c.ComponentUid == uid);
 
 
-        static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
     }
 }

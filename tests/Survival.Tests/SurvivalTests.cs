@@ -66,7 +66,7 @@ namespace Survival.Tests
             Hold("Potato");
             Press();
             Assert.Equal(85, hunger.Value);
-            Assert.Equal(1, Count("Potato") + Container.ResolveId<IStorage>("belt").Cells.Count(c => c.Thing?.Uid.Uid == "Potato"));
+            Assert.Equal(1, InBackpack("Potato") + Container.ResolveId<IStorage>("belt").Cells.Count(c => c.Thing?.Uid.Uid == "Potato"));
             Assert.Equal(1, Resolve<Statistics.StatisticsManager>().Get("item.use.Potato"));
         }
 
@@ -185,7 +185,7 @@ namespace Survival.Tests
             Assert.Equal(0, Saved().Dublon);
             Assert.Equal(100, Resolve<PlayerStatus>().Health.Value);
             Assert.Equal(4, Pieces());
-            Assert.Equal(8, Count("Plank"));
+            Assert.Equal(8, InBackpack("Plank"));
 
             DieAgain();
             Next();
@@ -213,8 +213,8 @@ namespace Survival.Tests
             Assert.Equal("Game", Scene);
             Run(30);
             Assert.False(Saved().IsDie);
-            Assert.Equal(14, Count("Plank"));
-            Assert.Equal(2, Count("Rope"));
+            Assert.Equal(14, InBackpack("Plank"));
+            Assert.Equal(2, InBackpack("Rope"));
         }
 
         [Fact]
@@ -229,8 +229,8 @@ namespace Survival.Tests
             Assert.Equal(pieces, Pieces());
             Press();
             Assert.Equal(pieces - 1, Pieces());
-            Assert.Equal(8 + 2, Count("Plank"));
-            Assert.Equal(1, Count("Rope"));
+            Assert.Equal(8 + 2, InBackpack("Plank"));
+            Assert.Equal(1, InBackpack("Rope"));
             Restart("Game", 30);
             Assert.Equal(pieces - 1, Pieces());
         }
@@ -312,8 +312,6 @@ namespace Survival.Tests
             Look((int)Math.Round(yaw / 6), (int)Math.Round(pitch / 3));
         }
 
-        static int Count(string item) =>
-            Container.ResolveId<IStorage>("backpack").Cells.Where(c => c.Thing?.Uid.Uid == item).Sum(c => c.Quantity);
 
         static int Pieces() => UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation");
 
@@ -389,7 +387,6 @@ namespace Survival.Tests
             }
         }
 
-        static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
 
     }
