@@ -43,7 +43,7 @@ namespace Host
                 };
                 project.ScriptableObjectInstallers = new List<ScriptableObjectInstaller>
                 {
-                    Load<GameDataInstaller>(), Load<AdvertiseSettingsInstaller>(), Load<LocalPushSettingsInstaller>()
+                    Load<GameDataInstaller>(), Load<AdvertiseSettingsInstaller>(), Load<LocalPushSettingsInstaller>(), Load<UIAtlases>()
                 };
             };
             SceneManager.AddScene("Splash", Splash);
@@ -99,7 +99,7 @@ namespace Host
 
         static void GameScene()
         {
-            var context = Context(Load<SurvivalSettingsInstaller>(), Load<PrefabsInstaller>(), Load<DescriptionPrefabInstaller>(), Load<UIAtlases>());
+            var context = Context(Load<SurvivalSettingsInstaller>(), Load<PrefabsInstaller>(), Load<DescriptionPrefabInstaller>());
             Install<SurvivalInstaller>(context);
             Install<InteractableInterfaceInstaller>(context);
             Install<InteractableTutorialInstaller>(context);

@@ -15,14 +15,14 @@ namespace DG.Tweening
     public abstract class Tween
     {
         internal object Target;
-        internal float Delay, Duration, Elapsed;
+        internal float Duration, Elapsed;
         internal int Loops = 1;
         internal Ease EaseType = Ease.OutQuad;
         internal AnimationCurve Curve;
         internal bool Unscaled, Active = true, Done, Nested;
         internal TweenCallback Completed;
 
-        internal float FullDuration => Delay + Duration * Loops;
+        internal float FullDuration => Duration * Loops;
 
         /// Moves the tween to the given time; true when it has ended (OnComplete called) or its target is gone.
         internal bool Goto(float time)
@@ -30,7 +30,7 @@ namespace DG.Tweening
             if (Done) return true;
             if (Target is UnityEngine.Object o && o == null) return Done = true;
             Elapsed = Math.Min(time, FullDuration);
-            if (Elapsed >= Delay) Apply(Elapsed - Delay);
+            Apply(Elapsed);
             if (Elapsed < FullDuration) return false;
             Done = true;
             Completed?.Invoke();

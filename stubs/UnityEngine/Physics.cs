@@ -88,7 +88,6 @@ namespace UnityEngine
 
     public class MeshCollider : Collider
     {
-        public bool convex;
     }
 
     public class CharacterController : CapsuleCollider

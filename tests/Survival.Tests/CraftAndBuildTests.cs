@@ -264,7 +264,7 @@ namespace Survival.Tests
         // Looks at a station from close by and taps the action button.
         static void Open(Vector3 at)
         {
-            Look(at);
+            LookAt(at);
             var action = Field<UISimpleButton>(View<UIHudControlsPanel>(), "_actionButton");
             action.OnPointerDown(new PointerEventData(null));
             action.OnPointerUp(null);
@@ -307,7 +307,7 @@ namespace Survival.Tests
             Build(new Vector3(2.5f, 0, 0));                   // in open water
             Assert.Equal(1, Count("ThatchWall"));
             Assert.DoesNotContain(Container.ResolveId<IStorage>("belt").Cells, c => c.Selected);
-            Belt(4);
+            BeltSlot(4);
             Build(new Vector3(1.5f, 0, 0));                   // on the raft's edge
             Assert.Equal(0, Count("ThatchWall"));
             Assert.Contains(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ThatchWall");
@@ -315,7 +315,7 @@ namespace Survival.Tests
             Hold("Bonfire");
             Build(new Vector3(2, 0, 1));                      // nothing under it
             Assert.Equal(1, Count("Bonfire"));
-            Belt(4);
+            BeltSlot(4);
             Build(new Vector3(1, 0, 1));                      // on a raft piece
             Assert.Equal(0, Count("Bonfire"));
 
@@ -325,49 +325,8 @@ namespace Survival.Tests
             Assert.Equal(4, Foundations().Length);
         }
 
-        static void Belt(int slot)
-        {
-            Object.FindObjectOfType<UIHudBeltPanel>().GetComponentInChildren<UIContainerDisplay>()._cells[slot].OnPointerClick(null);
-            Run(2);
-        }
-
         static Vector3[] Foundations() => Object.FindObjectsOfType<ConstructionInstance>()
             .Where(c => c.Element == "ThatchFoundation").Select(c => c.transform.position).ToArray();
-
-        // Opens Crafting from the HUD, crafts each recipe in turn and closes the window.
-        static void Craft(params string[] uids)
-        {
-            Click(Field<UISimpleButton>(View<UIHudControlsPanel>(), "_craftingButton"));
-            Run(2);
-            var recipes = Resolve<Items>().Recipes.Where(r => r.IsVisible).OrderBy(r => r.Order).Select(r => r.Uid).ToList();
-            var slots = Field<List<UIRecipeSlot>>(View<UIRecipesPanel>(), "_recipes");
-            foreach (var uid in uids)
-            {
-                slots[recipes.IndexOf(uid)].OnPointerClick(null);
-                Run(2);
-                Click(Field<UICraftButton>(View<UICraftInfoPanel>(), "_craftButton"));
-                Seconds(1);
-            }
-            Click(Field<UISimpleButton>(View<UICraftingView>(), "_close"));
-            Run(2);
-        }
-
-        // Looks at `at` from the middle of the raft and presses and releases the action button.
-        static void Build(Vector3 at)
-        {
-            Look(at);
-            var action = Field<UISimpleButton>(View<UIHudControlsPanel>(), "_actionButton");
-            action.OnPointerDown(new PointerEventData(null));
-            Run(3);
-            action.OnPointerUp(null);
-            Run(3);
-        }
-
-        static void Look(Vector3 at)
-        {
-            Resolve<PlayerLookAt>().Fire(at);
-            Run(3);
-        }
 
         static void Drag(UIDragContainerDisplay from, int i, UIDragContainerDisplay to, int j) => Drag(from, i, to._cells.ToArray(), j);
 

@@ -1,11 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using Containers;
 using Host;
+using Other.UISupport;
+using Survival.Signals;
+using Survival.Views;
+using Survival.Views.Panels;
+using Survival.Views.UIView;
+using Survival.Widgets;
 using Survival.Widgets.UI.Button;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
@@ -28,6 +36,8 @@ namespace Survival.Tests
 
         protected static void Start(string scene, int frames = 5)
         {
+            // a new process: the sprite table that the project context fills holds nothing yet
+            ((System.Collections.IDictionary)typeof(UIAtlases).GetField("DictionarySprites", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
             Game.Start(scene);
             Game.Run(frames);
         }
@@ -55,6 +65,59 @@ namespace Survival.Tests
 
         /// Taps the button a view holds in the field named `button`.
         protected static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);
+
+        /// Turns the view toward the point (the game's own signal for it).
+        protected static void LookAt(Vector3 point)
+        {
+            Resolve<PlayerLookAt>().Fire(point);
+            Run(3);
+        }
+
+        /// Presses and lets go of the action button.
+        protected static void Press()
+        {
+            var button = Field<UISimpleButton>(Find<UIHudControlsPanel>(), "_actionButton");
+            button.OnPointerDown(new PointerEventData(null));
+            Run(1);
+            button.OnPointerUp(null);
+            Run(5);
+        }
+
+        /// Looks at the spot, holds the action button and lets go.
+        protected static void Build(Vector3 at)
+        {
+            LookAt(at);
+            var button = Field<UISimpleButton>(Find<UIHudControlsPanel>(), "_actionButton");
+            button.OnPointerDown(new PointerEventData(null));
+            Run(3);
+            button.OnPointerUp(null);
+            Run(3);
+        }
+
+        /// Taps the belt slot on the HUD.
+        protected static void BeltSlot(int slot)
+        {
+            Field<UIContainerDisplay>(Find<UIHudBeltPanel>(), "_belt")._cells[slot].OnPointerClick(null);
+            Run(2);
+        }
+
+        /// Opens Crafting from the HUD, crafts each recipe in turn and closes the window.
+        protected static void Craft(params string[] recipes)
+        {
+            Click(Find<UIHudControlsPanel>(), "_craftingButton");
+            Run(2);
+            var order = Resolve<Things.Models.Items>().Recipes.Where(r => r.IsVisible).OrderBy(r => r.Order).Select(r => r.Uid).ToList();
+            var slots = Field<List<UIRecipeSlot>>(Find<UIRecipesPanel>(), "_recipes");
+            foreach (var recipe in recipes)
+            {
+                slots[order.IndexOf(recipe)].OnPointerClick(null);
+                Run(2);
+                Click(Find<UICraftInfoPanel>(), "_craftButton");
+                Seconds(1);
+            }
+            Click(Find<UICraftingView>(), "_close");
+            Run(2);
+        }
 
         /// What the game writes to its log while `play` runs.
         protected static string Log(Action play)

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -55,6 +56,9 @@ namespace Survival.Tests
         public void AutosaveAndQuitSaveTheGameAndTheNextStartReadsItBack()
         {
             Start("Game", 30);
+            Assert.Contains(Container.ResolveId<Containers.IStorage>("belt").Cells, c => !c.IsEmpty());
+            Assert.Contains(Container.ResolveId<Containers.IStorage>("backpack").Cells, c => !c.IsEmpty());
+            Assert.True(Find<HudPanelView>().gameObject.activeInHierarchy);
             var first = Saved.Hunger;
             Seconds(10);
             Assert.Equal(first, Saved.Hunger);
@@ -72,6 +76,16 @@ namespace Survival.Tests
             Assert.Equal(hunger, Resolve<Survival.Models.PlayerStatus>().Hunger.Value, 0.5f);
             Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation"));
             Assert.Equal(2, Resolve<StatisticsManager>().Get("player.gameLaunch"));
+
+            EngineLoop.Reset(); // the app quits; the next process is the host itself
+            var host = Process.Start(new ProcessStartInfo("dotnet", $"\"{typeof(Host.Game).Assembly.Location}\" Game 30")
+                {RedirectStandardOutput = true});
+            host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            Assert.Equal(0, host.ExitCode);
+            Restart("Game", 1);
+            Assert.Equal(4, Resolve<StatisticsManager>().Get("player.gameLaunch")); // the host's launch counted between two of these
+            Assert.True(Saved.TotalPlayerTime > 25);
         }
 
         [Fact]
@@ -195,20 +209,6 @@ namespace Survival.Tests
             Assert.True(Field<GameObject>(panel, "_closed").activeSelf);
             Assert.False(Field<UISimpleButton>(panel, "_action").gameObject.activeSelf);
             Assert.True(Resolve<MapEventsManager>().GetEvent("Islands").IsStart);
-        }
-
-        [Fact]
-        public void ADeadPlayerWhoHasNotRespawnedStartsAtGameOver()
-        {
-            Start("Map", 5);
-            Restart("Game", 30);
-            Resolve<Survival.Signals.Die>().Fire("Hunger");
-            Run(2);
-            Assert.Equal("GameOver", Scene);
-            Assert.True(Saved.IsDie);
-
-            Restart("Game", 5);
-            Assert.Equal("GameOver", Scene);
         }
 
         [Fact]

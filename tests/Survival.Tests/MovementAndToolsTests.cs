@@ -180,7 +180,7 @@ namespace Survival.Tests
             Hit(3);
             Assert.Equal(stone, InBackpack("Stone"));
 
-            for (var i = 0; i < 125; i++)
+            for (var i = 0; i < 135; i++) // the rock's 120 s, then the next of the resources' steps every 10 s
                 EngineLoop.Frame(1f);
             Assert.True(full.activeSelf);
             Hit(3);
@@ -245,22 +245,6 @@ namespace Survival.Tests
 
         static int Total() => Container.ResolveId<IStorage>("backpack").Cells.Sum(c => c.Quantity);
 
-        static void LookAt(Vector3 point)
-        {
-            Resolve<PlayerLookAt>().Fire(point);
-            Run(2);
-        }
-
-        /// Presses and lets go of the action button.
-        static void Press()
-        {
-            var button = Button("_actionButton");
-            button.OnPointerDown(new PointerEventData(null));
-            Run(1);
-            button.OnPointerUp(null);
-            Run(1);
-        }
-
         static void Hit(int times)
         {
             for (var i = 0; i < times; i++)
@@ -280,23 +264,6 @@ namespace Survival.Tests
             Seconds(seconds);
             stick.OnPointerUp(null);
             Run(1);
-        }
-
-        /// Holds the action button on the spot looked at and lets go.
-        static void Build(Vector3 at)
-        {
-            LookAt(at);
-            var button = Button("_actionButton");
-            button.OnPointerDown(new PointerEventData(null));
-            Run(3);
-            button.OnPointerUp(null);
-            Run(3);
-        }
-
-        static void BeltSlot(int slot)
-        {
-            UnityEngine.Object.FindObjectOfType<UIHudBeltPanel>().GetComponentInChildren<UIContainerDisplay>()._cells[slot].OnPointerClick(null);
-            Run(2);
         }
 
         /// The first debris that drifts up, in line with the raft's middle.

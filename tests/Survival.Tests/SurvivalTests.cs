@@ -114,6 +114,9 @@ namespace Survival.Tests
             var player = Saved();
             Assert.True(player.IsDie);
             Assert.Equal("Thirst", player.Death);
+
+            Restart("Game", 5); // a dead player who has not respawned starts at GameOver
+            Assert.Equal("GameOver", Scene);
         }
 
         [Fact]
@@ -284,34 +287,6 @@ namespace Survival.Tests
             Assert.Equal(3, Pieces());
         }
 
-        /// Opens Crafting from the HUD, crafts each recipe in turn and closes the window.
-        static void Craft(params string[] recipes)
-        {
-            Click(Find<UIHudControlsPanel>(), "_craftingButton");
-            Run(2);
-            var order = Resolve<Things.Models.Items>().Recipes.Where(r => r.IsVisible).OrderBy(r => r.Order).Select(r => r.Uid).ToList();
-            var slots = Field<System.Collections.Generic.List<UIRecipeSlot>>(Find<UIRecipesPanel>(), "_recipes");
-            foreach (var recipe in recipes)
-            {
-                slots[order.IndexOf(recipe)].OnPointerClick(null);
-                Run(2);
-                Click(Find<UICraftInfoPanel>(), "_craftButton");
-                Seconds(1);
-            }
-            Click(Find<Survival.Views.UICraftingView>(), "_close");
-            Run(2);
-        }
-
-        /// Drags the look touchpad until the camera looks at the point.
-        static void LookAt(UnityEngine.Vector3 point)
-        {
-            var camera = UnityEngine.Camera.main.transform;
-            var d = point - camera.position;
-            var yaw = (Math.Atan2(d.x, d.z) - Math.Atan2(camera.forward.x, camera.forward.z)) * 180 / Math.PI;
-            var pitch = (Math.Atan2(d.y, Math.Sqrt(d.x * d.x + d.z * d.z)) - Math.Asin(camera.forward.y)) * 180 / Math.PI;
-            Look((int)Math.Round(yaw / 6), (int)Math.Round(pitch / 3));
-        }
-
 
         static int Pieces() => UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation");
 
@@ -337,16 +312,6 @@ namespace Survival.Tests
             }
             joys.Yaw.Value = joys.Pitch.Value = 0;
             Run(2);
-        }
-
-        /// Presses and releases the action button.
-        static void Press()
-        {
-            var button = Field<UISimpleButton>(Find<UIHudControlsPanel>(), "_actionButton");
-            button.OnPointerDown(null);
-            Run(1);
-            button.OnPointerUp(null);
-            Run(5);
         }
 
         /// Starts a game and lets the player die of thirst: the GameOver scene opens.

@@ -20,7 +20,7 @@ namespace Other.UISupport
             {
                 try
                 {
-                    DictionarySprites[sprite.name] = sprite;
+                    DictionarySprites.Add(sprite.name, sprite);
                 }
                 catch
                 {

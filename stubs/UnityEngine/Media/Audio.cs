@@ -51,6 +51,5 @@ namespace UnityEngine.Audio
     {
         readonly Dictionary<string, float> _values = new Dictionary<string, float>();
         public bool SetFloat(string name, float value) { _values[name] = value; return true; }
-        public bool GetFloat(string name, out float value) => _values.TryGetValue(name, out value);
     }
 }

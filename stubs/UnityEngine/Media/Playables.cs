@@ -11,7 +11,6 @@ namespace UnityEngine.Playables
     public class PlayableDirector : Behaviour
     {
         PlayableAsset _asset;
-        public PlayableAsset playableAsset { get => _asset; set => _asset = value; }
         public DirectorWrapMode extrapolationMode { get; set; }
         public double duration => _asset ? _asset.duration : 0;
 
