@@ -87,11 +87,17 @@ namespace Survival.Tests
             var morning = sun.eulerAngles.x;
 
             Resolve<WorldTime>().TimeSpeed = 60f; // a minute of the world's day a frame second
-            Seconds(14);
+            Seconds(5);
+            var light = sun.GetComponent<Light>();
+            var noon = (light.intensity, RenderSettings.fogColor, RenderSettings.ambientSkyColor);
+            Seconds(12); // midnight
             Assert.True(Observed("WorldTime") > 21 * 60);
             Assert.Equal(DayState.Night, day.Value);
             Assert.True(lamp.activeSelf);
             Assert.NotEqual(morning, sun.eulerAngles.x);
+            Assert.True(light.intensity < noon.intensity);
+            Assert.NotEqual(noon.fogColor, RenderSettings.fogColor);
+            Assert.NotEqual(noon.ambientSkyColor, RenderSettings.ambientSkyColor);
 
             Restart("Game", 5);
             Assert.True(Observed("WorldTime") > 21 * 60);
