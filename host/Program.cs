@@ -93,7 +93,7 @@ namespace Host
             Camera();
             Object<UIHudInterface>();
             Object<PlayableDirector>();
-            Object<MapPanView>();
+            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("MapPanView")); // the pan bounds enclose the locations
             Object<AudioPlayer>();
         }
 

@@ -19,7 +19,9 @@ using Survival.Views.UIPanels;
 using Survival.Views.UIView;
 using Survival.Widgets;
 using Survival.Widgets.UI.Button;
+using Survival.Widgets.UI.Controll;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -135,6 +137,24 @@ namespace Survival.Tests
             Run(2);
             Assert.Equal("Game", Scene);
             Assert.False(Resolve<PlayerManager>().IsNewPlayer);
+        }
+
+        [Fact]
+        public void DraggingPansTheMapAndTappingALocationBringsTheCameraToIt()
+        {
+            PlayedOnce();
+            var dummy = Resolve<Dummy>().transform;
+            var start = dummy.position;
+            var pan = Find<CameraPanel>().GetComponent<UITouchpad>();
+            pan.OnDrag(new PointerEventData(null) {delta = new Vector2(20, 0)});
+            Run(10);
+            pan.OnEndDrag(null);
+            Run(2);
+            Assert.True(dummy.position.x > start.x + 1);
+
+            Marker("House");
+            Run(40);
+            Assert.Equal(Find<HouseLocationView>().GetPosition(), dummy.position);
         }
 
         [Fact]
