@@ -281,10 +281,17 @@ namespace Survival.Tests
                 var window = Find<UIUpdatesAnnounceView>();
                 Assert.True(window.gameObject.activeSelf);
                 Assert.Equal("1.1.0", Data.GetString("Version"));
+                var log = Log(() => Click(window, "_more"));
+                Assert.Contains("OpenURL https://www.facebook.com/com.example.game", log);
+                Assert.DoesNotContain("[Exception]", log);
+                Assert.DoesNotContain("[Error]", log);
                 Click(window, "_close");
                 Run(2);
                 Assert.False(window.gameObject.activeSelf);
                 Assert.True(Find<MapView>().gameObject.activeSelf);
+                // the map's social button opens the same address
+                Assert.Contains("OpenURL https://www.facebook.com/com.example.game",
+                    Log(() => Field<Button>(Field<Transform>(Find<SidePanel>(), "_container").GetComponentInChildren<SocialButton>(), "_button").onClick.Invoke()));
 
                 Restart("Map", 30);
                 Assert.Empty(UnityEngine.Object.FindObjectsOfType<UIUpdatesAnnounceView>());
