@@ -42,6 +42,8 @@ namespace Survival.Tests
         public void LowThirstOpensTheAlertWhoseButtonOpensTheBackpack()
         {
             Start("Game", 30);
+            var backpack = Container.ResolveId<IStorage>("backpack");
+            Array.Find(backpack.Cells, c => c.IsEmpty()).Put(Resolve<Things.Models.Items>().Get("Coconut"));
             var thirst = Resolve<PlayerStatus>().Thirst;
             thirst.SetValue(40);
             Run(2);
@@ -54,7 +56,10 @@ namespace Survival.Tests
             Click(alert, "_inventory");
             Run(2);
             Assert.False(alert.gameObject.activeSelf);
-            Assert.NotNull(Find<UIInventoryPanel>());
+            var cells = Field<UIDragContainerDisplay>(Find<UIInventoryPanel>(), "_inventory")._cells;
+            var blinking = backpack.Cells.Where((c, i) => Field<System.Collections.Generic.Dictionary<int, object>>(
+                Field<UnityEngine.Animator>(cells[i], "_anim"), "_params").TryGetValue(UnityEngine.Animator.StringToHash("Blink"), out var b) && (bool)b);
+            Assert.Equal(new[] {"CupFreshWater", "Coconut"}, blinking.Select(c => c.Thing.Uid.Uid)); // what quenches thirst, the potato not
         }
 
         [Fact]
