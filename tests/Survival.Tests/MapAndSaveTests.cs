@@ -20,7 +20,9 @@ using Survival.Views.UIPanels;
 using Survival.Views.UIView;
 using Survival.Widgets;
 using Survival.Widgets.UI.Button;
+using Survival.Widgets.UI.Controll;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -101,11 +103,17 @@ namespace Survival.Tests
             var morning = sun.eulerAngles.x;
 
             Resolve<WorldTime>().TimeSpeed = 60f; // a minute of the world's day a frame second
-            Seconds(14);
+            Seconds(5);
+            var light = sun.GetComponent<Light>();
+            var noon = (light.intensity, RenderSettings.fogColor, RenderSettings.ambientSkyColor);
+            Seconds(12); // midnight
             Assert.True(Observed("WorldTime") > 21 * 60);
             Assert.Equal(DayState.Night, day.Value);
             Assert.True(lamp.activeSelf);
             Assert.NotEqual(morning, sun.eulerAngles.x);
+            Assert.True(light.intensity < noon.intensity);
+            Assert.NotEqual(noon.fogColor, RenderSettings.fogColor);
+            Assert.NotEqual(noon.ambientSkyColor, RenderSettings.ambientSkyColor);
 
             Restart("Game", 5);
             Assert.True(Observed("WorldTime") > 21 * 60);
@@ -143,6 +151,24 @@ namespace Survival.Tests
             Run(2);
             Assert.Equal("Game", Scene);
             Assert.False(Resolve<PlayerManager>().IsNewPlayer);
+        }
+
+        [Fact]
+        public void DraggingPansTheMapAndTappingALocationBringsTheCameraToIt()
+        {
+            PlayedOnce();
+            var dummy = Resolve<Dummy>().transform;
+            var start = dummy.position;
+            var pan = Find<CameraPanel>().GetComponent<UITouchpad>();
+            pan.OnDrag(new PointerEventData(null) {delta = new Vector2(20, 0)});
+            Run(10);
+            pan.OnEndDrag(null);
+            Run(2);
+            Assert.True(dummy.position.x > start.x + 1);
+
+            Marker("House");
+            Run(40);
+            Assert.Equal(Find<HouseLocationView>().GetPosition(), dummy.position);
         }
 
         [Fact]
@@ -255,10 +281,17 @@ namespace Survival.Tests
                 var window = Find<UIUpdatesAnnounceView>();
                 Assert.True(window.gameObject.activeSelf);
                 Assert.Equal("1.1.0", Data.GetString("Version"));
+                var log = Log(() => Click(window, "_more"));
+                Assert.Contains("OpenURL https://www.facebook.com/com.example.game", log);
+                Assert.DoesNotContain("[Exception]", log);
+                Assert.DoesNotContain("[Error]", log);
                 Click(window, "_close");
                 Run(2);
                 Assert.False(window.gameObject.activeSelf);
                 Assert.True(Find<MapView>().gameObject.activeSelf);
+                // the map's social button opens the same address
+                Assert.Contains("OpenURL https://www.facebook.com/com.example.game",
+                    Log(() => Field<Button>(Field<Transform>(Find<SidePanel>(), "_container").GetComponentInChildren<SocialButton>(), "_button").onClick.Invoke()));
 
                 Restart("Map", 30);
                 Assert.Empty(UnityEngine.Object.FindObjectsOfType<UIUpdatesAnnounceView>());
