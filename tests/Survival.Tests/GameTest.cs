@@ -6,6 +6,7 @@ using Containers;
 using Host;
 using Survival.Widgets.UI.Button;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
@@ -55,6 +56,16 @@ namespace Survival.Tests
 
         /// Taps the button a view holds in the field named `button`.
         protected static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);
+
+        /// A tap as Unity's event system sends it: down, up, then click, each to every enabled handler on the object in component order.
+        protected static void Tap(GameObject target)
+        {
+            var handlers = target.GetComponents<Component>().Where(c => !(c is Behaviour b) || b.isActiveAndEnabled).ToArray();
+            var tap = new PointerEventData(EventSystem.current) {position = target.transform.position, pressPosition = target.transform.position};
+            foreach (var h in handlers.OfType<IPointerDownHandler>()) h.OnPointerDown(tap);
+            foreach (var h in handlers.OfType<IPointerUpHandler>()) h.OnPointerUp(tap);
+            foreach (var h in handlers.OfType<IPointerClickHandler>()) h.OnPointerClick(tap);
+        }
 
         /// What the game writes to its log while `play` runs.
         protected static string Log(Action play)

@@ -190,16 +190,25 @@ namespace Survival.Tests
             Assert.Equal("Pick up the box 0/1", Field<TMPro.TMP_Text>(description.Steps[0], "_text").text);
             Assert.False(description.Steps[1].gameObject.activeSelf);
             var button = Field<UIQuestButton[]>(Find<UIHudQuestPanel>(), "_buttons")[0];
-            Field<QuestObjectDescription>(button, "_description").OnPointerDown(null);
+            Tap(Field<QuestObjectDescription>(button, "_description").gameObject);
             Run(2);
             Assert.False(description.gameObject.activeSelf);
 
             var hunger = Field<UIStatus[]>(Find<UIHudStatusBar>(), "_uiStatus").Single(s => s.Uid == "Hunger");
-            hunger.GetComponent<ObjectDescription>().OnPointerDown(null);
+            Tap(hunger.gameObject);
             Run(2);
             var simple = Object.FindObjectsOfType<SimpleDescription>(true).Single();
             Assert.True(simple.gameObject.activeSelf);
             Assert.Equal("Hunger", Field<Text>(simple, "_title").text);
+
+            Click(Find<UIHudControlsPanel>(), "_backpackButton");
+            Run(2);
+            var plank = System.Array.FindIndex(Container.ResolveId<Containers.IStorage>("backpack").Cells, c => c.Thing?.Uid.Uid == "Plank");
+            Tap(Field<UIDragContainerDisplay>(Find<UIInventoryPanel>(), "_inventory")._cells[plank].gameObject);
+            Run(2);
+            Assert.True(simple.gameObject.activeSelf);
+            Assert.Equal("Plank", Field<Text>(simple, "_title").text);
+            Assert.Equal("A piece of wood.", Field<Other.UISupport.AutosizeTextRect>(simple, "_text").Text);
         }
 
         [Fact]

@@ -71,6 +71,8 @@ namespace Survival.Widgets
 				else
 				{
 					_cells[i].Set(cell.Thing.Icon, cell.Quantity.ToString());
+					var description = _cells[i].GetComponent<InteractableDescription.Views.InventoryObjectDescription>();
+					if (description != null) description.SetItemName(cell.Thing.Uid.Uid);
 					if (cell.Selected)
 					{
 						_cells[i].Select();
