@@ -1,4 +1,6 @@
-// Stands in for TextMeshPro: the text components keep their text; nothing is laid out, so no link is ever under the pointer.
+// Stands in for TextMeshPro: the text components keep their text and its <link="id"> tags as linkInfo; nothing is laid out, so no link is ever under the pointer.
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace TMPro
@@ -6,7 +8,15 @@ namespace TMPro
     public abstract class TMP_Text : UnityEngine.UI.MaskableGraphic
     {
         string _text = "";
-        public virtual string text { get => _text; set => _text = value ?? ""; }
+        public virtual string text
+        {
+            get => _text;
+            set
+            {
+                _text = value ?? "";
+                textInfo.linkInfo = Regex.Matches(_text, "<link=[\"']?([^\"'>]*)[\"']?>").Select(m => new TMP_LinkInfo(m.Groups[1].Value)).ToArray();
+            }
+        }
         public float fontSize = 36;
         public TMP_TextInfo textInfo { get; } = new TMP_TextInfo();
     }

@@ -136,7 +136,7 @@ namespace UnityEngine
             if (near != null && data == null) return (Object)near;
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
-                if (t.IsAbstract) return null;
+                if (t.IsAbstract) return (owner as Component)?.GetComponent(t); // a prefab's reference to a component of its own object
                 // the component whose data this is (through plain objects), none for an asset's own data (a loaded one too)
                 var parent = owner == null ? null : ((owner as Component) ?? _filling.LastOrDefault(x => x is Component || x is ScriptableObject) as Component)?.transform;
                 var go = Resources.ReadGameObject(data, name, parent, asset || parent == null);

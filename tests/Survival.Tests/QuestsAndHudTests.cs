@@ -3,6 +3,7 @@ using System.Reflection;
 using Acme.Cloud.DataService.Interfaces;
 using Acme.Joys;
 using Construct.Model;
+using InteractableDescription.Component;
 using InteractableDescription.Views;
 using InteractableInterface.StandartView;
 using InteractableInterface.View;
@@ -201,11 +202,7 @@ namespace Survival.Tests
             Assert.True(simple.gameObject.activeSelf);
             Assert.Equal("Hunger", Field<Text>(simple, "_title").text);
 
-            Click(Find<UIHudControlsPanel>(), "_backpackButton");
-            Run(2);
-            var plank = System.Array.FindIndex(Container.ResolveId<Containers.IStorage>("backpack").Cells, c => c.Thing?.Uid.Uid == "Plank");
-            Tap(Field<UIDragContainerDisplay>(Find<UIInventoryPanel>(), "_inventory")._cells[plank].gameObject);
-            Run(2);
+            Describe("Plank");
             Assert.True(simple.gameObject.activeSelf);
             Assert.Equal("Plank", Field<Text>(simple, "_title").text);
             Assert.Equal("A piece of wood.", Field<Other.UISupport.AutosizeTextRect>(simple, "_text").Text);
@@ -225,10 +222,31 @@ namespace Survival.Tests
             Assert.True(item.gameObject.activeSelf);
             Assert.Equal("Plank", Field<Text>(item, "_title").text);
 
-            link.Show("Craft.Fishingrod", quest);
+            var leaf = Describe("Leaf");
+            TapLink(leaf, "Craft.Rope");
             Run(2);
-            Assert.False(quest.gameObject.activeSelf);
+            Assert.False(leaf.gameObject.activeSelf);
             Assert.True(Find<UICraftingView>().gameObject.activeSelf);
+            Assert.Equal("Rope", Field<Text>(Find<UICraftInfoPanel>(), "_caption").text);
+        }
+
+        /// Opens the backpack and taps the item's cell; the description popup it shows.
+        static SimpleDescription Describe(string uid)
+        {
+            Click(Find<UIHudControlsPanel>(), "_backpackButton");
+            Run(2);
+            var cell = System.Array.FindIndex(Container.ResolveId<Containers.IStorage>("backpack").Cells, c => c.Thing?.Uid.Uid == uid);
+            Tap(Field<UIDragContainerDisplay>(Find<UIInventoryPanel>(), "_inventory")._cells[cell].gameObject);
+            Run(2);
+            return Object.FindObjectsOfType<SimpleDescription>(true).Single();
+        }
+
+        /// What a tap on the link `id` in a popup's text does once the text's layout finds the link under the finger.
+        static void TapLink(BaseDescription popup, string id)
+        {
+            var text = popup.GetComponentInChildren<LinkComponent>();
+            var link = Field<TMPro.TMP_Text>(text, "_tmpText").textInfo.linkInfo.Single(l => l.GetLinkID() == id);
+            Resolve<LinkObjectDescription>().Show(link.GetLinkID(), Field<BaseDescription>(text, "_description"));
         }
 
         [Fact]
