@@ -55,7 +55,7 @@ namespace Survival.Tests
             (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
 
         /// Taps the button a view holds in the field named `button`.
-        protected static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);
+        protected static void Click(object view, string button) => Tap(Field<UISimpleButton>(view, button).gameObject);
 
         /// A tap as Unity's event system sends it: down, up, then click, each to every enabled handler on the object in component order.
         protected static void Tap(GameObject target)

@@ -264,13 +264,12 @@ namespace Survival.Tests
             Assert.True(crafting.IsSelected);
 
             Click(Find<UIHudControlsPanel>(), "_craftingButton");
-            crafting.OnPointerClick(null);
             Run(3);
             Assert.True(Find<UICraftingView>().gameObject.activeSelf);
             Assert.True(Highlight("Fishingrod").IsSelected);
             Assert.True(finger.gameObject.activeSelf);
 
-            Highlight("Fishingrod").OnPointerClick(null);
+            Tap(Highlight("Fishingrod").gameObject);
             Run(3);
             Assert.True(Highlight("Craft").IsSelected);
             Assert.Contains("\"I\":0", Resolve<IDataService>().GetString("Interactable.Tutorial"));
@@ -278,6 +277,9 @@ namespace Survival.Tests
 
             Restart("Game", 30);
             Assert.True(Highlight("Crafting").IsSelected);
+            Click(Find<UIHudControlsPanel>(), "_craftingButton");
+            Run(3);
+            Assert.True(Highlight("Fishingrod").IsSelected);
             Assert.True(Field<InteractableSelecter>(Find<InteractableView>(), "_selecter").gameObject.activeSelf);
         }
 

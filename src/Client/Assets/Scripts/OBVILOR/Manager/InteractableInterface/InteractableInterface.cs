@@ -94,7 +94,7 @@ namespace InteractableInterface
 
         void Refresh()
         {
-            var paths = _windows.GetAllNeedSelect();
+            var paths = _waitRegister.Select(w => new Path { WindowPath = w.Key, ComponentUids = w.Value }).ToList();
             _windows.Unlisten();
             _windows.Refresh();
             _windows.Listen(Update);
