@@ -61,10 +61,16 @@ namespace Survival.Tests
             Seconds(1);
             Assert.True(player.IsSwimming());
             Assert.Equal(0f, door.localEulerAngles.y, 1);
+            var banner = Find<Survival.Views.EventsMessage.EventsMessageView>();
+            Assert.Equal("You are swimming", Field<Text>(banner, "_text1").text);
+            Assert.Equal(1f, Field<CanvasGroup>(banner, "_canvasGroup").alpha);
 
             var y = player.transform.position.y;
             Walk(new Vector3(1f, 1.7f, -0.5f), 1.5f); // swim to the ladder and climb
             Assert.True(player.transform.position.y > y + 0.5f);
+            Walk(new Vector3(0.5f, 1.7f, 0.5f), 2.5f); // up and onto the raft
+            Assert.False(player.IsSwimming());
+            Assert.Equal(0f, Field<CanvasGroup>(banner, "_canvasGroup").alpha);
         }
 
         [Fact]

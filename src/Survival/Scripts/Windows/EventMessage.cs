@@ -7,8 +7,8 @@ namespace Survival.Windows
         Finish,
         Timer,
         Status,
-        Good,
-        Bad
+        Good = Finish, // the message hides, as Finish
+        Bad = Start // the message shows, as Start
     }
 
 }

@@ -8,8 +8,8 @@ namespace Survival.Windows
         Pause,
         Swimming,
         Station,
-        Idle,
-        InputGame,
+        Idle = None,
+        InputGame = None,
         Game = None // the HUD's state: no window open
     }
 }
