@@ -303,6 +303,13 @@ namespace Survival.Tests
             Click(pause, "_graphicsOn");
             Assert.True(Field<UISimpleButton>(pause, "_vibrationOff").gameObject.activeSelf);
             Assert.Equal(1.3f, Resolve<JoysPlayer>().Sensitivity, 3);
+            var hint = Field<Text>(Find<UITextMessage>(), "_text");
+            Assert.Equal("Drag the left stick to move", hint.text);
+            Click(pause, "_language");
+            Assert.Equal("Тяни левый джойстик, чтобы идти", hint.text);
+            Click(pause, "_language");
+            Assert.Equal("Drag the left stick to move", hint.text);
+            Click(pause, "_language");
             Click(pause, "_close");
             Run(2);
             Assert.False(pause.gameObject.activeSelf);
@@ -314,6 +321,10 @@ namespace Survival.Tests
             Assert.Equal(1.3f, Resolve<JoysPlayer>().Sensitivity, 3);
             Assert.False(settings.Vibration);
             Assert.False(settings.Graphics);
+            Resolve<AddItem>().Fire("Plank", 3);
+            Seconds(0.5f);
+            var feed = Field<System.Collections.Generic.List<UIConsoleElementComponent>>(Find<UIConsoleView>(), "_elements");
+            Assert.Contains(feed, e => e.gameObject.activeSelf && Field<Text>(e, "_label").text == "+3 Доска");
         }
 
         [Fact]

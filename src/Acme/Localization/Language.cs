@@ -2,6 +2,7 @@ namespace Acme.Localization.Enums
 {
     public enum Language
     {
-        English
+        English,
+        Russian
     }
 }
