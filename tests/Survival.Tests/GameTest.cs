@@ -64,7 +64,17 @@ namespace Survival.Tests
             (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
 
         /// Taps the button a view holds in the field named `button`.
-        protected static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);
+        protected static void Click(object view, string button) => Tap(Field<UISimpleButton>(view, button).gameObject);
+
+        /// A tap as Unity's event system sends it: down, up, then click, each to every enabled handler on the object in component order.
+        protected static void Tap(GameObject target)
+        {
+            var handlers = target.GetComponents<Component>().Where(c => !(c is Behaviour b) || b.isActiveAndEnabled).ToArray();
+            var tap = new PointerEventData(EventSystem.current) {position = target.transform.position, pressPosition = target.transform.position};
+            foreach (var h in handlers.OfType<IPointerDownHandler>()) h.OnPointerDown(tap);
+            foreach (var h in handlers.OfType<IPointerUpHandler>()) h.OnPointerUp(tap);
+            foreach (var h in handlers.OfType<IPointerClickHandler>()) h.OnPointerClick(tap);
+        }
 
         /// Turns the view toward the point (the game's own signal for it).
         protected static void LookAt(Vector3 point)

@@ -3,6 +3,7 @@ using System.Reflection;
 using Acme.Cloud.DataService.Interfaces;
 using Acme.Joys;
 using Construct.Model;
+using InteractableDescription.Component;
 using InteractableDescription.Views;
 using InteractableInterface.StandartView;
 using InteractableInterface.View;
@@ -190,16 +191,21 @@ namespace Survival.Tests
             Assert.Equal("Pick up the box 0/1", Field<TMPro.TMP_Text>(description.Steps[0], "_text").text);
             Assert.False(description.Steps[1].gameObject.activeSelf);
             var button = Field<UIQuestButton[]>(Find<UIHudQuestPanel>(), "_buttons")[0];
-            Field<QuestObjectDescription>(button, "_description").OnPointerDown(null);
+            Tap(Field<QuestObjectDescription>(button, "_description").gameObject);
             Run(2);
             Assert.False(description.gameObject.activeSelf);
 
             var hunger = Field<UIStatus[]>(Find<UIHudStatusBar>(), "_uiStatus").Single(s => s.Uid == "Hunger");
-            hunger.GetComponent<ObjectDescription>().OnPointerDown(null);
+            Tap(hunger.gameObject);
             Run(2);
             var simple = Object.FindObjectsOfType<SimpleDescription>(true).Single();
             Assert.True(simple.gameObject.activeSelf);
             Assert.Equal("Hunger", Field<Text>(simple, "_title").text);
+
+            Describe("Plank");
+            Assert.True(simple.gameObject.activeSelf);
+            Assert.Equal("Plank", Field<Text>(simple, "_title").text);
+            Assert.Equal("A piece of wood.", Field<Other.UISupport.AutosizeTextRect>(simple, "_text").Text);
         }
 
         [Fact]
@@ -216,10 +222,31 @@ namespace Survival.Tests
             Assert.True(item.gameObject.activeSelf);
             Assert.Equal("Plank", Field<Text>(item, "_title").text);
 
-            link.Show("Craft.Fishingrod", quest);
+            var leaf = Describe("Leaf");
+            TapLink(leaf, "Craft.Rope");
             Run(2);
-            Assert.False(quest.gameObject.activeSelf);
+            Assert.False(leaf.gameObject.activeSelf);
             Assert.True(Find<UICraftingView>().gameObject.activeSelf);
+            Assert.Equal("Rope", Field<Text>(Find<UICraftInfoPanel>(), "_caption").text);
+        }
+
+        /// Opens the backpack and taps the item's cell; the description popup it shows.
+        static SimpleDescription Describe(string uid)
+        {
+            Click(Find<UIHudControlsPanel>(), "_backpackButton");
+            Run(2);
+            var cell = System.Array.FindIndex(Container.ResolveId<Containers.IStorage>("backpack").Cells, c => c.Thing?.Uid.Uid == uid);
+            Tap(Field<UIDragContainerDisplay>(Find<UIInventoryPanel>(), "_inventory")._cells[cell].gameObject);
+            Run(2);
+            return Object.FindObjectsOfType<SimpleDescription>(true).Single();
+        }
+
+        /// What a tap on the link `id` in a popup's text does once the text's layout finds the link under the finger.
+        static void TapLink(BaseDescription popup, string id)
+        {
+            var text = popup.GetComponentInChildren<LinkComponent>();
+            var link = Field<TMPro.TMP_Text>(text, "_tmpText").textInfo.linkInfo.Single(l => l.GetLinkID() == id);
+            Resolve<LinkObjectDescription>().Show(link.GetLinkID(), Field<BaseDescription>(text, "_description"));
         }
 
         [Fact]
@@ -237,13 +264,12 @@ namespace Survival.Tests
             Assert.True(crafting.IsSelected);
 
             Click(Find<UIHudControlsPanel>(), "_craftingButton");
-            crafting.OnPointerClick(null);
             Run(3);
             Assert.True(Find<UICraftingView>().gameObject.activeSelf);
             Assert.True(Highlight("Fishingrod").IsSelected);
             Assert.True(finger.gameObject.activeSelf);
 
-            Highlight("Fishingrod").OnPointerClick(null);
+            Tap(Highlight("Fishingrod").gameObject);
             Run(3);
             Assert.True(Highlight("Craft").IsSelected);
             Assert.Contains("\"I\":0", Resolve<IDataService>().GetString("Interactable.Tutorial"));
@@ -251,6 +277,9 @@ namespace Survival.Tests
 
             Restart("Game", 30);
             Assert.True(Highlight("Crafting").IsSelected);
+            Click(Find<UIHudControlsPanel>(), "_craftingButton");
+            Run(3);
+            Assert.True(Highlight("Fishingrod").IsSelected);
             Assert.True(Field<InteractableSelecter>(Find<InteractableView>(), "_selecter").gameObject.activeSelf);
         }
 
@@ -274,6 +303,13 @@ namespace Survival.Tests
             Click(pause, "_graphicsOn");
             Assert.True(Field<UISimpleButton>(pause, "_vibrationOff").gameObject.activeSelf);
             Assert.Equal(1.3f, Resolve<JoysPlayer>().Sensitivity, 3);
+            var hint = Field<Text>(Find<UITextMessage>(), "_text");
+            Assert.Equal("Drag the left stick to move", hint.text);
+            Click(pause, "_language");
+            Assert.Equal("Тяни левый джойстик, чтобы идти", hint.text);
+            Click(pause, "_language");
+            Assert.Equal("Drag the left stick to move", hint.text);
+            Click(pause, "_language");
             Click(pause, "_close");
             Run(2);
             Assert.False(pause.gameObject.activeSelf);
@@ -285,6 +321,10 @@ namespace Survival.Tests
             Assert.Equal(1.3f, Resolve<JoysPlayer>().Sensitivity, 3);
             Assert.False(settings.Vibration);
             Assert.False(settings.Graphics);
+            Resolve<AddItem>().Fire("Plank", 3);
+            Seconds(0.5f);
+            var feed = Field<System.Collections.Generic.List<UIConsoleElementComponent>>(Find<UIConsoleView>(), "_elements");
+            Assert.Contains(feed, e => e.gameObject.activeSelf && Field<Text>(e, "_label").text == "+3 Доска");
         }
 
         [Fact]
