@@ -272,7 +272,7 @@ namespace UnityEngine
             return type.IsInstanceOfType(go) ? go : typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
         }
 
-        /// A GameObject from its JSON: "$name", "$active", "$tag", "$layer", "$children" (GameObjects), "$components" (each with "$type").
+        /// A GameObject from its JSON: "$name", "$active", "$tag", "$layer", "$localPosition", "$sizeDelta", "$children" (GameObjects), "$components" (each with "$type").
         internal static GameObject ReadGameObject(JObject data, string name, Transform parent, bool asset)
         {
             var go = new GameObject(data?.Value<string>("$name") ?? name, !asset);
@@ -281,6 +281,7 @@ namespace UnityEngine
             go.tag = data.Value<string>("$tag") ?? go.tag;
             go.layer = data.Value<int?>("$layer") ?? 0;
             if (data["$localPosition"] is JObject lp) go.transform.localPosition = (Vector3)Json.Read(lp, typeof(Vector3), null, 0);
+            if (data["$sizeDelta"] is JObject sd) ((RectTransform)go.transform).sizeDelta = (Vector2)Json.Read(sd, typeof(Vector2), null, 0);
             if (data["$active"]?.Value<bool>() == false) go.SetActive(false);
             foreach (var ch in (data["$children"] as JArray ?? new JArray()).OfType<JObject>())
             {
