@@ -4,7 +4,6 @@ using System.Reflection;
 using Construct.Model;
 using Containers;
 using Containers.Controllers;
-using Survival.Components;
 using Survival.Signals;
 using Survival.Views;
 using Survival.Views.Panels;
@@ -147,15 +146,10 @@ namespace Survival.Tests
             Start("Game", 30);
             Hold("Net");
             Build(new Vector3(0, 0, -1));
-            PickableComponent item = null;
-            for (var i = 0; i < 100 && item == null; i++)
-            {
-                Run(10);
-                item = Object.FindObjectsOfType<PickableComponent>().FirstOrDefault(p => p.GetComponent<FloatingItemComponent>());
-            }
-            item.transform.position = new Vector3(0, 0, 0.5f);   // it drifts into the net
-            Seconds(2);
-            Assert.False(item.gameObject.activeSelf);
+            var collected = 0;
+            Resolve<CollectItems>().Listen((net, item, count) => collected += count);
+            for (var t = 0; t < 300 && collected == 0; t++)
+                Seconds(1);                                                      // debris drifts into the net by itself
             Open(new Vector3(0, 0, -1));
             var net = Resolve<Survival.Controllers.StationManager>().Current;
             var caught = net.StorageOutput.Cells[0].Quantity;

@@ -122,25 +122,39 @@ namespace Survival.Tests
             Assert.True(item.transform.position.z < z - 1.5f);
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<PickableComponent>(), p => p.Special);
 
-            for (var i = 0; i < 190; i++)
+            PickableComponent chest = null;
+            for (var i = 0; i < 400 && chest == null; i++)
+            {
                 EngineLoop.Frame(1f);
-            Assert.Contains(UnityEngine.Object.FindObjectsOfType<PickableComponent>(), p => p.Special && p.Uid == "Dublon");
+                chest = UnityEngine.Object.FindObjectsOfType<PickableComponent>().FirstOrDefault(p => p.Special);
+            }
+            Assert.Equal("Dublon", chest.Uid);
+            Assert.True(Time.time > 180);
         }
 
         [Fact]
         public void ThrownHookReelsInTheFloatingItemItTouches()
         {
             Start("Game", 30);
-            var item = NextItem();
+            var messages = new System.Collections.Generic.List<string>();
+            Resolve<EventMessage>().Listen((key, type) => messages.Add(key));
+            var eye = Camera.main.transform.position;
+            LookAt(new Vector3(eye.x, 0, eye.z + 0.2f)); // at the raft underfoot
+            Press();
+            Seconds(1);
+            Assert.Contains("HookNotEnoughDistance", messages);
+
+            // upstream, drifting down a line 1 m beside the throw's: the hook lands far beyond and is reeled back past it
+            var item = NextItem(p => p.z > eye.z + 10 && Math.Abs(Math.Abs(p.x - eye.x) - 1f) < 0.4f);
             var before = Total();
-            Seconds(4);
-            LookAt(item.transform.position + Vector3.up * 1.7f); // toward the item, level
+            LookAt(new Vector3(eye.x, eye.y, eye.z + 10)); // level
             var button = Button("_actionButton");
             button.OnPointerDown(new PointerEventData(null));
             Run(20);
             button.OnPointerUp(null);
             Seconds(6);
             Assert.True(Total() > before);
+            Assert.False(item.gameObject.activeSelf);
             Assert.True(Resolve<StatisticsManager>().GetLocalEntry("hook.dropDistance").Total > 10);
         }
 
@@ -151,13 +165,23 @@ namespace Survival.Tests
             Resolve<AddItem>().Fire("Fishingrod", 1);
             ToBelt("Fishingrod", 2);
             BeltSlot(2);
+            var messages = new System.Collections.Generic.List<string>();
+            Resolve<EventMessage>().Listen((key, type) => messages.Add(key));
             LookAt(new Vector3(-4f, 1.7f, 10f));
             Press();
             Seconds(5);
+            Assert.Contains("FishingSucces", messages); // "A fish!"
             Press();
             Run(2);
             Assert.Equal(1, InBackpack("FishFresh"));
             Assert.Equal(1, Resolve<StatisticsManager>().Get("player.fishCaught"));
+
+            Press(); // the next fish: a tap as soon as the bobber shows comes before the circle closes
+            for (var i = 0; i < 90 && Find<Survival.Controllers.UIFishingBobber>() == null; i++)
+                Run(1);
+            Press();
+            Seconds(4);
+            Assert.Equal(1, InBackpack("FishFresh"));
         }
 
         [Fact]
@@ -299,17 +323,17 @@ namespace Survival.Tests
             Run(2);
         }
 
-        /// The first debris that drifts up, in line with the raft's middle.
-        static PickableComponent NextItem()
+        /// The first debris that drifts by itself to where `near` holds (by default within the player's reach).
+        static PickableComponent NextItem(Func<Vector3, bool> near = null)
         {
+            var player = UnityEngine.Object.FindObjectOfType<Movement>().transform.position;
+            near ??= p => new Vector2(p.x - player.x, p.z - player.z).magnitude < 1.5f;
             PickableComponent item = null;
-            while (item == null)
+            for (var i = 0; i < 600 && item == null; i++)
             {
                 Run(10);
-                item = UnityEngine.Object.FindObjectsOfType<PickableComponent>().FirstOrDefault(p => p.GetComponent<FloatingItemComponent>());
+                item = UnityEngine.Object.FindObjectsOfType<PickableComponent>().FirstOrDefault(p => p.GetComponent<FloatingItemComponent>() && near(p.transform.position));
             }
-            var p = item.transform.position;
-            item.transform.position = new Vector3(0.5f, p.y, p.z);
             return item;
         }
 

@@ -148,8 +148,21 @@ namespace Survival.Tests
             var player = Resolve<SaveGameManager>().GetPlayer();
             var before = player.Dublon;
             var hud = Find<UIHudControlsPanel>();
-            Resolve<Survival.Signals.AddSpecialItem>().Fire("Dublon");
-            Run(2);
+            Survival.Components.PickableComponent chest = null;
+            for (var t = 0; t < 400 && chest == null; t++)
+            {
+                UnityEngine.EngineLoop.Frame(1f);
+                chest = UnityEngine.Object.FindObjectsOfType<Survival.Components.PickableComponent>().FirstOrDefault(p => p.Special);
+            }
+            var eye = UnityEngine.Camera.main.transform.position;
+            for (var t = 0; t < 1800 && chest.transform.position.z > eye.z + 1; t++)
+                Run(1);                                                          // it drifts up to the raft
+            Assert.False(Field<UISimpleButton>(hud, "_buttonDubli").gameObject.activeSelf);
+            for (var i = 0; i < 3 && chest.gameObject.activeSelf; i++)
+            {
+                LookAt(chest.transform.position);
+                Press();                                                         // picked up by hand (what floats in front comes first)
+            }
             Assert.True(Field<UISimpleButton>(hud, "_buttonDubli").gameObject.activeSelf);
 
             Click(hud, "_buttonDubli");
