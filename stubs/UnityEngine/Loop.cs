@@ -25,18 +25,14 @@ namespace UnityEngine
                 Time.deltaTime = Time.unscaledDeltaTime = seconds;
                 Flush();
                 var all = Behaviours();
-                foreach (var b in all)
-                    if (Runs(b) && !b._started)
-                    {
-                        b._started = true;
-                        Messages.Send(b, "Start");
-                    }
+                Start(all);
                 foreach (var b in all) if (Runs(b) && b._started) Messages.Send(b, "Update");
                 RunCoroutines(Coroutine.When.Frame);
                 Animator.Events();
                 foreach (var b in Behaviours()) if (Runs(b) && b._started) Messages.Send(b, "LateUpdate");
                 foreach (var b in Behaviours()) if (Runs(b) && b._started) Messages.Send(b, "FixedUpdate");
                 RunCoroutines(Coroutine.When.Fixed);
+                Start(Behaviours()); // what this frame made starts before its first trigger message, as in Unity
                 Physics.Triggers();
                 RunCoroutines(Coroutine.When.EndOfFrame);
                 DestroyQueued();
@@ -74,6 +70,16 @@ namespace UnityEngine
                 foreach (var c in go._components)
                     if (c is MonoBehaviour b) list.Add(b);
             return list;
+        }
+
+        static void Start(List<MonoBehaviour> all)
+        {
+            foreach (var b in all)
+                if (Runs(b) && !b._started)
+                {
+                    b._started = true;
+                    Messages.Send(b, "Start");
+                }
         }
 
         static bool Runs(MonoBehaviour b) => Object.Alive(b) && b._awoken && b.enabled && b.gameObject.activeInHierarchy;
