@@ -4,8 +4,11 @@ using System.Linq;
 using System.Reflection;
 using Containers;
 using Host;
+using Survival.Views.UIView;
 using Survival.Widgets.UI.Button;
+using Tutorial;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
@@ -52,6 +55,26 @@ namespace Survival.Tests
 
         protected static T Field<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+
+        /// Follows the first launch's Move and Look hints: touches the stick, then turns the view until "Look" is done.
+        protected static void PassOnboarding()
+        {
+            var hud = Find<UIHudControlsPanel>();
+            hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
+            Seconds(2.1f);
+            hud.MoveTouchpad.OnPointerUp(new PointerEventData(null));
+            hud.LookTouchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(20, 0)});
+            for (var i = 0; i < 300 && Hint("Look"); i++)
+                Run(1);
+            hud.LookTouchpad.OnEndDrag(new PointerEventData(null));
+        }
+
+        /// Whether the first launch's hint `uid` shows.
+        protected static bool Hint(string uid)
+        {
+            var elements = Field<UITutorialElement[]>(Field<UITutorialView>(Find<UIHudControlsPanel>(), "_tutorialView"), "_tutorial");
+            return Field<GameObject>(elements.Single(e => e.Uid == uid), "_element").activeSelf;
+        }
 
         /// Taps the button a view holds in the field named `button`.
         protected static void Click(object view, string button) => Field<UISimpleButton>(view, button).OnPointerClick(null);

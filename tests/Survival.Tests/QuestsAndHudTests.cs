@@ -302,24 +302,6 @@ namespace Survival.Tests
             Assert.Contains("\"Volume\":0.5", Resolve<IDataService>().GetString("Settings.All"));
         }
 
-        void PassOnboarding()
-        {
-            var hud = Find<UIHudControlsPanel>();
-            hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
-            Seconds(2.1f);
-            hud.MoveTouchpad.OnPointerUp(new PointerEventData(null));
-            hud.LookTouchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(20, 0)});
-            for (var i = 0; i < 300 && Hint("Look"); i++)
-                Run(1);
-            hud.LookTouchpad.OnEndDrag(new PointerEventData(null));
-        }
-
-        static bool Hint(string uid)
-        {
-            var elements = Field<UITutorialElement[]>(Field<UITutorialView>(Find<UIHudControlsPanel>(), "_tutorialView"), "_tutorial");
-            return Field<GameObject>(elements.Single(e => e.Uid == uid), "_element").activeSelf;
-        }
-
         static InteractableComponent Highlight(string uid) =>
             Object.FindObjectsOfType<InteractableComponent>().Single(c => c.ComponentUid == uid);
 
