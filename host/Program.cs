@@ -108,10 +108,10 @@ namespace Host
             Object<UIHudController>().gameObject.AddComponent<Canvas>();
             Object<UIHudInterface>();
             Object<AudioPlayer>();
-            // the player stands on the starting raft; its first child is the camera at eye height, the arms in view
+            // the player stands in the middle of a start foundation (where a respawn puts him); its first child is the camera at eye height, the arms in view
             var player = Object<Movement>().transform;
             player.tag = "Player";
-            player.position = new Vector3(0.5f, 1.1f, 0.5f);
+            player.position = new Vector3(0f, 1.1f, 0f);
             camera.SetParent(player, false);
             camera.SetAsFirstSibling();
             camera.localPosition = new Vector3(0, 0.6f, 0);

@@ -42,7 +42,7 @@ namespace UnityEngine
         public bool isTrigger;
         internal virtual Bounds Local => new Bounds(Vector3.zero, Vector3.one);
         /// World axis-aligned box around the collider.
-        public Bounds bounds
+        public virtual Bounds bounds
         {
             get
             {
@@ -95,17 +95,28 @@ namespace UnityEngine
     {
         public float stepOffset = .3f;
         public Vector3 velocity { get; private set; }
+        /// The controller's capsule stays upright however its object turns.
+        public override Bounds bounds => new Bounds(transform.position + center, Local.size);
 
-        /// Moves by `motion` through everything, except that a downward move stops on the top of a solid collider below.
+        /// Moves by `motion`: a sideways move stops at the side of a solid collider higher than a step (sliding along it),
+        /// a downward move on the top of a solid collider below. Controllers pass each other: the game's shark bites
+        /// a swimmer from closer than two capsules would meet.
         public CollisionFlags Move(Vector3 motion)
         {
             var start = transform.position;
             var flags = CollisionFlags.None;
+            bool Other(Collider c) => !(c is CharacterController) && !c.transform.IsChildOf(transform);
+            var box = bounds;
+            var solid = Physics.Colliders(Physics.AllLayers, QueryTriggerInteraction.Ignore).Where(Other)
+                .Select(c => c.bounds).Where(b => b.max.y > box.min.y + stepOffset && b.min.y < box.max.y).ToArray();
+            motion.x = Side(box, solid, 0, motion.x);
+            box.center.x += motion.x;
+            motion.z = Side(box, solid, 2, motion.z);
             if (motion.y < 0)
             {
                 var foot = bounds.center - new Vector3(0, bounds.extents.y, 0) + new Vector3(motion.x, 0, motion.z);
                 var hits = Physics.RaycastAll(new Ray(foot + Vector3.up * stepOffset, Vector3.down), stepOffset - motion.y, Physics.AllLayers, QueryTriggerInteraction.Ignore)
-                    .Where(h => !h.collider.transform.IsChildOf(transform)).OrderBy(h => h.distance).ToArray();
+                    .Where(h => Other(h.collider)).OrderBy(h => h.distance).ToArray();
                 if (hits.Length > 0)
                 {
                     motion.y = stepOffset - hits[0].distance;
@@ -116,13 +127,27 @@ namespace UnityEngine
             velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
             return flags;
         }
+
+        // how far the box goes along axis i (0 x, 2 z) before the near side of a solid box in its way stops it
+        static float Side(Bounds box, Bounds[] solid, int i, float move)
+        {
+            const float skin = .001f;
+            var j = 2 - i;
+            foreach (var b in solid)
+            {
+                if (box.max[j] <= b.min[j] + skin || box.min[j] >= b.max[j] - skin) continue; // beside it, not in the way
+                if (move > 0 && box.max[i] <= b.min[i] + skin) move = Mathf.Min(move, Mathf.Max(0, b.min[i] - box.max[i]));
+                if (move < 0 && box.min[i] >= b.max[i] - skin) move = Mathf.Max(move, Mathf.Min(0, b.max[i] - box.min[i]));
+            }
+            return move;
+        }
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2), AllLayers = ~0; // all but "Ignore Raycast"
 
-        static IEnumerable<Collider> Colliders(int mask, QueryTriggerInteraction q)
+        internal static IEnumerable<Collider> Colliders(int mask, QueryTriggerInteraction q)
         {
             var triggers = q != QueryTriggerInteraction.Ignore;
             foreach (var go in EngineLoop._objects.ToArray())

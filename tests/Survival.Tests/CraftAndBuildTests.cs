@@ -92,8 +92,8 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             Hold("Chest");
-            Build(Vector3.zero);
-            Open(Vector3.zero);
+            Build(Vector3.right);                             // the start foundation beside the player
+            Open(Vector3.right);
             var chest = View<UIChestPanel>();
             Assert.True(chest.gameObject.activeInHierarchy);
             Drag(Field<UIDragContainerDisplay>(View<UIInventoryPanel>(), "_inventory"), 0, Field<UIDragContainerDisplay>(chest, "_inventory"), 0);
@@ -104,7 +104,7 @@ namespace Survival.Tests
             Close();
 
             Restart("Game", 30);
-            Open(Vector3.zero);
+            Open(Vector3.right);
             instance = Resolve<Survival.Controllers.StationManager>().Current;
             Assert.Equal("Plank", instance.StorageInput.Cells[0].Thing.Uid.Uid);
             Assert.Equal(1, instance.Data.First(d => d.Key == "Cell1").Value);
@@ -115,9 +115,9 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             Hold("Bonfire");
-            Build(Vector3.zero);
+            Build(Vector3.right);
             Resolve<AddItem>().Fire("FishFresh", 1);
-            Open(Vector3.zero);
+            Open(Vector3.right);
             var panel = View<UIManufacturePanel>();
             Assert.True(panel.gameObject.activeInHierarchy);
             Click(Field<UnityEngine.UI.GridLayoutGroup>(panel, "_gridReciepts").GetComponentInChildren<UISimpleButton>());   // fish
@@ -176,8 +176,8 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             Hold("RainCatcher");
-            Build(Vector3.zero);
-            Open(Vector3.zero);
+            Build(Vector3.right);
+            Open(Vector3.right);
             Seconds(2);
             var station = Resolve<Survival.Controllers.StationManager>().Current;
             Assert.Null(station.StorageOutput.Cells[0].Thing);
@@ -196,9 +196,9 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             Hold("ChristmasTree");
-            Build(Vector3.zero);
+            Build(Vector3.right);
             Resolve<AddItem>().Fire("ChristmasToy", 3);
-            Open(Vector3.zero);
+            Open(Vector3.right);
             var panel = View<UIChristmasPanel>();
             var backpack = Field<UIDragContainerDisplay>(View<UIInventoryPanel>(), "_inventory");
             var toys = Field<UIDragItemCell[]>(Field<System.Collections.IDictionary>(panel, "_containers")["Input"], "Cells");
@@ -320,7 +320,7 @@ namespace Survival.Tests
             Assert.Equal(0, Count("Bonfire"));
 
             Hold("ThatchFoundation");
-            Build(Vector3.zero);                              // taken
+            Build(Vector3.right);                             // taken
             Assert.Equal(1, Count("ThatchFoundation"));
             Assert.Equal(4, Foundations().Length);
         }
@@ -352,7 +352,7 @@ namespace Survival.Tests
             Run(2);
         }
 
-        // Looks at `at` from the middle of the raft and presses and releases the action button.
+        // Looks at `at` from where the player stands and presses and releases the action button.
         static void Build(Vector3 at)
         {
             Look(at);

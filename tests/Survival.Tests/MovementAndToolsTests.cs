@@ -33,6 +33,7 @@ namespace Survival.Tests
             Run(1);
             Assert.InRange(player.transform.eulerAngles.y, 10f, 90f);
 
+            PassOnboarding(); // the barrier round the new player's raft goes with the "Look" step
             Walk(new Vector3(0.5f, 1.7f, 10f), 4);
             Assert.True(player.transform.position.z > 3f);
             Assert.True(player.IsSwimming());
@@ -43,27 +44,29 @@ namespace Survival.Tests
         public void ADoorSwingsOpenAsThePlayerWalksThroughAndALadderLiftsThemOutOfTheWater()
         {
             Start("Game", 30);
+            PassOnboarding();
             Resolve<AddItem>().Fire("Ladder", 1);
             Resolve<AddItem>().Fire("Door", 1);
             ToBelt("Ladder", 2);
             ToBelt("Door", 3);
+            Walk(new Vector3(0f, 1.7f, -3f), 0.1f); // a step south, off the edge of the ladder's trigger
             BeltSlot(2);
-            Build(new Vector3(1f, 0.1f, -0.5f)); // the raft's south edge
+            Build(new Vector3(-0.5f, 0.1f, 1f)); // the raft's west edge
             BeltSlot(3);
-            Build(new Vector3(1.5f, 0.1f, 0f)); // the east edge
+            Build(new Vector3(-0.5f, 0.1f, 0f)); // the west edge beside the player
             Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "Door" || c.Element == "Ladder"));
             var player = UnityEngine.Object.FindObjectOfType<Movement>();
             var door = UnityEngine.Object.FindObjectOfType<Survival.Controllers.DoorController>().transform;
 
-            Walk(new Vector3(3f, 1.7f, 0.5f), 0.5f);
-            Assert.InRange(door.localEulerAngles.y, 20f, 90.1f); // swinging open
-            Walk(new Vector3(3f, 1.7f, 0.5f), 1.5f);
+            Seconds(0.5f);
+            Assert.InRange(360f - door.localEulerAngles.y, 20f, 90.1f); // swung open beside the player
+            Walk(new Vector3(-3f, 1.7f, -0.2f), 2f);
             Seconds(1);
             Assert.True(player.IsSwimming());
             Assert.Equal(0f, door.localEulerAngles.y, 1);
 
             var y = player.transform.position.y;
-            Walk(new Vector3(1f, 1.7f, -0.5f), 1.5f); // swim to the ladder and climb
+            Walk(new Vector3(-0.5f, 1.7f, 1f), 2.5f); // swim to the ladder and climb
             Assert.True(player.transform.position.y > y + 0.5f);
         }
 
@@ -96,6 +99,14 @@ namespace Survival.Tests
             BeltSlot(4);
             Assert.True(belt.Cells[1].Selected);
             Assert.False(belt.Cells[4].Selected);
+
+            var icon = UnityEngine.Object.FindObjectsOfType<Image>().First(i => i.name == "_actionImage");
+            Resolve<AddItem>().Fire("ThatchFoundation", 1);
+            ToBelt("ThatchFoundation", 2);
+            LookAt(new Vector3(0f, 1.7f, 10f)); // level, out to sea
+            BeltSlot(2); // a buildable item: the view turns to a free spot to build it
+            Assert.True(belt.Cells[2].Selected);
+            Assert.Equal("function_icon_01", icon.sprite.name);
         }
 
         [Fact]
@@ -192,6 +203,7 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             var icon = UnityEngine.Object.FindObjectsOfType<Image>().First(i => i.name == "_actionImage");
+            PassOnboarding();
             Walk(new Vector3(0.5f, 1.7f, 10f), 2);
             Assert.Equal("icon-empty", icon.sprite.name);
 
@@ -209,7 +221,7 @@ namespace Survival.Tests
             Resolve<AddItem>().Fire("Fishingrod", 1);
             ToBelt("Fishingrod", 2);
             BeltSlot(2);
-            LookAt(UnityEngine.Object.FindObjectOfType<ResourcesId>().transform.position);
+            LookAt(UnityEngine.Object.FindObjectOfType<ResourcesId>().transform.position + Vector3.up * 0.5f); // its top
             Press();
             Seconds(1);
             Assert.Contains("RodNotEnoughDistance", messages);
@@ -299,7 +311,7 @@ namespace Survival.Tests
             Run(2);
         }
 
-        /// The first debris that drifts up, in line with the raft's middle.
+        /// The first debris that drifts up, in line with the player.
         static PickableComponent NextItem()
         {
             PickableComponent item = null;
@@ -309,7 +321,7 @@ namespace Survival.Tests
                 item = UnityEngine.Object.FindObjectsOfType<PickableComponent>().FirstOrDefault(p => p.GetComponent<FloatingItemComponent>());
             }
             var p = item.transform.position;
-            item.transform.position = new Vector3(0.5f, p.y, p.z);
+            item.transform.position = new Vector3(0f, p.y, p.z);
             return item;
         }
 

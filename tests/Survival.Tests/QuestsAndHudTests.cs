@@ -44,16 +44,37 @@ namespace Survival.Tests
             Assert.Single(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ColliderBarrier");
 
             var hud = Find<UIHudControlsPanel>();
+            var player = Find<Movement>();
             hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
+            hud.MoveTouchpad.OnDrag(new PointerEventData(null) {position = new Vector2(0, 80)}); // full stick ahead
             Seconds(2.5f);
             Assert.False(Hint("Move"));
             Assert.True(Hint("Look"));
+            Assert.True(player.transform.position.z > 0.5f);
+            Assert.False(player.IsSwimming()); // the barrier keeps the new player aboard
 
             hud.LookTouchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(10, 0)});
             Seconds(7);
+            hud.LookTouchpad.OnEndDrag(new PointerEventData(null));
             Assert.False(Hint("Look"));
             Assert.True(Hint("HookDrop"));
             Assert.DoesNotContain(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ColliderBarrier");
+
+            var action = Field<UISimpleButton>(hud, "_actionButton");
+            action.OnPointerDown(new PointerEventData(null)); // throws the hook
+            Run(20);
+            action.OnPointerUp(null);
+            Seconds(1.5f);
+            Assert.False(Hint("HookDrop"));
+            Assert.True(Hint("HookPull"));
+            Seconds(4.5f);
+            Assert.False(Hint("HookPull"));
+            Assert.False(UITutorialView.IsStart);
+
+            hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
+            hud.MoveTouchpad.OnDrag(new PointerEventData(null) {position = new Vector2(0, -80)}); // back off the raft
+            Seconds(1.5f);
+            Assert.True(player.IsSwimming()); // walked off the raft
 
             Restart("Game", 30);
             Assert.False(UITutorialView.IsStart);

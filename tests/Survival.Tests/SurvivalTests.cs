@@ -246,6 +246,7 @@ namespace Survival.Tests
             Assert.Equal(1, statistics.Get("shark.event"));
             Assert.Contains(Field<System.Collections.Generic.List<Markers.Models.Marker>>(Find<Markers.UIHudMarkerView>(), "_markers"), m => m.Uid == "shark");
 
+            PassOnboarding();
             var shark = Resolve<Survival.Ai.Shark>();
             LookAt(shark.transform.position);
             Press();
