@@ -91,8 +91,8 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             Hold("Chest");
-            Build(Vector3.zero);
-            Open(Vector3.zero);
+            Build(Vector3.right);                             // the start foundation beside the player
+            Open(Vector3.right);
             var chest = View<UIChestPanel>();
             Assert.True(chest.gameObject.activeInHierarchy);
             Drag(Field<UIDragContainerDisplay>(View<UIInventoryPanel>(), "_inventory"), 0, Field<UIDragContainerDisplay>(chest, "_inventory"), 0);
@@ -103,7 +103,7 @@ namespace Survival.Tests
             Close();
 
             Restart("Game", 30);
-            Open(Vector3.zero);
+            Open(Vector3.right);
             instance = Resolve<Survival.Controllers.StationManager>().Current;
             Assert.Equal("Plank", instance.StorageInput.Cells[0].Thing.Uid.Uid);
             Assert.Equal(1, instance.Data.First(d => d.Key == "Cell1").Value);
@@ -114,9 +114,9 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             Hold("Bonfire");
-            Build(Vector3.zero);
+            Build(Vector3.right);
             Resolve<AddItem>().Fire("FishFresh", 1);
-            Open(Vector3.zero);
+            Open(Vector3.right);
             var panel = View<UIManufacturePanel>();
             Assert.True(panel.gameObject.activeInHierarchy);
             Click(Field<UnityEngine.UI.GridLayoutGroup>(panel, "_gridReciepts").GetComponentInChildren<UISimpleButton>());   // fish
@@ -170,8 +170,8 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             Hold("RainCatcher");
-            Build(Vector3.zero);
-            Open(Vector3.zero);
+            Build(Vector3.right);
+            Open(Vector3.right);
             Seconds(2);
             var station = Resolve<Survival.Controllers.StationManager>().Current;
             Assert.Null(station.StorageOutput.Cells[0].Thing);
@@ -190,9 +190,9 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             Hold("ChristmasTree");
-            Build(Vector3.zero);
+            Build(Vector3.right);
             Resolve<AddItem>().Fire("ChristmasToy", 3);
-            Open(Vector3.zero);
+            Open(Vector3.right);
             var panel = View<UIChristmasPanel>();
             var backpack = Field<UIDragContainerDisplay>(View<UIInventoryPanel>(), "_inventory");
             var toys = Field<UIDragItemCell[]>(Field<System.Collections.IDictionary>(panel, "_containers")["Input"], "Cells");
@@ -314,7 +314,7 @@ namespace Survival.Tests
             Assert.Equal(0, Count("Bonfire"));
 
             Hold("ThatchFoundation");
-            Build(Vector3.zero);                              // taken
+            Build(Vector3.right);                             // taken
             Assert.Equal(1, Count("ThatchFoundation"));
             Assert.Equal(4, Foundations().Length);
         }

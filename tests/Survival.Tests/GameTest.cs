@@ -12,6 +12,7 @@ using Survival.Views.Panels;
 using Survival.Views.UIView;
 using Survival.Widgets;
 using Survival.Widgets.UI.Button;
+using Tutorial;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -62,6 +63,26 @@ namespace Survival.Tests
 
         protected static T Field<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+
+        /// Follows the first launch's Move and Look hints: touches the stick, then turns the view until "Look" is done.
+        protected static void PassOnboarding()
+        {
+            var hud = Find<UIHudControlsPanel>();
+            hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
+            Seconds(2.1f);
+            hud.MoveTouchpad.OnPointerUp(new PointerEventData(null));
+            hud.LookTouchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(20, 0)});
+            for (var i = 0; i < 300 && Hint("Look"); i++)
+                Run(1);
+            hud.LookTouchpad.OnEndDrag(new PointerEventData(null));
+        }
+
+        /// Whether the first launch's hint `uid` shows.
+        protected static bool Hint(string uid)
+        {
+            var elements = Field<UITutorialElement[]>(Field<UITutorialView>(Find<UIHudControlsPanel>(), "_tutorialView"), "_tutorial");
+            return Field<GameObject>(elements.Single(e => e.Uid == uid), "_element").activeSelf;
+        }
 
         /// Taps the button a view holds in the field named `button`.
         protected static void Click(object view, string button) => Tap(Field<UISimpleButton>(view, button).gameObject);

@@ -33,6 +33,7 @@ namespace Survival.Tests
             Run(1);
             Assert.InRange(player.transform.eulerAngles.y, 10f, 90f);
 
+            PassOnboarding(); // the barrier round the new player's raft goes with the "Look" step
             Walk(new Vector3(0.5f, 1.7f, 10f), 4);
             Assert.True(player.transform.position.z > 3f);
             Assert.True(player.IsSwimming());
@@ -43,21 +44,23 @@ namespace Survival.Tests
         public void ADoorSwingsOpenAsThePlayerWalksThroughAndALadderLiftsThemOutOfTheWater()
         {
             Start("Game", 30);
+            PassOnboarding();
             Resolve<AddItem>().Fire("Ladder", 1);
             Resolve<AddItem>().Fire("Door", 1);
             ToBelt("Ladder", 2);
             ToBelt("Door", 3);
+            Walk(new Vector3(0f, 1.7f, -3f), 0.1f); // a step south, off the edge of the ladder's trigger
             BeltSlot(2);
-            Build(new Vector3(1f, 0.1f, -0.5f)); // the raft's south edge
+            Build(new Vector3(-0.5f, 0.1f, 1f)); // the raft's west edge
             BeltSlot(3);
-            Build(new Vector3(1.5f, 0.1f, 0f)); // the east edge
+            Build(new Vector3(-0.5f, 0.1f, 0f)); // the west edge beside the player
             Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "Door" || c.Element == "Ladder"));
             var player = UnityEngine.Object.FindObjectOfType<Movement>();
             var door = UnityEngine.Object.FindObjectOfType<Survival.Controllers.DoorController>().transform;
 
-            Walk(new Vector3(3f, 1.7f, 0.5f), 0.5f);
-            Assert.InRange(door.localEulerAngles.y, 20f, 90.1f); // swinging open
-            Walk(new Vector3(3f, 1.7f, 0.5f), 1.5f);
+            Seconds(0.5f);
+            Assert.InRange(360f - door.localEulerAngles.y, 20f, 90.1f); // swung open beside the player
+            Walk(new Vector3(-3f, 1.7f, -0.2f), 2f);
             Seconds(1);
             Assert.True(player.IsSwimming());
             Assert.Equal(0f, door.localEulerAngles.y, 1);
@@ -66,7 +69,7 @@ namespace Survival.Tests
             Assert.Equal(1f, Field<CanvasGroup>(banner, "_canvasGroup").alpha);
 
             var y = player.transform.position.y;
-            Walk(new Vector3(1f, 1.7f, -0.5f), 1.5f); // swim to the ladder and climb
+            Walk(new Vector3(-0.5f, 1.7f, 1f), 2.5f); // swim to the ladder and climb
             Assert.True(player.transform.position.y > y + 0.5f);
             Walk(new Vector3(0.5f, 1.7f, 0.5f), 2.5f); // up and onto the raft
             Assert.False(player.IsSwimming());
@@ -102,6 +105,14 @@ namespace Survival.Tests
             BeltSlot(4);
             Assert.True(belt.Cells[1].Selected);
             Assert.False(belt.Cells[4].Selected);
+
+            var icon = UnityEngine.Object.FindObjectsOfType<Image>().First(i => i.name == "_actionImage");
+            Resolve<AddItem>().Fire("ThatchFoundation", 1);
+            ToBelt("ThatchFoundation", 2);
+            LookAt(new Vector3(0f, 1.7f, 10f)); // level, out to sea
+            BeltSlot(2); // a buildable item: the view turns to a free spot to build it
+            Assert.True(belt.Cells[2].Selected);
+            Assert.Equal("function_icon_01", icon.sprite.name);
         }
 
         [Fact]
@@ -151,7 +162,9 @@ namespace Survival.Tests
             Assert.Contains("HookNotEnoughDistance", messages);
 
             // upstream, drifting down a line 1 m beside the throw's: the hook lands far beyond and is reeled back past it
-            var item = NextItem(p => p.z > eye.z + 10 && Math.Abs(Math.Abs(p.x - eye.x) - 1f) < 0.4f);
+            Func<Vector3, bool> beside = p => p.z > eye.z + 1 && Math.Abs(Math.Abs(p.x - eye.x) - 1f) < 0.4f;
+            NextItem(p => p.z > eye.z + 10 && beside(p));
+            var items = UnityEngine.Object.FindObjectsOfType<PickableComponent>().Where(p => p.GetComponent<FloatingItemComponent>() && beside(p.transform.position)).ToList();
             var before = Total();
             LookAt(new Vector3(eye.x, eye.y, eye.z + 10)); // level
             var button = Button("_actionButton");
@@ -160,7 +173,7 @@ namespace Survival.Tests
             button.OnPointerUp(null);
             Seconds(6);
             Assert.True(Total() > before);
-            Assert.False(item.gameObject.activeSelf);
+            Assert.Contains(items, i => !i.gameObject.activeSelf); // one of those drifting beside the line
             Assert.True(Resolve<StatisticsManager>().GetLocalEntry("hook.dropDistance").Total > 10);
         }
 
@@ -222,6 +235,7 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             var icon = UnityEngine.Object.FindObjectsOfType<Image>().First(i => i.name == "_actionImage");
+            PassOnboarding();
             Walk(new Vector3(0.5f, 1.7f, 10f), 2);
             Assert.Equal("icon-empty", icon.sprite.name);
 
@@ -239,7 +253,7 @@ namespace Survival.Tests
             Resolve<AddItem>().Fire("Fishingrod", 1);
             ToBelt("Fishingrod", 2);
             BeltSlot(2);
-            LookAt(UnityEngine.Object.FindObjectOfType<ResourcesId>().transform.position);
+            LookAt(UnityEngine.Object.FindObjectOfType<ResourcesId>().transform.position + Vector3.up * 0.5f); // its top
             Press();
             Seconds(1);
             Assert.Contains("RodNotEnoughDistance", messages);

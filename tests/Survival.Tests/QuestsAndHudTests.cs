@@ -45,16 +45,37 @@ namespace Survival.Tests
             Assert.Single(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ColliderBarrier");
 
             var hud = Find<UIHudControlsPanel>();
+            var player = Find<Movement>();
             hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
+            hud.MoveTouchpad.OnDrag(new PointerEventData(null) {position = new Vector2(0, 80)}); // full stick ahead
             Seconds(2.5f);
             Assert.False(Hint("Move"));
             Assert.True(Hint("Look"));
+            Assert.True(player.transform.position.z > 0.5f);
+            Assert.False(player.IsSwimming()); // the barrier keeps the new player aboard
 
             hud.LookTouchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(10, 0)});
             Seconds(7);
+            hud.LookTouchpad.OnEndDrag(new PointerEventData(null));
             Assert.False(Hint("Look"));
             Assert.True(Hint("HookDrop"));
             Assert.DoesNotContain(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ColliderBarrier");
+
+            var action = Field<UISimpleButton>(hud, "_actionButton");
+            action.OnPointerDown(new PointerEventData(null)); // throws the hook
+            Run(20);
+            action.OnPointerUp(null);
+            Seconds(1.5f);
+            Assert.False(Hint("HookDrop"));
+            Assert.True(Hint("HookPull"));
+            Seconds(4.5f);
+            Assert.False(Hint("HookPull"));
+            Assert.False(UITutorialView.IsStart);
+
+            hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
+            hud.MoveTouchpad.OnDrag(new PointerEventData(null) {position = new Vector2(0, -80)}); // back off the raft
+            Seconds(1.5f);
+            Assert.True(player.IsSwimming()); // walked off the raft
 
             Restart("Game", 30);
             Assert.False(UITutorialView.IsStart);
@@ -340,24 +361,6 @@ namespace Survival.Tests
             Run(2);
             Assert.False(settings.gameObject.activeSelf);
             Assert.Contains("\"Volume\":0.5", Resolve<IDataService>().GetString("Settings.All"));
-        }
-
-        void PassOnboarding()
-        {
-            var hud = Find<UIHudControlsPanel>();
-            hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
-            Seconds(2.1f);
-            hud.MoveTouchpad.OnPointerUp(new PointerEventData(null));
-            hud.LookTouchpad.OnDrag(new PointerEventData(null) {delta = new Vector2(20, 0)});
-            for (var i = 0; i < 300 && Hint("Look"); i++)
-                Run(1);
-            hud.LookTouchpad.OnEndDrag(new PointerEventData(null));
-        }
-
-        static bool Hint(string uid)
-        {
-            var elements = Field<UITutorialElement[]>(Field<UITutorialView>(Find<UIHudControlsPanel>(), "_tutorialView"), "_tutorial");
-            return Field<GameObject>(elements.Single(e => e.Uid == uid), "_element").activeSelf;
         }
 
         static InteractableComponent Highlight(string uid) =>
