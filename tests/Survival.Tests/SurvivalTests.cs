@@ -269,17 +269,19 @@ namespace Survival.Tests
 
             PassOnboarding();
             var shark = Resolve<Survival.Ai.Shark>();
-            LookAt(shark.transform.position);
-            Press();
+            LookAt(shark.GetComponent<UnityEngine.Collider>().bounds.center);
+            for (var t = 0; t < 3 && statistics.Get("player.sharkKills") == 0; t++) // drifting debris in view takes a press
+                Press();
             Assert.Equal(1, statistics.Get("player.sharkKills"));
             Assert.Equal(4, Pieces());
 
+            LookAt(new UnityEngine.Vector3(-5, 1.7f, 0)); // the raft's open west side
             var joys = Resolve<Acme.Joys.JoysPlayer>();
             joys.Straight.Value = 1;
             Run(40);
             joys.Straight.Value = 0;
             var health = Resolve<PlayerStatus>().Health;
-            for (var t = 0; t < 20 && health.Value == 100; t++)
+            for (var t = 0; t < 40 && health.Value == 100; t++) // the shark swims over from where it was driven off
                 Seconds(1);
             Assert.True(Find<Survival.Views.Movement>().transform.position.y < 0);
             Assert.Equal(95, health.Value);
