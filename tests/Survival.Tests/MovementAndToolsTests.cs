@@ -120,12 +120,13 @@ namespace Survival.Tests
         {
             Start("Game", 30);
             var item = NextItem();
+            var taken = Taken(Floating(p => (p - item.transform.position).magnitude < 1.5f)); // one of these may stand in front
             var before = Total();
             LookAt(item.transform.position);
             Press();
             Run(2);
             Assert.True(Total() > before);
-            Assert.False(item.gameObject.activeSelf);
+            Assert.True(taken() > 0);
             Assert.True(Resolve<StatisticsManager>().GetLocalEntry("resource.collected.all").Total > 0);
         }
 
@@ -164,7 +165,7 @@ namespace Survival.Tests
             // upstream, drifting down a line 1 m beside the throw's: the hook lands far beyond and is reeled back past it
             Func<Vector3, bool> beside = p => p.z > eye.z + 1 && Math.Abs(Math.Abs(p.x - eye.x) - 1f) < 0.4f;
             NextItem(p => p.z > eye.z + 10 && beside(p));
-            var items = UnityEngine.Object.FindObjectsOfType<PickableComponent>().Where(p => p.GetComponent<FloatingItemComponent>() && beside(p.transform.position)).ToList();
+            var taken = Taken(Floating(beside));
             var before = Total();
             LookAt(new Vector3(eye.x, eye.y, eye.z + 10)); // level
             var button = Button("_actionButton");
@@ -173,7 +174,7 @@ namespace Survival.Tests
             button.OnPointerUp(null);
             Seconds(6);
             Assert.True(Total() > before);
-            Assert.Contains(items, i => !i.gameObject.activeSelf); // one of those drifting beside the line
+            Assert.True(taken() > 0);
             Assert.True(Resolve<StatisticsManager>().GetLocalEntry("hook.dropDistance").Total > 10);
         }
 
@@ -310,6 +311,18 @@ namespace Survival.Tests
             Run(1);
         }
 
+        static PickableComponent[] Floating(Func<Vector3, bool> where) => UnityEngine.Object.FindObjectsOfType<PickableComponent>()
+            .Where(p => p.GetComponent<FloatingItemComponent>() && where(p.transform.position)).ToArray();
+
+        /// Counts the items that leave the water (picked up or reeled in) from now on; the pool may float one out again at once.
+        static Func<int> Taken(PickableComponent[] items)
+        {
+            var taken = 0;
+            foreach (var item in items)
+                item.OnDestroy += () => taken++;
+            return () => taken;
+        }
+
         /// The first debris that drifts by itself to where `near` holds (by default within the player's reach).
         static PickableComponent NextItem(Func<Vector3, bool> near = null)
         {
@@ -319,7 +332,7 @@ namespace Survival.Tests
             for (var i = 0; i < 600 && item == null; i++)
             {
                 Run(10);
-                item = UnityEngine.Object.FindObjectsOfType<PickableComponent>().FirstOrDefault(p => p.GetComponent<FloatingItemComponent>() && near(p.transform.position));
+                item = Floating(near).FirstOrDefault();
             }
             return item;
         }
