@@ -105,24 +105,23 @@ namespace Survival.Tests
         }
 
         /// Presses and lets go of the action button.
-        protected static void Press()
-        {
-            var button = Field<UISimpleButton>(Find<UIHudControlsPanel>(), "_actionButton");
-            button.OnPointerDown(new PointerEventData(null));
-            Run(1);
-            button.OnPointerUp(null);
-            Run(5);
-        }
+        protected static void Press() => HoldAction(1, 5);
 
         /// Looks at the spot, holds the action button and lets go.
         protected static void Build(Vector3 at)
         {
             LookAt(at);
+            HoldAction(3, 3);
+        }
+
+        /// Holds the action button for `held` frames, lets go and runs `after` frames.
+        static void HoldAction(int held, int after)
+        {
             var button = Field<UISimpleButton>(Find<UIHudControlsPanel>(), "_actionButton");
             button.OnPointerDown(new PointerEventData(null));
-            Run(3);
+            Run(held);
             button.OnPointerUp(null);
-            Run(3);
+            Run(after);
         }
 
         /// Taps the belt slot on the HUD.
