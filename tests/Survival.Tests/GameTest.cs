@@ -87,11 +87,12 @@ namespace Survival.Tests
         /// Taps the button a view holds in the field named `button`.
         protected static void Click(object view, string button) => Tap(Field<UISimpleButton>(view, button).gameObject);
 
-        /// A tap as Unity's event system sends it: down, up, then click, each to every enabled handler on the object in component order.
-        protected static void Tap(GameObject target)
+        /// A tap (at the object, or `at`) as Unity's event system sends it: down, up, then click, each to every enabled handler on the object in component order.
+        protected static void Tap(GameObject target, Vector3? at = null)
         {
             var handlers = target.GetComponents<Component>().Where(c => !(c is Behaviour b) || b.isActiveAndEnabled).ToArray();
-            var tap = new PointerEventData(EventSystem.current) {position = target.transform.position, pressPosition = target.transform.position};
+            Input.mousePosition = at ?? target.transform.position;
+            var tap = new PointerEventData(EventSystem.current) {position = Input.mousePosition, pressPosition = Input.mousePosition};
             foreach (var h in handlers.OfType<IPointerDownHandler>()) h.OnPointerDown(tap);
             foreach (var h in handlers.OfType<IPointerUpHandler>()) h.OnPointerUp(tap);
             foreach (var h in handlers.OfType<IPointerClickHandler>()) h.OnPointerClick(tap);

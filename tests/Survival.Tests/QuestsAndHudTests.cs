@@ -235,16 +235,23 @@ namespace Survival.Tests
             Start("Game", 30);
             PassOnboarding();
             Seconds(4.2f);
-            var quest = Object.FindObjectsOfType<QuestDescription>(true).Single();
-            var link = Resolve<LinkObjectDescription>();
-            link.Show("Description.Plank", quest);
+            Resolve<StatisticsAdd>().Fire("resource.collected.all", 1);
+            Seconds(4.5f);
+            var quest = Object.FindObjectsOfType<QuestDescription>(true).Single(); // the new quest's tooltip shows by itself
+            Assert.Equal("Fishing rod", Field<Text>(quest, "_title").text);
+            TapLink(quest, "make a");
             Run(2);
-            var item = Object.FindObjectsOfType<LinkDescription>(true).Single();
-            Assert.True(item.gameObject.activeSelf);
-            Assert.Equal("Plank", Field<Text>(item, "_title").text);
+            Assert.True(quest.gameObject.activeSelf);
+            Assert.Null(Find<UICraftingView>());
+            TapLink(quest, "fishing rod");
+            Run(2);
+            Assert.True(Find<UICraftingView>().gameObject.activeSelf);
+            Assert.Equal("Fishing rod", Field<Text>(Find<UICraftInfoPanel>(), "_caption").text);
+            Click(Find<UICraftingView>(), "_close");
+            Run(2);
 
             var leaf = Describe("Leaf");
-            TapLink(leaf, "Craft.Rope");
+            TapLink(leaf, "ropes");
             Run(2);
             Assert.False(leaf.gameObject.activeSelf);
             Assert.True(Find<UICraftingView>().gameObject.activeSelf);
@@ -262,12 +269,15 @@ namespace Survival.Tests
             return Object.FindObjectsOfType<SimpleDescription>(true).Single();
         }
 
-        /// What a tap on the link `id` in a popup's text does once the text's layout finds the link under the finger.
-        static void TapLink(BaseDescription popup, string id)
+        /// A tap on the middle of `words` in a popup's text, where the text stand-in lays its characters in one row.
+        static void TapLink(BaseDescription popup, string words)
         {
-            var text = popup.GetComponentInChildren<LinkComponent>();
-            var link = Field<TMPro.TMP_Text>(text, "_tmpText").textInfo.linkInfo.Single(l => l.GetLinkID() == id);
-            Resolve<LinkObjectDescription>().Show(link.GetLinkID(), Field<BaseDescription>(text, "_description"));
+            var text = Field<TMPro.TMP_Text>(popup.GetComponentInChildren<LinkComponent>(), "_tmpText");
+            var visible = System.Text.RegularExpressions.Regex.Replace(text.text, "<[^>]*>", "");
+            var corners = new Vector3[4];
+            text.rectTransform.GetWorldCorners(corners);
+            var x = corners[0].x + (visible.IndexOf(words) + words.Length / 2f) / visible.Length * (corners[2].x - corners[0].x);
+            Tap(text.gameObject, new Vector3(x, (corners[0].y + corners[2].y) / 2));
         }
 
         [Fact]
