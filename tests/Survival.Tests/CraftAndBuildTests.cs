@@ -301,8 +301,9 @@ namespace Survival.Tests
             Build(new Vector3(2.5f, 0, 0));                   // in open water
             Assert.Equal(1, Count("ThatchWall"));
             Assert.DoesNotContain(Container.ResolveId<IStorage>("belt").Cells, c => c.Selected);
-            BeltSlot(4);
-            Build(new Vector3(1.5f, 0, 0));                   // on the raft's edge
+            Walk(new Vector3(5f, 1.7f, 0f), 0.33f);           // to the seam of two start foundations
+            BeltSlot(4);                                      // the view turns to a free wall spot
+            Press();
             Assert.Equal(0, Count("ThatchWall"));
             Assert.Contains(Object.FindObjectsOfType<ConstructionInstance>(), c => c.Element == "ThatchWall");
 

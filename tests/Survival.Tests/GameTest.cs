@@ -105,6 +105,18 @@ namespace Survival.Tests
             Run(3);
         }
 
+        /// Turns toward the point and pushes the stick forward for the seconds.
+        protected static void Walk(Vector3 toward, float seconds)
+        {
+            Resolve<PlayerLookAt>().Fire(toward);
+            var stick = Find<Acme.Joys.UIStick>();
+            stick.OnPointerDown(new PointerEventData(null));
+            stick.OnDrag(new PointerEventData(null) {position = new Vector2(0, 80)});
+            Seconds(seconds);
+            stick.OnPointerUp(null);
+            Run(1);
+        }
+
         /// Presses and lets go of the action button.
         protected static void Press() => HoldAction(1, 5);
 

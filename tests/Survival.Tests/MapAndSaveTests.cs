@@ -78,6 +78,8 @@ namespace Survival.Tests
             Assert.Equal(hunger, Resolve<Survival.Models.PlayerStatus>().Hunger.Value, 0.5f);
             Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<Construct.Model.ConstructionInstance>().Count(c => c.Element == "ThatchFoundation"));
             Assert.Equal(2, Resolve<StatisticsManager>().Get("player.gameLaunch"));
+            Walk(new Vector3(-5f, 1.7f, 0f), 2); // the first launch's barrier went with it, though its Look step was never done
+            Assert.True(Find<Movement>().IsSwimming());
 
             EngineLoop.Reset(); // the app quits; the next process is the host itself
             var host = Process.Start(new ProcessStartInfo("dotnet", $"\"{typeof(Host.Game).Assembly.Location}\" Game 30")

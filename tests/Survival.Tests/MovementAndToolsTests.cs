@@ -34,10 +34,15 @@ namespace Survival.Tests
             Assert.InRange(player.transform.eulerAngles.y, 10f, 90f);
 
             PassOnboarding(); // the barrier round the new player's raft goes with the "Look" step
-            Walk(new Vector3(0.5f, 1.7f, 10f), 4);
-            Assert.True(player.transform.position.z > 3f);
+            Walk(new Vector3(-10f, 1.7f, 0.5f), 4);
+            Assert.True(player.transform.position.x < -3f);
             Assert.True(player.IsSwimming());
+            Assert.True(player.transform.position.y < 0); // pushing on out at sea finds nothing to climb
             Assert.True(Resolve<StatisticsManager>().GetLocalEntry("player.swimDistance").Total > 1);
+
+            Walk(new Vector3(0.5f, 1.7f, 0.5f), 4); // back into the raft's west edge: the swimmer climbs aboard
+            Assert.False(player.IsSwimming());
+            Assert.Equal(1.1f, player.transform.position.y, 1);
         }
 
         [Fact]
@@ -297,18 +302,6 @@ namespace Survival.Tests
                 Press();
                 Run(8);
             }
-        }
-
-        /// Turns toward the point and pushes the stick forward for the seconds.
-        static void Walk(Vector3 toward, float seconds)
-        {
-            Resolve<PlayerLookAt>().Fire(toward);
-            var stick = UnityEngine.Object.FindObjectOfType<UIStick>();
-            stick.OnPointerDown(new PointerEventData(null));
-            stick.OnDrag(new PointerEventData(null) {position = new Vector2(0, 80)});
-            Seconds(seconds);
-            stick.OnPointerUp(null);
-            Run(1);
         }
 
         static PickableComponent[] Floating(Func<Vector3, bool> where) => UnityEngine.Object.FindObjectsOfType<PickableComponent>()

@@ -14,6 +14,7 @@ namespace Construct.Model
     {
         private const string DataKey = "Builder.Data";
         private const string TutorialKey = "Builder.Tutorial";
+        private const string Barrier = "ColliderBarrier"; // the first launch's alone: a later launch builds without it
 
         private readonly DiContainer _container;
         private readonly IDataService _dataService;
@@ -165,7 +166,7 @@ namespace Construct.Model
             }
 
             _data = new BuilderJson();
-            foreach (var section in data.Sections)
+            foreach (var section in data.Sections.Where(s => s.Element != Barrier))
             {
                 if (_constructions.FindSafe(section.Element, out var construction))
                 {

@@ -90,7 +90,7 @@ namespace Construct.Model
             var listChilds = chillds.Where(child =>
                     _building.IsEmpty(child.Position, child.Orientation) &&
                     ((child.Z == 0 && placement == Air.Ground)
-                     || _builder.HasSupport(new Section {X = child.X, Y = child.Y, Z = child.Z, Orientation = placement, Angle = 90}, type)))
+                     || _builder.HasSupport(new Section {X = child.X, Y = child.Y, Z = child.Z, Orientation = placement, Angle = (int)_coordinates.Orientation(new Location(child.X, child.Y, child.Z)).eulerAngles.y}, type)))
                 .OrderBy(child => (child.Position - _playerController.Position).sqrMagnitude);
 
             if (listChilds.Count() <= 0) return false;
