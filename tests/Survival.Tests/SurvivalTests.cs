@@ -280,6 +280,7 @@ namespace Survival.Tests
             joys.Straight.Value = 1;
             Run(40);
             joys.Straight.Value = 0;
+            Seconds(1); // a swimmer pushing off the raft's edge hops from it: he lands in the water
             var health = Resolve<PlayerStatus>().Health;
             for (var t = 0; t < 40 && health.Value == 100; t++) // the shark swims over from where it was driven off
                 Seconds(1);
