@@ -275,11 +275,7 @@ namespace Survival.Tests
             Assert.Equal(1, statistics.Get("player.sharkKills"));
             Assert.Equal(4, Pieces());
 
-            LookAt(new UnityEngine.Vector3(-5, 1.7f, 0)); // the raft's open west side
-            var joys = Resolve<Acme.Joys.JoysPlayer>();
-            joys.Straight.Value = 1;
-            Run(40);
-            joys.Straight.Value = 0;
+            Walk(new UnityEngine.Vector3(-5, 1.7f, 0), 1.33f); // off the raft's open west side
             Seconds(1); // a swimmer pushing off the raft's edge hops from it: he lands in the water
             var health = Resolve<PlayerStatus>().Health;
             for (var t = 0; t < 40 && health.Value == 100; t++) // the shark swims over from where it was driven off
