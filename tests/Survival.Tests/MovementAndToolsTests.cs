@@ -118,6 +118,13 @@ namespace Survival.Tests
             BeltSlot(2); // a buildable item: the view turns to a free spot to build it
             Assert.True(belt.Cells[2].Selected);
             Assert.Equal("function_icon_01", icon.sprite.name);
+
+            ToBelt("Plank", 3);
+            ToBelt("Leaf", 4);
+            Craft("Rope", "Rope", "Rope"); // the belt's leaves are used up and the ropes go to the backpack: no slot stays selected
+            Assert.DoesNotContain(belt.Cells, c => c.Selected);
+            BeltSlot(4); // the emptied slot then takes the first item
+            Assert.True(belt.Cells[0].Selected);
         }
 
         [Fact]

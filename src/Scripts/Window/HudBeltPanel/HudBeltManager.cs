@@ -137,8 +137,8 @@ namespace Survival.Windows.Panels
         {
             if (index != -1 && _belt.Storage.Cells[index].Thing == null)
             {
-                var currentCell = _belt.Storage.Cells[_itemSelected];
-                if (currentCell.Thing != null)
+                var currentCell = _itemSelected == -1 ? null : _belt.Storage.Cells[_itemSelected];
+                if (currentCell?.Thing != null)
                 {
                     if (currentCell.Thing.Kind != ThingClass.Build) return;
                     Select(index);
