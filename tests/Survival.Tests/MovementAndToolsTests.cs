@@ -214,6 +214,16 @@ namespace Survival.Tests
             Press();
             Seconds(4);
             Assert.Equal(1, InBackpack("FishFresh"));
+
+            Press(); // the circle closes and waits before it shrinks again: a tap then ends the fishing for good
+            for (var i = 0; i < 90 && Find<Survival.Controllers.UIFishingBobber>() == null; i++)
+                Run(1);
+            var circle = Field<Image>(Find<Survival.Controllers.UIFishingBobber>(), "_uiSprite").transform;
+            for (var last = Vector3.zero; circle.localScale != last; Run(1))
+                last = circle.localScale;
+            Press();
+            Seconds(4);
+            Assert.Equal(Vector3.one, circle.localScale);
         }
 
         [Fact]

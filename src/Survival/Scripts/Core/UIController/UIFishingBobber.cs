@@ -115,14 +115,14 @@ namespace Survival.Controllers
                     DOVirtual.DelayedCall(2.5f, () =>
                     {
                         StartAnimate();
-                    });
+                    }).SetTarget(Touch);
                 }
                 else
                 {
                      DOVirtual.DelayedCall(0.5f, () =>
                      {
                          StartAnimate();
-                     });
+                     }).SetTarget(Touch);
                 }
             });
         }
