@@ -55,6 +55,24 @@ namespace Markers
             }
         }
 
+        private void OnEnable()
+        {
+            if (_updateTree)
+            {
+                UpdateTree();
+                _updateTree = false;
+            }
+        }
+
+        private void OnDisable()
+        {
+            if (_routineWaitUpdate != null)
+            {
+                _routineWaitUpdate = null;
+                _updateTree = true;
+            }
+        }
+
         public void OnCreate(Marker marker)
         {
             var obj = Instantiate(_marker, transform, false);
@@ -91,7 +109,11 @@ namespace Markers
             _markers.Remove(marker);
             _objects[marker.Uid].Destroy();
             _objects.Remove(marker.Uid);
-            if (_routineWaitUpdate == null)
+            if (!gameObject.activeInHierarchy)
+            {
+                _updateTree = true;
+            }
+            else if (_routineWaitUpdate == null)
             {
                 _routineWaitUpdate = StartCoroutine(UpdateInteractableTree());
             }
@@ -163,7 +185,7 @@ namespace Markers
             {
                 _uiDirection = (_vector3 - _uiPointer.UiPosition);
                 _uiDirection.z = 0;
-                _vectorLenght = _uiDirection.sqrMagnitude > _circleRad ? 1 : _circleRad / _uiDirection.sqrMagnitude;
+                _vectorLenght = _uiDirection.sqrMagnitude > _circleRad ? 1 : Mathf.Sqrt(_circleRad / _uiDirection.sqrMagnitude);
                 _vector3 = _uiPointer.UiPosition - _uiDirection * (_vectorLenght);
                 _vector3 = UiPointer.ClampVector(_vector3, _vector3Min, _vector3Max);
                 _objects[marker.Uid].Activate();
