@@ -52,7 +52,7 @@ namespace Installers
         
         private void EnterTo<T>() where T : IWindowManager
         {
-            Container.Bind<IWindowManager>().To<T>().WhenInjectedInto<CodePoint<T>>();
+            Container.Bind<IWindowManager>().To<T>().AsSingle().WhenInjectedInto<CodePoint<T>>();
             Container.BindInterfacesAndSelfTo<CodePoint<T>>().AsSingle().NonLazy();
         }
     }

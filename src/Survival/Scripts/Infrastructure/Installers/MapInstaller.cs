@@ -104,7 +104,7 @@ namespace Installers
 
         private void EnterTo<T>() where T : IWindowManager, IOpen<string>
         {
-            Container.Bind<IWindowManager>().To<T>().WhenInjectedInto<StringCodePoint<T>>();
+            Container.Bind<IWindowManager>().To<T>().AsSingle().WhenInjectedInto<StringCodePoint<T>>();
             Container.BindInterfacesAndSelfTo<StringCodePoint<T>>().AsSingle().NonLazy();
         }
         
