@@ -27,16 +27,16 @@ namespace Statistics.Models
         {
             Clear();
 
-            for (var i = 0; i < _keys.Count; i++)
-            {
-                this[_keys[i]] = _values[i];
-            }
-
             if (_keys.Count != _values.Count)
             {
                 throw new Exception(string.Format(
                     "there are {0} keys and {1} values after deserialization. Make sure that both key and value types are serializable.",
                     _keys.Count, _values.Count));
+            }
+
+            for (var i = 0; i < _keys.Count; i++)
+            {
+                this[_keys[i]] = _values[i];
             }
 
             _keys.Clear();
