@@ -31,6 +31,7 @@ namespace Quests.Conditions
                     {
                         _received[i].Amount = 0;
                         _received.RemoveAt(i);
+                        i--;
                     }
                 }
             }
