@@ -25,6 +25,7 @@ namespace Quests
         {
             Key = entry.K;
             Value = entry.V;
+            IsAnalized = entry.A;
         }
     }
 }
