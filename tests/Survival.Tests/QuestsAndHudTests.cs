@@ -118,6 +118,23 @@ namespace Survival.Tests
             Assert.Empty(Resolve<QuestManager>().Started);
             Assert.Equal(rope + 1, stack.Count(new Things.Models.ThingType("Rope")));
             Assert.Equal(30, Resolve<PlayerManager>().GetPlayerJson().CurrentExpirience);
+
+            Resolve<QuestAwake>().Fire("Tutorial14"); // met while the open backpack hides the quest: it finishes once and is done when the backpack closes
+            Run(2);
+            Click(Find<UIHudControlsPanel>(), "_backpackButton");
+            Run(2);
+            var log = Log(() =>
+            {
+                Resolve<AddItem>().Fire("Plank", 1);
+                Run(2);
+                Resolve<AddItem>().Fire("Plank", 1);
+                Run(2);
+            });
+            Assert.Single(log.Split('\n'), l => l.Contains("[QuestManager] Finish"));
+            Click(Find<UIBackpackView>(), "_close");
+            Run(2);
+            Assert.Empty(Resolve<QuestManager>().Started);
+            Assert.Equal(rope + 2, stack.Count(new Things.Models.ThingType("Rope")));
         }
 
         [Fact]

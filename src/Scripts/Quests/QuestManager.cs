@@ -119,7 +119,7 @@ namespace Quests
             var finish = new List<string>();
             foreach (var entryQuest in _quests)
             {
-                if (!IsComplete(entryQuest))
+                if (entryQuest.State == QuestState.Finished || !IsComplete(entryQuest))
                     continue;
                 foreach (var condition in entryQuest.Conditions)
                 {
