@@ -135,6 +135,7 @@ namespace Survival.Tests
             Run(2);
             Assert.Equal("Game", Scene);
             var hud = Find<UIHudControlsPanel>();
+            var left = Resolve<SaveGameManager>();
             Click(hud, "_mapButton");
             Run(2);
             Assert.Equal("Game", Scene);
@@ -153,6 +154,8 @@ namespace Survival.Tests
             Run(2);
             Assert.Equal("Game", Scene);
             Assert.False(Resolve<PlayerManager>().IsNewPlayer);
+            var quit = (Action)typeof(Installers.SurvivalInstaller).GetField("OnQuit", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.DoesNotContain(left, quit.GetInvocationList().Select(d => d.Target)); // the left raft's save no longer runs when the app quits
         }
 
         [Fact]

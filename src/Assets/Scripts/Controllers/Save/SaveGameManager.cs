@@ -98,6 +98,8 @@ namespace Survival.Controllers
         private void Dispose()
         {
             Save();
+            this._tutorial.OnDoneTutorial -= TutorialOnDone;
+            SurvivalInstaller.OnQuit -= SurvivalInstallerOnOnQuit;
             _unLoadLevel.Unlisten(Dispose);
         }
 
@@ -165,6 +167,8 @@ namespace Survival.Controllers
             _playerJson.HealthStep = _stats.First(x => x.Uid == "Health").CurrentAlertStep;
             _playerJson.HungerStep = _stats.First(x => x.Uid == "Hunger").CurrentAlertStep;
             _playerJson.ThirstStep = _stats.First(x => x.Uid == "Thirst").CurrentAlertStep;
+            _playerJson.CurrentWorldTime = _worldTime.Value;
+            _playerJson.TotalPlayerTime = _totalPlayerTime.Value;
             
             _playerManager.Save();
             _sharkManager.Save();
