@@ -246,8 +246,15 @@ namespace Survival.Tests
         public void PushesAreCancelledAndScheduledUnderTheirIds()
         {
             PlayedOnce();
+            var settings = Resolve<LocalPushManager.Settings>();
+            bool Prime(DateTime t) => t.Hour >= settings.MinHour && t.Hour <= settings.MaxHour;
+            var first = DateTime.UtcNow.AddHours(settings.FirstPushTime);
+            var shift = ((Prime(first) ? 3 : 15) - first.Hour + 36) % 24 - 12; // the player's clock puts the first push on the other side of the prime time than UTC does
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", $"Etc/GMT{(shift > 0 ? "-" : "+")}{Math.Abs(shift)}");
+            TimeZoneInfo.ClearCachedData();
             EventData expedition = null;
-            var now = DateTime.UtcNow;
+            var now = DateTime.Now;
             var log = Log(() =>
             {
                 Restart("Map", 30);
@@ -258,9 +265,9 @@ namespace Survival.Tests
             });
             var calls = log.Split('\n').Where(l => l.StartsWith("[AndroidBridge] "))
                 .Select(l => l.Substring(16).Split(' ', 2)).Select(c => (c[0], int.Parse(c[1].Split(',')[0]))).ToList();
-            var settings = Resolve<LocalPushManager.Settings>();
-            bool Prime(DateTime t) => t.Hour >= settings.MinHour && t.Hour <= settings.MaxHour;
             var minutes = (int)(new DateTime().AddSeconds(expedition.EndTime) - DateTime.Now).TotalMinutes;
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
 
             Assert.All(calls, c => Assert.InRange(c.Item2, 201, 206));
             var expected = Enumerable.Range(201, 6).Select(id => ("StopPush", id)).ToList();

@@ -88,14 +88,14 @@ namespace LocalPushNotification
 
         private bool CheckPrimeTime(long delay)
         {
-            DateTime now = DateTime.UtcNow;
+            DateTime now = DateTime.Now;
 			now = now.AddMinutes(delay);
 			return now.Hour <= _settings.MaxHour & now.Hour >= _settings.MinHour;
         }
 
         private bool CheckPrimeTimeInHour(int hour)
         {
-            DateTime now = DateTime.UtcNow;
+            DateTime now = DateTime.Now;
             now = now.AddHours(hour);
             return now.Hour <= _settings.MaxHour & now.Hour >= _settings.MinHour;
         }
