@@ -235,7 +235,7 @@ namespace Survival.Windows.Panels
 	    {
 	        foreach (var cell in _instance.StorageOutput.Cells)
 	        {
-	            if (cell.Thing == null) return;
+	            if (cell.Thing == null) continue;
 	            if (!_container.IsEnoughSpace(cell.Thing.Uid, cell.Quantity)) continue;
                 _container.Put(cell.Thing.Uid, cell.Quantity);
                 cell.Reset();
@@ -365,6 +365,7 @@ namespace Survival.Windows.Panels
 
 		private void OnComplete(AdvertiseResult advertiseResult)
 		{
+			if (advertiseResult != AdvertiseResult.Complete) return;
 			_boostTime += 30;
 		    _analytics.Event("station.boost", new Dictionary<string, object>
 		    {
