@@ -126,7 +126,7 @@ namespace Survival.Windows.Panels
             foreach(var fromCell in _instance.StorageOutput.Cells)
             {
                 if(fromCell.Thing == null)
-                    return;
+                    continue;
                 if(!_container.IsEnoughSpace(fromCell.Thing.Uid, fromCell.Quantity))
                     continue;
                 _container.Put(fromCell.Thing.Uid, fromCell.Quantity);
