@@ -180,11 +180,6 @@ namespace Survival.Controllers
 				_screenState.Fire(ScreenState.Station);
 				Current = instance;
 				_transitions.Backpack.Fire(instance.Kind);
-			}
-			else
-			{
-				_screenState.Fire(ScreenState.Station);
-				_transitions.Backpack.Fire(instance.Kind);
 				_advertise.Preload(Advertise.Rv);
                 Dictionary<string, object> parameters = new Dictionary<string, object>
 				{
