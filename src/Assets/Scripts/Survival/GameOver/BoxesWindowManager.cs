@@ -112,7 +112,7 @@ namespace Survival.GameOver
         {
           case BoxKind.Free: 
           {
-            if (cells != null && cells.Cells.Count > 1) {
+            if (cells != null && cells.Cells.Count > 1 && cells.Cells.Any(f => f.U != "Hook")) {
               rndIngredient = GetRandomItemInInventory(cells);
             }
             else {
@@ -306,6 +306,7 @@ namespace Survival.GameOver
         case AdvertiseResult.Complete:
           break;
         case AdvertiseResult.NotRead:
+          _selected--;
           box.Locked();
           _view.NoInternet();
           break;
