@@ -88,13 +88,13 @@ namespace Survival.Views.Panels
                     element.transform.SetParent(_recipesContainer, false);
 
                     var interactable = element.GetComponent<InteractableComponent>();
-                    interactable.SetComponentUid(recipe.Uid);
                     _interactables.Add(interactable);
 
                     element.Deselect();
                     _recipes.Add(element);
 
                 }
+                _interactables[i].SetComponentUid(recipe.Uid);
                 _recipes[i].gameObject.SetActive(true);
                 _recipes[i].Set(_localization.Get(recipe.Uid, "Name"), recipe.Icon);
                 _recipes[i].Listen(i, _onSelect);
