@@ -110,6 +110,8 @@ namespace Survival.Windows.Panels
 		void OnComplete(Acme.Advertising.Enums.AdvertiseResult advertiseResult)
 		{
 			D.Log("Vidosik", _clicked, "is complete.", advertiseResult);
+			if (advertiseResult != Acme.Advertising.Enums.AdvertiseResult.Complete)
+				return;
 			var id = $"Cell{_clicked}";
 			_instance.Data.First(x => x.Key == id).Value = 1;
 			D.Log("VV", JsonUtility.ToJson(_instance.Data.First(x => x.Key == id)));
