@@ -225,7 +225,10 @@ namespace Survival.Windows.Panels
 			}
 
 			if (!_view.IsVideoButtonEnable(0))
+			{
 				_save.GetPlayer().Dublon +=	(int) _instance.Data.First(x => x.Key == "Dublons").Value;
+				_instance.Data.First(x => x.Key == "Dublons").Value = 0;
+			}
 
 
 			for (int i = 0; i < 2; i++)
