@@ -92,7 +92,7 @@ namespace Survival.Tests
             Start("Game", 30);
             Hold("Chest");
             Build(Vector3.right);                             // the start foundation beside the player
-            Open(Vector3.right);
+            Assert.Contains("[Analytics] player.station.open name=Chest", Log(() => Open(Vector3.right)));
             var chest = View<UIChestPanel>();
             Assert.True(chest.gameObject.activeInHierarchy);
             Drag(Field<UIDragContainerDisplay>(View<UIInventoryPanel>(), "_inventory"), 0, Field<UIDragContainerDisplay>(chest, "_inventory"), 0);
@@ -138,6 +138,7 @@ namespace Survival.Tests
             Click(Field<UISimpleButton>(panel, "_advertise")); // collect
             Assert.Equal(1, Count("FishCooked"));
             Assert.Equal(0, Count("FishFresh"));
+            Assert.Equal(1, Resolve<Statistics.StatisticsManager>().Get("interface.backpack.collectall"));
         }
 
         [Fact]
@@ -181,8 +182,10 @@ namespace Survival.Tests
             var panel = View<UIFabricPanel>();
             Click(Field<UISimpleButton>(panel, "_videoButton"));          // double
             Assert.Equal("CupFreshWaterx2", Cells(station.StorageOutput)[0]);
-            Click(Field<UISimpleButton>(panel, "_advertise"));            // collect
+            var collect = Field<UISimpleInteractableButton>(panel, "_advertise");
+            Click(collect);                                               // collect
             Assert.Equal(4, Count("CupFreshWater"));
+            Assert.Same(Field<Sprite>(collect, "mDeactiveSprite"), collect.GetComponent<UnityEngine.UI.Image>().sprite);
         }
 
         [Fact]
@@ -214,16 +217,36 @@ namespace Survival.Tests
             Click(Field<UISimpleButton>(panel, "_advertise"));                      // collect the gifts
             var won = (int)tree.Data.First(d => d.Key == "Dublons").Value;
             var gift = tree.StorageOutput.Cells[0].Thing.Uid.Uid;
-            var expected = Count(gift) + tree.StorageOutput.Cells[0].Quantity;
+            var quantity = tree.StorageOutput.Cells[0].Quantity;
             Assert.InRange(won, 50, 150);
             Assert.All(tree.StorageInput.Cells, c => Assert.Null(c.Thing));
+            for (var slot = 2; slot < 5; slot++)                                     // no room left for any gift
+            {
+                Resolve<AddItem>().Fire("Plank", 20);
+                Drag(backpack, System.Array.IndexOf(Cells("backpack"), "Plankx20"), Field<UIDragContainerDisplay>(View<UIInventoryPanel>(), "_belt"), slot);
+            }
+            foreach (var amount in new[] {20, 1})
+                foreach (var uid in Resolve<ChristmasGifts>().List.Select(t => t.Uid))
+                    while (Resolve<StackContainer>().IsEnoughSpace(new ThingType {Uid = uid}, amount))
+                        Resolve<AddItem>().Fire(uid, amount);
             Field<UISimpleButton[]>(panel, "_videoButtons")[0].OnPointerClick(null); // a video unlocks the Dublons
             Seconds(1);
             Click(Field<UISimpleButton>(panel, "_takeGiftsAndClose"));
             Run(2);
             Assert.Equal(dublons + won, Resolve<Survival.Controllers.PlayerManager>().GetPlayerJson().Dublon);
-            Assert.Equal(expected, Count(gift));
+            Assert.Equal(quantity, tree.StorageOutput.Cells[0].Quantity);           // the gift waits in the tree
             Assert.False(View<UIBackpackView>().gameObject.activeInHierarchy);
+
+            Open(Vector3.right);
+            Click(backpack, 0);
+            Click(Field<UISimpleButton>(View<UIInventoryPanel>(), "_remove"));       // room for the gift
+            var expected = Count(gift) + quantity;
+            Field<UISimpleButton[]>(panel, "_videoButtons")[0].OnPointerClick(null); // the Dublons are not paid twice
+            Seconds(1);
+            Click(Field<UISimpleButton>(panel, "_takeGiftsAndClose"));
+            Run(2);
+            Assert.Equal(dublons + won, Resolve<Survival.Controllers.PlayerManager>().GetPlayerJson().Dublon);
+            Assert.Equal(expected, Count(gift));
         }
 
         [Fact]
