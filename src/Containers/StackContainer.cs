@@ -21,7 +21,10 @@ namespace Containers.Controllers
 
             var item = _database.Get(value);
             if (item == null)
+            {
                 UnityEngine.Debug.Log($"[StackContainer] pick: {value.Uid}");
+                return false;
+            }
             var stackSize = item.StackSize;
             if (item.Stackable)
             {
@@ -64,6 +67,7 @@ namespace Containers.Controllers
                 }
             }
 
+            Storage.Fire();
             return false;
         }
 
@@ -74,7 +78,10 @@ namespace Containers.Controllers
 
             var item = _database.Get(value);
             if (item == null)
+            {
                 UnityEngine.Debug.Log($"[StackContainer] pick: {value.Uid}");
+                return false;
+            }
             var stackSize = item.StackSize;
             if (item.Stackable)
             {

@@ -118,6 +118,11 @@ namespace Survival.Tests
             Assert.Empty(Resolve<QuestManager>().Started);
             Assert.Equal(rope + 1, stack.Count(new Things.Models.ThingType("Rope")));
             Assert.Equal(30, Resolve<PlayerManager>().GetPlayerJson().CurrentExpirience);
+
+            Resolve<QuestAwake>().Fire("Tutorial20");
+            Resolve<AddItem>().Fire("Stone", 999);            // more than the backpack holds: what fits is counted
+            Run(2);
+            Assert.Empty(Resolve<QuestManager>().Started);
         }
 
         [Fact]
