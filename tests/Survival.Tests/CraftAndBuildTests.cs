@@ -163,6 +163,11 @@ namespace Survival.Tests
             Click(Field<UISimpleButton>(panel, "_advertise"));                    // collect
             Assert.Equal(expected, Total());
             Assert.All(net.StorageOutput.Cells, c => Assert.Null(c.Thing));
+
+            var drifted = collected;
+            net.Data.First(d => d.Key == "Timestamp").Value -= 3 * 90;          // three catches' time passes on the device's clock
+            Seconds(2);
+            Assert.Equal(3 + collected - drifted, net.StorageOutput.Cells.Sum(c => c.Quantity));
         }
 
         [Fact]
@@ -183,6 +188,10 @@ namespace Survival.Tests
             Assert.Equal("CupFreshWaterx2", Cells(station.StorageOutput)[0]);
             Click(Field<UISimpleButton>(panel, "_advertise"));            // collect
             Assert.Equal(4, Count("CupFreshWater"));
+
+            station.Data.First(d => d.Key == "Timestamp").Value -= 3 * 60;   // three minutes pass
+            Seconds(2);
+            Assert.Equal("CupFreshWaterx3", Cells(station.StorageOutput)[0]);
         }
 
         [Fact]

@@ -102,7 +102,7 @@ namespace Manufactures
                 }
 
                 var lack = ingredient.Item.StackSize - output.Quantity;
-                var steps = Mathf.Min(ingredient.Amount, lack);
+                var steps = lack / ingredient.Amount;
                 outputSteps[i] = steps;
             }
 
@@ -135,7 +135,7 @@ namespace Manufactures
                 var randomItemIndex = _random.Next(0, Recipe.Result.Length);
                 var ingredient = Recipe.Result[randomItemIndex];
                 var cell = GetOutputOrEmpty(ingredient.Thing.Uid);
-                var amount = count * ingredient.Amount;
+                var amount = ingredient.Amount;
                 if (cell.IsEmpty())
                 {
                     cell.Set(ingredient.Item, amount);

@@ -83,7 +83,7 @@ namespace Manufactures
                 }
 
                 var lack = ingredient.Item.StackSize - output.Quantity;
-                var steps = Mathf.Min(ingredient.Amount, lack);
+                var steps = lack / ingredient.Amount;
                 outputSteps[i] = steps;
             }
 
