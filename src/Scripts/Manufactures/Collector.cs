@@ -60,8 +60,9 @@ namespace Manufactures
                 if (portions >= steps)
                 {
                     Produce(steps);
+                    var used = steps * Recipe.Duration - (int)Progress.Value;
                     Progress.Value = 0;
-                    return steps * Recipe.Duration - (int)Progress.Value;
+                    return used;
                 }
                 else
                 {

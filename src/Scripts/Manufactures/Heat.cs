@@ -81,7 +81,7 @@ namespace Manufactures
 
             Input.Reset();
             Callories.Value = 0;
-            return delta;
+            return amount;
         }
     }
 }
