@@ -49,7 +49,7 @@ namespace Containers.Controllers
         public int FindFirstEmpty()
         {
             var max = Storage.Cells.Length;
-            var index = 0;
+            var index = -1;
             for (int i = 0; i < max; i++)
             {
                 if(Storage.Cells[i].IsEmpty())
