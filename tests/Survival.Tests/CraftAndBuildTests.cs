@@ -164,6 +164,11 @@ namespace Survival.Tests
             Click(Field<UISimpleButton>(panel, "_advertise"));                    // collect
             Assert.Equal(expected, Total());
             Assert.All(net.StorageOutput.Cells, c => Assert.Null(c.Thing));
+
+            var drifted = collected;
+            net.Data.First(d => d.Key == "Timestamp").Value -= 3 * 90;          // three catches' time passes on the device's clock
+            Seconds(2);
+            Assert.Equal(3 + collected - drifted, net.StorageOutput.Cells.Sum(c => c.Quantity));
         }
 
         [Fact]
@@ -186,6 +191,10 @@ namespace Survival.Tests
             Click(collect);                                               // collect
             Assert.Equal(4, Count("CupFreshWater"));
             Assert.Same(Field<Sprite>(collect, "mDeactiveSprite"), collect.GetComponent<UnityEngine.UI.Image>().sprite);
+
+            station.Data.First(d => d.Key == "Timestamp").Value -= 3 * 60;   // three minutes pass
+            Seconds(2);
+            Assert.Equal("CupFreshWaterx3", Cells(station.StorageOutput)[0]);
         }
 
         [Fact]

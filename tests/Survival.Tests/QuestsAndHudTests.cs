@@ -135,6 +135,10 @@ namespace Survival.Tests
             Run(2);
             Assert.Empty(Resolve<QuestManager>().Started);
             Assert.Equal(rope + 2, stack.Count(new Things.Models.ThingType("Rope")));
+            Resolve<QuestAwake>().Fire("Tutorial20");
+            Resolve<AddItem>().Fire("Stone", 999);            // more than the backpack holds: what fits is counted
+            Run(2);
+            Assert.Empty(Resolve<QuestManager>().Started);
         }
 
         [Fact]

@@ -60,8 +60,9 @@ namespace Manufactures
                 if (portions >= steps)
                 {
                     Produce(steps);
+                    var used = steps * Recipe.Duration - (int)Progress.Value;
                     Progress.Value = 0;
-                    return steps * Recipe.Duration - (int)Progress.Value;
+                    return used;
                 }
                 else
                 {
@@ -102,7 +103,7 @@ namespace Manufactures
                 }
 
                 var lack = ingredient.Item.StackSize - output.Quantity;
-                var steps = Mathf.Min(ingredient.Amount, lack);
+                var steps = lack / ingredient.Amount;
                 outputSteps[i] = steps;
             }
 
@@ -135,7 +136,7 @@ namespace Manufactures
                 var randomItemIndex = _random.Next(0, Recipe.Result.Length);
                 var ingredient = Recipe.Result[randomItemIndex];
                 var cell = GetOutputOrEmpty(ingredient.Thing.Uid);
-                var amount = count * ingredient.Amount;
+                var amount = ingredient.Amount;
                 if (cell.IsEmpty())
                 {
                     cell.Set(ingredient.Item, amount);

@@ -43,8 +43,9 @@ namespace Manufactures
                 if (portions >= steps)
                 {
                     Produce(steps);
+                    var used = steps * Recipe.Duration - (int)Progress.Value;
                     Progress.Value = 0;
-                    return steps * Recipe.Duration - (int)Progress.Value;
+                    return used;
                 }
                 else
                 {
@@ -83,7 +84,7 @@ namespace Manufactures
                 }
 
                 var lack = ingredient.Item.StackSize - output.Quantity;
-                var steps = Mathf.Min(ingredient.Amount, lack);
+                var steps = lack / ingredient.Amount;
                 outputSteps[i] = steps;
             }
 
