@@ -252,6 +252,8 @@ namespace Survival.Tests
             Assert.Equal(pieces - 1, Pieces());
             Assert.Equal(8 + 2, InBackpack("Plank"));
             Assert.Equal(1, InBackpack("Rope"));
+            LookAt(UnityEngine.Object.FindObjectOfType<Survival.Ux.ResourcesId>().transform.position); // the rock: no built piece
+            Assert.DoesNotContain("[Exception]", Log(Press));
             Restart("Game", 30);
             Assert.Equal(pieces - 1, Pieces());
         }

@@ -86,6 +86,8 @@ namespace Survival.Activities
                 if (hit.collider != null)
                 {
                     var building = GetParentObject(hit.transform).GetComponent<ConstructionInstance>();
+                    if (building == null)
+                        return;
 
                     if (_buildUid == building.Uid && _hitCount < 2)
                     {
@@ -123,13 +125,13 @@ namespace Survival.Activities
 
         private Transform GetParentObject(Transform child)
         {
-            if (child.parent.CompareTag("BuildFoundation"))
+            if (child.parent == null || child.parent.CompareTag("BuildFoundation"))
             {
                 return child;
             }
 
             var current = child;
-            while (!current.parent.CompareTag("BuildFoundation"))
+            while (current.parent != null && !current.parent.CompareTag("BuildFoundation"))
             {
                 current = current.parent;
             }
