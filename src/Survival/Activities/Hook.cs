@@ -182,7 +182,7 @@ namespace Survival.Activities
             if (_selected == null)
                 return false;
             
-            if (_selected.Thing != null && _selected.Thing.Use == ThingUse.Hook)
+            if (_selected.Thing != null && (_selected.Thing.Use == ThingUse.Hook || _selected.Thing.Use == ThingUse.MetalHook))
                 OnMiss ();
             _selected = null;
 
