@@ -37,7 +37,9 @@ namespace Survival.Controllers
 
         private void OnSpawn(GameObject instance)
         {
-            var dep = instance.GetComponent<FloatingItemComponent>() ?? instance.AddComponent<FloatingItemComponent>();
+            var dep = instance.GetComponent<FloatingItemComponent>();
+            if (dep == null)
+                dep = instance.AddComponent<FloatingItemComponent>();
             
             _items.Add(dep);
 
