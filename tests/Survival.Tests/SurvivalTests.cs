@@ -60,6 +60,15 @@ namespace Survival.Tests
             var blinking = backpack.Cells.Where((c, i) => Field<System.Collections.Generic.Dictionary<int, object>>(
                 Field<UnityEngine.Animator>(cells[i], "_anim"), "_params").TryGetValue(UnityEngine.Animator.StringToHash("Blink"), out var b) && (bool)b);
             Assert.Equal(new[] {"CupFreshWater", "Coconut"}, blinking.Select(c => c.Thing.Uid.Uid)); // what quenches thirst, the potato not
+
+            cells[Array.FindIndex(backpack.Cells, c => c.Thing?.Uid.Uid == "CupFreshWater")].OnPointerDown(null);
+            Click(Find<UIInventoryPanel>(), "_use"); // drunk back above the alert's 50
+            Click(Find<Survival.Views.UIBackpackView>(), "_close");
+            Run(2);
+            for (var t = 0; t < 150 && !alert.gameObject.activeSelf; t++)
+                UnityEngine.EngineLoop.Frame(1f);
+            Assert.True(alert.gameObject.activeSelf); // thirst falls to 50 again
+            Assert.Equal(50, thirst.Value);
         }
 
         [Fact]

@@ -72,6 +72,8 @@ namespace Survival.Models
         public void Apply(int amount)
         {
             Value = Mathf.Clamp(Value + amount, 0, _settings.Maximum);
+            if (amount > 0)
+                SetCurrentAlertStep();
         }
 
         private void SetCurrentAlertStep()
