@@ -99,7 +99,8 @@ namespace Survival.Drawers
                 transform.position = _position;
 
                 _velocity -= new Vector3(0, _gravity, 0) * Time.deltaTime;
-                transform.rotation = Quaternion.LookRotation(move);
+                if (dist > 0)
+                    transform.rotation = Quaternion.LookRotation(move);
             }
             
             else
