@@ -63,7 +63,7 @@ namespace Survival.Ux {
                     var item = _resourcesIds.Single(x => x.Uid == _instances[i].Instance);
 
                     item.Full();
-                    _instances[i].Health = resource.Health;
+                    _instances[i].Health = Math.Max(resource.Health, 1);
                 }
             }
         }
