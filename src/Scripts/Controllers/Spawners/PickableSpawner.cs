@@ -244,7 +244,7 @@ namespace Survival.Controllers
                 }
             }
 
-            return UnityEngine.Random.Range(-0.5f, 0.5f);
+            return UnityEngine.Random.Range(-0.1f, 0.1f);
         }
 	}
 }
