@@ -269,6 +269,12 @@ namespace Survival.Ai
                         ForceMove();
                     }
                 }
+
+                if (_currentElement == null)
+                {
+                    _delay = Time.time + _eventTime;
+                    _event = false;
+                }
             }
             else if (!_action && _actualSpeed == 0)
             {
