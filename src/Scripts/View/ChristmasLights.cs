@@ -10,13 +10,20 @@ public class ChristmasLights : MonoBehaviour
     
     private Material _material;
     private Vector2 _offset;
+    private Coroutine _routine;
     // Start is called before the first frame update
     private void Start()
     {
         _material = GetComponentInChildren<Renderer>().material;
         _offset = Vector2.zero;
         
-        StartCoroutine(Light());
+        _routine = StartCoroutine(Light());
+    }
+
+    private void OnEnable()
+    {
+        if (_material != null)
+            _routine = StartCoroutine(Light());
     }
 
     private IEnumerator Switch()
@@ -36,6 +43,6 @@ public class ChristmasLights : MonoBehaviour
 
     private void OnDisable()
     {
-        StopCoroutine(Light());
+        StopCoroutine(_routine);
     }
 }
