@@ -106,7 +106,7 @@ namespace Other
             
             _vector3.x = 360 * _state;
             transform.eulerAngles = _vector3;
-            if (_state > 0.55)
+            if (_state > 0.6)
             {
                 _day = DayState.Night;
             }
