@@ -94,6 +94,8 @@ namespace Quests
         private void Start(int index)
         {
             _service.SetInt("Tutorial.Await.Index", index);
+            if (_delayCall != null)
+                _delayCall.Kill();
             _delayCall = DOVirtual.DelayedCall(4f, () =>
             {
                 _questSignals.Awake.Fire(_tutorialQuests[index]);
@@ -127,7 +129,7 @@ namespace Quests
                     return;
                 }
 
-                if (!_playerManager.GetPlayerJson().IsDoneTutorial)
+                if (_playerManager.GetPlayerJson().IsDoneTutorial)
                 {
                     if (!entry.Uid.Contains(
                         "Tutorial")) {
@@ -141,6 +143,7 @@ namespace Quests
 
                 _currentQuest = 0;
                 Start(0);
+                return;
             }
 
             if (!_service.Has("Tutorial.Await.Index")) return;

@@ -112,7 +112,7 @@ namespace DefaultNamespace.Tutorial
             {
                 var direction = pickableComponent.transform.position - transform.position;
                 var ray = new Ray(transform.position,direction);
-                var hits =Physics.RaycastAll(ray); 
+                var hits =Physics.RaycastAll(ray, direction.magnitude); 
 
                 var isHit = true;
                 foreach (var rayh in hits)
@@ -144,6 +144,8 @@ namespace DefaultNamespace.Tutorial
         private void Dispose()
         {
             _unloadLevel.Unlisten(Dispose);
+            _questSignals.Awake.Unlisten(OnQuestStart);
+            _questSignals.Done.Unlisten(OnQuestDone);
         }
     }
 

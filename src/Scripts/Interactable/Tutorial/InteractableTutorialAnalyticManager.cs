@@ -119,7 +119,7 @@ namespace InteractableTutorial
                 return;
             }
 
-            _current = _stepsSaved[_stepsSaved.Count - 1];
+            _current = _stepsSaved.Last(_data.ContainsKey);
         }
 
         public void Clear()
@@ -130,6 +130,9 @@ namespace InteractableTutorial
             }
 
             _dataService.Delete(_dataKey);
+            _stepsSaved.Clear();
+            _data.Clear();
+            _current = null;
         }
 
         public void StartTutorialSteps(string name, List<SelectSteps> list)

@@ -98,5 +98,10 @@ namespace InteractableInterface.View
             update.Invoke();
             _routineUpdate = null;
         }
+
+        private void OnDisable()
+        {
+            _routineUpdate = null;
+        }
     }
 }

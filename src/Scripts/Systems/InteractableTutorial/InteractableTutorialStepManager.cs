@@ -157,7 +157,7 @@ namespace InteractableTutorial
                 return;
             }
 
-            if (_nowPath != select.Path && _nowComponentUid != select.ComponentUid)
+            if (_nowPath != select.Path || _nowComponentUid != select.ComponentUid)
             {
                 GoToStepByPath(@select.Path, select.ComponentUid);
             }
@@ -199,6 +199,8 @@ namespace InteractableTutorial
         {
             UnregisterStep();
             _selectSteps = null;
+            _currentStepIndex = -1;
+            Save();
         }
 
         private void UnregisterStep()

@@ -69,7 +69,7 @@ namespace Tutorial
                 {
                     {"name",_currentElement.Uid}
                 };
-                _analytics.Event("tutorial.event.start", parameters);
+                _analytics.Event("tutorial.event.done", parameters);
 
                 _currentElement = null;
                 _textMessage.Hide.Fire();

@@ -139,7 +139,7 @@ namespace InteractableInterface
             var newSelect = map.SelectComponent();
             if (newSelect != null)
             {
-                if (_componentSelect.Path != newSelect.IComponent.Path &&
+                if (_componentSelect.Path != newSelect.IComponent.Path ||
                     _componentSelect.ComponentUid != newSelect.IComponent.ComponentUid)
                 {
                     if (prevSelect != null) Deselect(prevSelect);
