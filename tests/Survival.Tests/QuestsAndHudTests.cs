@@ -46,9 +46,13 @@ namespace Survival.Tests
 
             var hud = Find<UIHudControlsPanel>();
             var player = Find<Movement>();
-            hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
-            hud.MoveTouchpad.OnDrag(new PointerEventData(null) {position = new Vector2(0, 80)}); // full stick ahead
-            Seconds(2.5f);
+            var log = Log(() =>
+            {
+                hud.MoveTouchpad.OnPointerDown(new PointerEventData(null));
+                hud.MoveTouchpad.OnDrag(new PointerEventData(null) {position = new Vector2(0, 80)}); // full stick ahead
+                Seconds(2.5f);
+            });
+            Assert.Contains("[Analytics] tutorial.event.done name=Move", log);
             Assert.False(Hint("Move"));
             Assert.True(Hint("Look"));
             Assert.True(player.transform.position.z > 0.5f);
@@ -312,6 +316,14 @@ namespace Survival.Tests
             Run(3);
             Assert.True(Highlight("Fishingrod").IsSelected);
             Assert.True(Field<InteractableSelecter>(Find<InteractableView>(), "_selecter").gameObject.activeSelf);
+
+            Resolve<AddItem>().Fire("Rope", 2); // what the rod lacks: its Craft can be tapped
+            Tap(Highlight("Fishingrod").gameObject);
+            Run(3);
+            Tap(Highlight("Craft").gameObject); // the last step: the finger's steps are done
+            Run(3);
+            Restart("Game", 30);
+            Assert.False(Highlight("Crafting").IsSelected);
         }
 
         [Fact]
