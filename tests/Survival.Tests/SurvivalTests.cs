@@ -221,6 +221,7 @@ namespace Survival.Tests
         public void NewGameStartsAFreshRaftWithTheNewbieBonusAfterFourSharkDestroyedPieces()
         {
             Start("Game", 30);
+            Resolve<Quests.Signals.QuestAwake>().Fire("Tutorial02"); // the finger's steps, kept for the analytics
             for (var i = 0; i < 4; i++)
                 Resolve<Statistics.Signals.StatisticsInc>().Fire("shark.destroyBuild");
             DieAgain();
@@ -236,6 +237,8 @@ namespace Survival.Tests
             Assert.False(Saved().IsDie);
             Assert.Equal(14, InBackpack("Plank"));
             Assert.Equal(2, InBackpack("Rope"));
+            DieAgain();
+            Assert.False(Resolve<IDataService>().Has("Interactable.Tutorial.Analytic.Tutorial02")); // the new game dropped them
         }
 
         [Fact]
