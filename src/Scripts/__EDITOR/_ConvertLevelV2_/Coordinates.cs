@@ -40,7 +40,7 @@ namespace Construct.Model
         {
             var x = Mathf.Round(location.x / (_settings.CellWidth * m)) * (_settings.CellWidth * m);
             var y = Mathf.Floor(location.y / (_settings.CellHeight * m)) * (_settings.CellHeight * m);
-            var z = Mathf.Round(location.z / (_settings.CellLength * m)) * (_settings.CellWidth * m);
+            var z = Mathf.Round(location.z / (_settings.CellLength * m)) * (_settings.CellLength * m);
 
             return new Vector3(x, y, z);
         }

@@ -92,7 +92,7 @@ namespace Construct.Model
                 for (var l = 0; l < 5; l++)
                 {
                     result[count++] = GroundChild(x, y, z);
-                    if (l > 0)
+                    if (l < 4)
                     {
                         x += 2;
                     }
@@ -120,7 +120,7 @@ namespace Construct.Model
                 for (var l = 0; l < 5; l++)
                 {
                     result[count++] = CenterChild(x, y, z);
-                    if (l > 0)
+                    if (l < 4)
                     {
                         x += 2;
                     }

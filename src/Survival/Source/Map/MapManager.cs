@@ -166,6 +166,7 @@ namespace Survival.Map
             _locations.ShowMarkers(true);
             _active.Unlisten();
             _active.SetState(false);
+            _active = null;
             
             _eventPanel.Hide();
             _eventPanel.Unlisten();

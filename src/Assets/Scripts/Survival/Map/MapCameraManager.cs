@@ -55,7 +55,7 @@ namespace Survival.Map
 
         public void ZoomIn(ILocation location)
         {
-            if (location == null)
+            if (location == null || IsPlaying)
                 return;
 
             if (_currentShot != Windows.CameraShot.Close)

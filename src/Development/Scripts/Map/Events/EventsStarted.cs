@@ -17,6 +17,7 @@ namespace Survival.MapEvents {
                 T = eventData.EndTime,
                 S = eventData.IsStart,
                 R = eventData.Rewards,
+                Q = eventData.Required,
                 D = eventData.DublonPrice
             });
         }
@@ -29,6 +30,7 @@ namespace Survival.MapEvents {
                 EndTime = eventsJson.T,
                 IsStart = eventsJson.S,
                 Rewards = eventsJson.R,
+                Required = eventsJson.Q ?? new int[2],
                 DublonPrice = eventsJson.D
             });
         }

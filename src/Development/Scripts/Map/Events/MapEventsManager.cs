@@ -79,9 +79,10 @@ namespace Survival.MapEvents {
 
         string GetRandomItem(List<Things.Models.ThingType> items, List<string> filter) {
             var random = new System.Random(_seed);
+            var repeat = items.All(f => filter.Contains(f.Uid));
             while (true) {
                 var randomIndex = random.Next(0, items.Count);
-                if (!filter.Any(f => f == items[randomIndex].Uid))
+                if (repeat || !filter.Any(f => f == items[randomIndex].Uid))
                     return items[randomIndex].Uid;
             }
         }
@@ -100,6 +101,7 @@ namespace Survival.MapEvents {
 
         public void FinishEvent(string uid) {
             _events.List.RemoveAll(f => f.Uid == uid);
+            Save();
         }
     }
 }

@@ -113,7 +113,7 @@ namespace Construct.Model
 
         public bool IsEmpty(SectionChild child, SectionChild section)
         {
-            var result = false;
+            var result = true;
             if (_sections.ContainsKey(child.Z))
             {
                 return _sections[child.Z].Find(s =>

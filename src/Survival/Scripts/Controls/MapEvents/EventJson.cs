@@ -9,6 +9,7 @@ namespace Survival.MapEvents
       public bool     S;
       public long     T;
       public string[] R;
+      public int[]    Q;
       public int      D;
    }
 }

@@ -11,11 +11,16 @@ namespace Survival.Widgets
 
         [SerializeField] private float _length = 50;
 
+        private void Awake()
+        {
+            _zStart = transform.localPosition.z;
+        }
+
         public void OnEnable()
         {
             transform.DOKill(true);
             var position = transform.localPosition;
-            _zStart = position.z;
+            position.z = _zStart;
             transform.localPosition = position;
             transform.DOLocalMoveZ(_zStart + _length, _duration)
                 .SetEase(Ease.Linear)
