@@ -231,12 +231,15 @@ namespace Survival.Tests
             Assert.True(Field<GameObject>(panel, "_timer").activeSelf);
 
             Restart("Map", 30);
+            Assert.Equal(new[] {20, 20}, Resolve<MapEventsManager>().GetEvent("Islands").Required); // the expedition's hunger and thirst came back
+            Resolve<LocationEventsSetting>().Get("Temple").Reward.RemoveRange(2, 2); // two items for the three rewards
             Marker("Temple");
             Run(40);
             panel = Find<EventPanel>();
             Assert.True(Field<GameObject>(panel, "_closed").activeSelf);
             Assert.False(Field<UISimpleButton>(panel, "_action").gameObject.activeSelf);
             Assert.True(Resolve<MapEventsManager>().GetEvent("Islands").IsStart);
+            Assert.Equal(new[] {"Scrap", "Stone"}, Resolve<MapEventsManager>().GetEvent("Temple").Rewards.Distinct().OrderBy(r => r));
         }
 
         [Fact]
