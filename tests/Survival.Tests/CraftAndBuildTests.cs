@@ -318,6 +318,14 @@ namespace Survival.Tests
             Build(Vector3.right);                             // taken
             Assert.Equal(1, Count("ThatchFoundation"));
             Assert.Equal(4, Foundations().Length);
+            LookAt(new Vector3(-1, 1.7f, 1));                 // toward a spot a floor up, held by the bonfire two steps along
+            var pad = View<UIHudControlsPanel>().LookTouchpad;
+            pad.OnDrag(new PointerEventData(null) {delta = new Vector2(0, 30)});
+            Run(1);
+            pad.OnEndDrag(null);
+            Run(3);                                           // the view turns up at it
+            Press();
+            Assert.Equal(0, Count("ThatchFoundation"));
         }
 
         static Vector3[] Foundations() => Object.FindObjectsOfType<ConstructionInstance>()
