@@ -91,6 +91,16 @@ namespace Survival.Tests
             Live(1);
             Assert.Contains("HungerLow" + Survival.Windows.EventMessageType.Timer, hints);
             Assert.Contains("Thirst0" + Survival.Windows.EventMessageType.Start, hints);
+
+            status.Health.SetValue(100);
+            status.Hunger.SetValue(0); // hunger runs out while thirst is out too: told as well
+            Live(1);
+            Assert.Contains("Hunger0" + Survival.Windows.EventMessageType.Start, hints);
+            Hold("CupFreshWater");
+            hints.Clear();
+            Press(); // a drink only: hunger's message goes on, not started again
+            Live(1);
+            Assert.DoesNotContain("Hunger0" + Survival.Windows.EventMessageType.Start, hints);
         }
 
         [Fact]

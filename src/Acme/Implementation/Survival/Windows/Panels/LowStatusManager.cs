@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Acme.Gui.Controllers;
 using Acme.Gui.Signals;
 using DG.Tweening;
@@ -54,7 +55,7 @@ namespace Survival.Windows.Panels
         private readonly ObserverManager _observerManager;
         private readonly UnloadLevel _unloadLevel;
         private bool _isSwim;
-        private bool _isShow;
+        private readonly HashSet<string> _isShow = new HashSet<string>();
         private Param[] _params;
         private PlayerJson _player;
         private IObserver<bool> _isUseActivity;
@@ -141,7 +142,7 @@ namespace Survival.Windows.Panels
                 }
 
                 _eventMessage.Fire("Hunger0", EventMessageType.Finish);
-                _isShow = false;
+                _isShow.Remove("Hunger");
             }
 
             if (item.OnConsume.Thirst > 0)
@@ -156,7 +157,7 @@ namespace Survival.Windows.Panels
                 }
 
                 _eventMessage.Fire("Thirst0", EventMessageType.Finish);
-                _isShow = false;
+                _isShow.Remove("Thirst");
             }
         }
 
@@ -186,7 +187,7 @@ namespace Survival.Windows.Panels
 
         private void CheckStatusFor0(Status status)
         {
-            if (_isShow) return;
+            if (_isShow.Contains(status.Uid)) return;
             foreach (var param in _params)
             {
                 if (status.Uid == param.EventParam.Status)
@@ -194,7 +195,7 @@ namespace Survival.Windows.Panels
                     if (status.Normalized() <= 0.0f)
                     {
                         _eventMessage.Fire(param.EventParam.Status + "0", EventMessageType.Start);
-                        _isShow = true;
+                        _isShow.Add(status.Uid);
                         return;
                     }
                 }
