@@ -124,10 +124,16 @@ namespace Survival.Tests
         public void FullBackpackShowsTheBannerInsteadOfTheFeed()
         {
             Start("Game", 30);
+            PassOnboarding();
             Resolve<AddItem>().Fire("Plank", 10000);
             Seconds(0.5f);
             Assert.DoesNotContain(Field<System.Collections.Generic.List<UIConsoleElementComponent>>(Find<UIConsoleView>(), "_elements"), e => e.gameObject.activeSelf);
             Assert.Equal("The backpack is full", Field<Text>(Find<EventsMessageView>(), "_text1").text);
+
+            Walk(new Vector3(0.5f, 1.7f, 10f), 2); // into the sea before that banner's time is up
+            Seconds(4);
+            Assert.Equal("You are swimming", Field<Text>(Find<EventsMessageView>(), "_text1").text);
+            Assert.Equal(1f, Field<CanvasGroup>(Find<EventsMessageView>(), "_canvasGroup").alpha); // shown till the swim ends
         }
 
         [Fact]

@@ -24,6 +24,7 @@ namespace Survival.Views.EventsMessage
 
 		private Tweener _hide;
 		private Tweener _show;
+		private Coroutine _delay;
 
 		[Inject] private LocalizationManager _localizationManager;
 		[Inject] private EventMessage _eventMessage;
@@ -105,6 +106,10 @@ namespace Survival.Views.EventsMessage
 
 		private void SetMessage(string name, EventMessageType type)
 		{
+			if (_delay != null)
+			{
+				StopCoroutine(_delay);
+			}
 			_currentMessage.Name = name;
 			_currentMessage.Type = type;
 		}
@@ -192,7 +197,7 @@ namespace Survival.Views.EventsMessage
 
 		private void Show(float duration, Action onHide)
 		{
-			StartCoroutine(Coroutine(duration, onHide));
+			_delay = StartCoroutine(Coroutine(duration, onHide));
 		}
 		
 		private IEnumerator Coroutine(float duration, Action onHide)
