@@ -71,9 +71,10 @@ namespace Survival.Views.EventsMessage
 			{
 				return;
 			}
-			var m = "EventMessage." + _currentMessage.Name;
-			_text1.text = _localizationManager.Get(m);
-			_text2.text = _localizationManager.Get(m);
+			var m = "EventMessage." + _currentMessage.Name.Split('.')[0];
+			var txt = _localizationManager.Get(m) + (_currentMessage.Type == EventMessageType.Status ? _currentMessage.Name.Split('.')[1] : string.Empty);
+			_text1.text = txt;
+			_text2.text = txt;
 		}
 
 		private void OnScreenStateChange(ScreenState screenState)
