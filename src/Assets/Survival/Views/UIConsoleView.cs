@@ -88,7 +88,7 @@ namespace Survival.Views
                 if (point.Element == null || point.Element.IsFree)
                 {
                     point.Element = null;
-                    index++;
+                    index = point.Index + 1;
                     if (index == _pointsList.Count) return;
 
                     var prePoint = _pointsList[index];
