@@ -131,6 +131,10 @@ namespace Survival.Windows
         
         private void SomeMethod(bool cond, string statusUid)
         {
+            if (_bool)
+            {
+                return;
+            }
             _transitions.Back.Listen(_inventoryManager.ResetBlink);
             _bool = true;
         }
