@@ -12,13 +12,13 @@ namespace Installers {
         private Vector2 _centerRight;
 
         private void Start() {
-            var k = Screen.width / 1024;
+            var k = Screen.width / 1024f;
             var offset = 30 * k;
             _upRect = new Rect(0, 0, Screen.width, offset);
             _downRect = new Rect(0, Screen.height - 30, Screen.width, offset);
             _style = new GUIStyle();
             _style.normal.textColor = Color.red;
-            _style.fontSize = offset;
+            _style.fontSize = (int)offset;
 
             DontDestroyOnLoad(this);
         }
