@@ -69,6 +69,9 @@ namespace Survival.Views.Panels
             var size = _healthSize * value;
 
             if (size < _health.sizeDelta.x) {
+                if (_routine != null) {
+                    StopCoroutine(_routine);
+                }
                 _routine = StartCoroutine(HealthDown());
             }
 
