@@ -24,6 +24,7 @@ namespace Survival.Views.EventsMessage
 
 		private Tweener _hide;
 		private Tweener _show;
+		private Coroutine _delay;
 
 		[Inject] private LocalizationManager _localizationManager;
 		[Inject] private EventMessage _eventMessage;
@@ -70,9 +71,10 @@ namespace Survival.Views.EventsMessage
 			{
 				return;
 			}
-			var m = "EventMessage." + _currentMessage.Name;
-			_text1.text = _localizationManager.Get(m);
-			_text2.text = _localizationManager.Get(m);
+			var m = "EventMessage." + _currentMessage.Name.Split('.')[0];
+			var txt = _localizationManager.Get(m) + (_currentMessage.Type == EventMessageType.Status ? _currentMessage.Name.Split('.')[1] : string.Empty);
+			_text1.text = txt;
+			_text2.text = txt;
 		}
 
 		private void OnScreenStateChange(ScreenState screenState)
@@ -105,6 +107,10 @@ namespace Survival.Views.EventsMessage
 
 		private void SetMessage(string name, EventMessageType type)
 		{
+			if (_delay != null)
+			{
+				StopCoroutine(_delay);
+			}
 			_currentMessage.Name = name;
 			_currentMessage.Type = type;
 		}
@@ -192,7 +198,7 @@ namespace Survival.Views.EventsMessage
 
 		private void Show(float duration, Action onHide)
 		{
-			StartCoroutine(Coroutine(duration, onHide));
+			_delay = StartCoroutine(Coroutine(duration, onHide));
 		}
 		
 		private IEnumerator Coroutine(float duration, Action onHide)
