@@ -78,7 +78,7 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, EngineLoop._buildingAsset == 0) { }
-        internal GameObject(string name, bool inScene, bool rect = false)
+        internal GameObject(string name, bool inScene)
         {
             this.name = name;
             _inScene = inScene;

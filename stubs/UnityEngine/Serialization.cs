@@ -336,7 +336,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name, false, src.transform is RectTransform) { tag = src.tag, layer = src.layer };
+            var go = new GameObject(src.name, false) { tag = src.tag, layer = src.layer };
             go._activeSelf = src._activeSelf;
             map[src] = go;
             Transform st = src.transform, t = go.transform;
