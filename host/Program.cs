@@ -115,10 +115,10 @@ namespace Host
             camera.SetParent(player, false);
             camera.SetAsFirstSibling();
             camera.localPosition = new Vector3(0, 0.6f, 0);
-            var water = new GameObject("Water") {tag = "Water", layer = 4};
+            var water = new GameObject("Water") {tag = "Water", layer = LayerMask.NameToLayer("Water")};
             water.AddComponent<BoxCollider>().size = new Vector3(1000, 1, 1000);
             water.transform.position = new Vector3(0, -2f, 0); // a swimmer floats below sea level (y < 0: the shark hunts him)
-            var surface = new GameObject("WaterSurface") {tag = "Water", layer = 4}.AddComponent<BoxCollider>();
+            var surface = new GameObject("WaterSurface") {tag = "Water", layer = LayerMask.NameToLayer("Water")}.AddComponent<BoxCollider>();
             surface.size = new Vector3(1000, 1.5f, 1000);
             surface.isTrigger = true; // the sea from its surface at y 0, where debris floats and the hook and rod land, down to where a swimmer floats
             surface.transform.position = new Vector3(0, -0.75f, 0);
