@@ -21,18 +21,18 @@ namespace Survival.Ux {
             _container = container;
         }
 
-        public void Register(ResourcesId uid) {
-            if(!_resourcesIds.Contains(uid)) _resourcesIds.Add(uid);
+        public void Register(ResourcesId resourcesId) {
+            if(!_resourcesIds.Contains(resourcesId)) _resourcesIds.Add(resourcesId);
         }
 
-        public void Take(ResourcesId uid, ThingUse use) {
-            var instance = _instances.SingleOrDefault(x => x.Instance == uid.Uid);
-            var resource = _db.Find(uid.Resource);
+        public void Take(ResourcesId resourcesId, ThingUse use) {
+            var instance = _instances.SingleOrDefault(x => x.Instance == resourcesId.Uid);
+            var resource = _db.Find(resourcesId.Resource);
 
             if(instance == null) {
                 instance = new ResourceInstance {
-                    Instance = uid.Uid,
-                    Resource = uid.Resource,
+                    Instance = resourcesId.Uid,
+                    Resource = resourcesId.Resource,
                     Health = Math.Max(resource.Health, 1)
                 };
                 _instances.Add(instance);
@@ -41,7 +41,7 @@ namespace Survival.Ux {
             if(instance.Time < 0 && use == resource.Types) {
                 instance.Health--;
                 if(instance.Health == 0) {
-                    uid.Empty();
+                    resourcesId.Empty();
                     instance.Time = UnityEngine.Time.time + resource.Refresh;
                     _container.Put(new ThingType(resource.Item),
                         UnityEngine.Random.Range(resource.Min, resource.Max + 1));
