@@ -20,13 +20,13 @@ namespace Survival.GameOver
         public BoxesWindowManager.BoxKind Kind { get; private set; }
         public bool Video => _video.gameObject.activeSelf;
 
-        private int _uid;
+        private int _index;
         private Action _onComplete;
         private bool _active = true;
 
         public void Set(int index, BoxesWindowManager.BoxKind kind, string icon, string amount)
         {
-            _uid = index;
+            _index = index;
             _top.Deactivate();
             _item.SetSprite(icon); 
             _label.text = amount;
@@ -35,7 +35,7 @@ namespace Survival.GameOver
 
         public void Listen(Action<int> callback, Action onComplete)
         {
-            _button.ListenClick(callback, _uid);
+            _button.ListenClick(callback, _index);
             _onComplete = onComplete;
         }
 
