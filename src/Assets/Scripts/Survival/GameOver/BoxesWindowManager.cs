@@ -212,8 +212,8 @@ namespace Survival.GameOver
 
     public override void Unlisten()
     {
-      foreach (var index in _boxes)
-        index.Unlisten();
+      foreach (var box in _boxes)
+        box.Unlisten();
       base.Unlisten();
     }
 
