@@ -57,9 +57,9 @@ namespace Manufactures
             {
                 foreach (var ingredient in Recipe.Result)
                 {
-                    var input = GetOutput(ingredient.Thing.Uid);
-                    if (input == null) continue;
-                    if (input.Quantity + ingredient.Amount > ingredient.Item.StackSize) return false;
+                    var output = GetOutput(ingredient.Thing.Uid);
+                    if (output == null) continue;
+                    if (output.Quantity + ingredient.Amount > ingredient.Item.StackSize) return false;
                 }
 
                 return true;
