@@ -52,7 +52,7 @@ namespace Survival.Controllers
         {
             if(_isPause)
                 return;
-            var oldDelta = _settings.Speed * Time.deltaTime; 
+            var delta = _settings.Speed * Time.deltaTime; 
             foreach (var item in _items)
             {
                 var pos = item.Position;
@@ -65,7 +65,7 @@ namespace Survival.Controllers
 
                 if (item.IsFloating)
                 {
-                    item.Position = pos - oldDelta;
+                    item.Position = pos - delta;
                 }
             }
 
