@@ -122,13 +122,13 @@ namespace Survival.GameOver
             break;
           case BoxKind.Video:
           {
-            var containers = new CellsData(box.SetIngredients());
+            var containers = new CellsData(box.CreateIngredients());
             rndIngredient = GetRandomItem(containers);
           }
             break;
           case BoxKind.Dublon:
           {
-            var containers = new CellsData(box.SetIngredients());
+            var containers = new CellsData(box.CreateIngredients());
             rndIngredient = GetRandomItem(containers);
           }
             break;
@@ -398,7 +398,7 @@ namespace Survival.GameOver
       public Reward[] Rewards;
       public int Cost;
       
-      public Ingredient[] SetIngredients()
+      public Ingredient[] CreateIngredients()
       {
         var ing = new Ingredient[Rewards.Length];
         for (int i = 0; i < ing.Length; i++)
