@@ -125,7 +125,7 @@ namespace Survival.Controllers
 				() => OnOpen(component)
 			);
 
-			marker.SupportUid = SetSupportName(instance.Name);
+			marker.SupportUid = GetSupportName(instance.Name);
 			
 			_listenMarker.Fire(marker);
 			_stationMarkers.Add(instance.Name, marker);
@@ -139,7 +139,7 @@ namespace Survival.Controllers
 			};
 		}
 
-		private string SetSupportName(string name)
+		private string GetSupportName(string name)
         {
 			if (_stationMarkers.ContainsKey(name))
             {
