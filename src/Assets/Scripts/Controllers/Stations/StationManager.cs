@@ -110,7 +110,7 @@ namespace Survival.Controllers
 		public void InitializeStation(UIStationComponent component)
 		{
 			var station = _stations.Find(component.Station);
-			var storages = station.Containers.Select(c => _factory.Container(c.Uid + component.Uid, c.Size) as IStorage).ToArray();
+			var storages = station.Containers.Select(c => _factory.Container(c.Uid + component.Uid, c.Size)).ToArray();
 			var entries = station.Entries.Select(e => _factory.Entry(e.Key + component.Uid, e)).ToArray();
 			var instance = new StationInstance(component.Uid, station, storages, entries, _analitics, _collectItems, _statisticsAdd);
 			_instances.Add(instance);
