@@ -146,10 +146,7 @@ namespace Manufactures
                 }
             }
 
-            var inputSteps_ = inputSteps.Min();
-            var outputSteps_ = outputSteps.Min();
-            
-            return Mathf.Min(inputSteps_, outputSteps_);
+            return Mathf.Min(inputSteps.Min(), outputSteps.Min());
         }
 
         public void Reset()

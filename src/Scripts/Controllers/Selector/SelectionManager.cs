@@ -31,8 +31,7 @@ namespace Survival.Controllers
 		private Cell GetSelected() => _containers.Select(container =>
         { 
             SelectedContainer = container;
-			var s = container.Selected();
-			return s;
+			return container.Selected();
         }).FirstOrDefault(c => c != null);
 
 		public Cell Selected { get; private set; }

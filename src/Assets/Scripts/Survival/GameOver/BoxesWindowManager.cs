@@ -173,13 +173,11 @@ namespace Survival.GameOver
 
       cells.Cells.RemoveAt(index);
 
-      Ingredient rnd = new Ingredient
+      return new Ingredient
       {
         Thing = new ThingType(data.U),
         Amount = data.Q
       };
-
-      return rnd;
     }
 
     private Ingredient GetRandomItem(CellsData cells)
@@ -191,13 +189,11 @@ namespace Survival.GameOver
         data = cells.Cells[i];
       } while(data.U == "Hook");
 
-      var rnd = new Ingredient
+      return new Ingredient
       {
         Thing = new ThingType(data.U),
         Amount = data.Q
       };
-
-      return rnd;
     }
     
     public override void Listen()

@@ -45,8 +45,7 @@ namespace Things.Models {
                 return Recipes.Single(f => f.Uid == uid);
             } 
             catch(Exception) {
-                var e = new NullReferenceException("Can't find recipe: " + uid);
-                throw e;
+                throw new NullReferenceException("Can't find recipe: " + uid);
             }
         }
 
