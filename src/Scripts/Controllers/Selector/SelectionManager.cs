@@ -166,8 +166,6 @@ namespace Survival.Controllers
 
 			current.Deselect();
 
-            var swapTo = storage.Cells[index];
-
 			var removeTo = storage.Cells[index];
 			if (Selected != null)
 			{

@@ -158,7 +158,6 @@ namespace Survival.Controllers
         public void SaveOnSafePlace()
         {
             _builder.Save();
-            var movement = Object.FindObjectOfType<Movement>();
             _playerJson.Position = 
                 _builder.GetFreeSectionAir(Air.Ground, Air.Center) + Vector3.up;
             _playerJson.Health = _stats.First(x => x.Uid == "Health").Value;
@@ -384,8 +383,6 @@ namespace Survival.Controllers
             LoadSavedItems();
 
             _worldTimeManager.SetTime(_playerJson);
-
-            var cF = _constructions.Find("ThatchFoundation");
 
             CreateStartingRaft();
 
