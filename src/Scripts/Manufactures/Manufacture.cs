@@ -57,9 +57,9 @@ namespace Manufactures
             {
                 foreach (var ingredient in Recipe.Result)
                 {
-                    var input = GetOutput(ingredient.Thing.Uid);
-                    if (input == null) continue;
-                    if (input.Quantity + ingredient.Amount > ingredient.Item.StackSize) return false;
+                    var output = GetOutput(ingredient.Thing.Uid);
+                    if (output == null) continue;
+                    if (output.Quantity + ingredient.Amount > ingredient.Item.StackSize) return false;
                 }
 
                 return true;
@@ -146,10 +146,7 @@ namespace Manufactures
                 }
             }
 
-            var inputSteps_ = inputSteps.Min();
-            var outputSteps_ = outputSteps.Min();
-            
-            return Mathf.Min(inputSteps_, outputSteps_);
+            return Mathf.Min(inputSteps.Min(), outputSteps.Min());
         }
 
         public void Reset()

@@ -31,8 +31,7 @@ namespace Survival.Controllers
 		private Cell GetSelected() => _containers.Select(container =>
         { 
             SelectedContainer = container;
-			var s = container.Selected();
-			return s;
+			return container.Selected();
         }).FirstOrDefault(c => c != null);
 
 		public Cell Selected { get; private set; }
@@ -166,8 +165,6 @@ namespace Survival.Controllers
 			}
 
 			current.Deselect();
-
-            var swapTo = storage.Cells[index];
 
 			var removeTo = storage.Cells[index];
 			if (Selected != null)

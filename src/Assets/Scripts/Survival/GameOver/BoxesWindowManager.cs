@@ -122,13 +122,13 @@ namespace Survival.GameOver
             break;
           case BoxKind.Video:
           {
-            var containers = new CellsData(box.SetIngredients());
+            var containers = new CellsData(box.CreateIngredients());
             rndIngredient = GetRandomItem(containers);
           }
             break;
           case BoxKind.Dublon:
           {
-            var containers = new CellsData(box.SetIngredients());
+            var containers = new CellsData(box.CreateIngredients());
             rndIngredient = GetRandomItem(containers);
           }
             break;
@@ -173,13 +173,11 @@ namespace Survival.GameOver
 
       cells.Cells.RemoveAt(index);
 
-      Ingredient rnd = new Ingredient
+      return new Ingredient
       {
         Thing = new ThingType(data.U),
         Amount = data.Q
       };
-
-      return rnd;
     }
 
     private Ingredient GetRandomItem(CellsData cells)
@@ -191,13 +189,11 @@ namespace Survival.GameOver
         data = cells.Cells[i];
       } while(data.U == "Hook");
 
-      var rnd = new Ingredient
+      return new Ingredient
       {
         Thing = new ThingType(data.U),
         Amount = data.Q
       };
-
-      return rnd;
     }
     
     public override void Listen()
@@ -212,8 +208,8 @@ namespace Survival.GameOver
 
     public override void Unlisten()
     {
-      foreach (var index in _boxes)
-        index.Unlisten();
+      foreach (var box in _boxes)
+        box.Unlisten();
       base.Unlisten();
     }
 
@@ -398,7 +394,7 @@ namespace Survival.GameOver
       public Reward[] Rewards;
       public int Cost;
       
-      public Ingredient[] SetIngredients()
+      public Ingredient[] CreateIngredients()
       {
         var ing = new Ingredient[Rewards.Length];
         for (int i = 0; i < ing.Length; i++)
