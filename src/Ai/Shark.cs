@@ -251,11 +251,11 @@ namespace Survival.Ai
         {
             if (_currentElement == null)
             {
-                var size = Physics.OverlapSphere(transform.position, 200f, _layer); ;
+                var colliders = Physics.OverlapSphere(transform.position, 200f, _layer); ;
 
-                if (size.Length > 0)
+                if (colliders.Length > 0)
                 {
-                    var list = size.ToList()
+                    var list = colliders.ToList()
                         .FindAll((f) => f.transform.position.y == 0);
                     var ordered =
                         from target in list 
