@@ -251,7 +251,7 @@ namespace Survival.Ai
         {
             if (_currentElement == null)
             {
-                var colliders = Physics.OverlapSphere(transform.position, 200f, _layer); ;
+                var colliders = Physics.OverlapSphere(transform.position, 200f, _layer);
 
                 if (colliders.Length > 0)
                 {
