@@ -17,7 +17,7 @@ namespace Survival.Activities
         private readonly Arms _arms;
         private readonly ArmsData _armsData;
         private readonly ResourcesManager _resourcesManager;
-        private readonly Builder _building;
+        private readonly Builder _builder;
         private readonly Things.Models.Items _itemsDB;
         private readonly AddItem _addItem;
 
@@ -28,14 +28,14 @@ namespace Survival.Activities
         private int _layerMask;
 
         public Axe(StackContainer container, Arms arms,
-            ArmsData armsData, ResourcesManager resourcesManager, Builder building, Things.Models.Items itemsDB,
+            ArmsData armsData, ResourcesManager resourcesManager, Builder builder, Things.Models.Items itemsDB,
             AddItem addItem)
         {
             _container = container;
             _arms = arms;
             _armsData = armsData;
             _resourcesManager = resourcesManager;
-            _building = building;
+            _builder = builder;
             _itemsDB = itemsDB;
             _addItem = addItem;
             _layerMask = LayerMask.GetMask("Default", "Foundation", "Station");
@@ -106,7 +106,7 @@ namespace Survival.Activities
                             
                             _addItem.Fire(ingredients.Thing.Uid, count);
                         }
-                        _building.RemoveObject(building.Uid);
+                        _builder.RemoveObject(building.Uid);
                         DropCount(string.Empty);
                     }
                     else if (_buildUid != building.Uid)
