@@ -7,7 +7,7 @@ namespace Construct.Model
 
     public class Coordinates
     {
-        private const float m = 1 / 2.0f;
+        private const float Half = 1 / 2.0f;
         private readonly Settings _settings;
         private readonly int _size;
 
@@ -21,9 +21,9 @@ namespace Construct.Model
         {
             _settings = settings;
             _size = _settings.Width * 2 + _settings.Length * 2 + 1;
-            _cellWidth = _settings.CellWidth * m;
-            _cellHeigth = _settings.CellHeight * m;
-            _cellLength = _settings.CellLength * m;
+            _cellWidth = _settings.CellWidth * Half;
+            _cellHeigth = _settings.CellHeight * Half;
+            _cellLength = _settings.CellLength * Half;
             _width = _settings.Width;
             _length = _settings.Length;
         }
@@ -38,9 +38,9 @@ namespace Construct.Model
 
         public Vector3 ToPosition(Vector3 location)
         {
-            var x = Mathf.Round(location.x / (_settings.CellWidth * m)) * (_settings.CellWidth * m);
-            var y = Mathf.Floor(location.y / (_settings.CellHeight * m)) * (_settings.CellHeight * m);
-            var z = Mathf.Round(location.z / (_settings.CellLength * m)) * (_settings.CellLength * m);
+            var x = Mathf.Round(location.x / (_settings.CellWidth * Half)) * (_settings.CellWidth * Half);
+            var y = Mathf.Floor(location.y / (_settings.CellHeight * Half)) * (_settings.CellHeight * Half);
+            var z = Mathf.Round(location.z / (_settings.CellLength * Half)) * (_settings.CellLength * Half);
 
             return new Vector3(x, y, z);
         }
@@ -56,9 +56,9 @@ namespace Construct.Model
 
         public Location ToGrid(Vector3 position)
         {
-            var v = (int) Mathf.Round(position.y / (_settings.CellHeight * m));
-            var h = (int) Mathf.Round(position.x / (_settings.CellWidth * m)) + _settings.Width;
-            var l = (int) Mathf.Floor(position.z / (_settings.CellLength * m)) + _settings.Length;
+            var v = (int) Mathf.Round(position.y / (_settings.CellHeight * Half));
+            var h = (int) Mathf.Round(position.x / (_settings.CellWidth * Half)) + _settings.Width;
+            var l = (int) Mathf.Floor(position.z / (_settings.CellLength * Half)) + _settings.Length;
             return new Location(h, l, v);
         }
 
