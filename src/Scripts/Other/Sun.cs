@@ -27,7 +27,7 @@ namespace Other
         [SerializeField] private int _sunriseMinutes;
 
         private float _x;
-        private Vector3 _vector3;
+        private Vector3 _eulerAngles;
         private float _state;
         private float _oldState;
         private float _sunrise;
@@ -57,7 +57,7 @@ namespace Other
             _gameTime = new GameTime(_currentTime.Value);
             _sunrise = (_sunriseHour + _sunriseMinutes / 60f) / 24f;
             _sunLerp = 360f / _worldTime.MinutesInDay;
-            _vector3 = transform.eulerAngles;
+            _eulerAngles = transform.eulerAngles;
             HardSetTime();
         }
 
@@ -74,8 +74,8 @@ namespace Other
 
             _x = 360 * _state;
 
-            _vector3.x = Mathf.MoveTowardsAngle(_vector3.x, _x, _sunLerp * _worldTime.TimeSpeed * Time.deltaTime);
-            transform.eulerAngles = _vector3;
+            _eulerAngles.x = Mathf.MoveTowardsAngle(_eulerAngles.x, _x, _sunLerp * _worldTime.TimeSpeed * Time.deltaTime);
+            transform.eulerAngles = _eulerAngles;
             if (_state > 0.6)
             {
                 if (_day != DayState.Night)
@@ -104,8 +104,8 @@ namespace Other
             RenderSettings.ambientSkyColor = _gradientAmbient.Evaluate(_state);
             RenderSettings.skybox.SetFloat("_AtmosphereThickness", _atmosphereThickness.Evaluate(_state));
             
-            _vector3.x = 360 * _state;
-            transform.eulerAngles = _vector3;
+            _eulerAngles.x = 360 * _state;
+            transform.eulerAngles = _eulerAngles;
             if (_state > 0.6)
             {
                 _day = DayState.Night;
