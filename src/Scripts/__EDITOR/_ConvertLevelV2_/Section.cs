@@ -43,7 +43,7 @@ namespace Construct.Model
 
         public SectionChild[] Ground()
         {
-            var result = new[]
+            return new[]
             {
                 CenterChild(X, Y, Z),
                 WallChild(X + 1, Y, Z),
@@ -51,8 +51,6 @@ namespace Construct.Model
                 WallChild(X, Y + 1, Z),
                 WallChild(X, Y - 1, Z)
             };
-
-            return result;
         }
 
         public SectionChild[] Wall()
@@ -164,12 +162,10 @@ namespace Construct.Model
 
         public SectionChild[] SupportBarrle()
         {
-            var result = new[]
+            return new[]
             {
                 GroundChild(X, Y, Z)
             };
-
-            return result;
         }
 
 
