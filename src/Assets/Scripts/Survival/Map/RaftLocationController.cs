@@ -42,7 +42,7 @@ namespace Survival.Map
         public void Listen()
         {
             _view.Listen(OnButton);
-            var uid  = SetButtonUid();
+            var uid  = GetButtonUid();
             ((RaftLocationView)_view).SetButtonName(uid);
         }
 
@@ -56,7 +56,7 @@ namespace Survival.Map
             return _view.GetPosition();
         }
 
-        private string SetButtonUid()
+        private string GetButtonUid()
         {
             if (_statistics.Get("player.gameLaunch") == 0d && _statistics.GetGlobalEntry("player.gameLaunch") == null)
             {
