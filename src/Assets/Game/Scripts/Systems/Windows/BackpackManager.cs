@@ -44,7 +44,7 @@ namespace Survival.Windows
 
         private readonly LowStatusSignal _lowStatus;
         
-        private bool _bool;
+        private bool _resetBlinkOnBack;
         
         
         private readonly DragInventoryManager _inventoryManager;
@@ -112,7 +112,7 @@ namespace Survival.Windows
                 _active.Listen();
             }
             
-            _lowStatus.Listen(SomeMethod);
+            _lowStatus.Listen(OnLowStatus);
             
             _inventory.Listen();
         }
@@ -125,18 +125,18 @@ namespace Survival.Windows
                 _active.Unlisten();
             }
             
-            _lowStatus.Unlisten(SomeMethod);
+            _lowStatus.Unlisten(OnLowStatus);
             _inventory.Unlisten();
         }
         
-        private void SomeMethod(bool cond, string statusUid)
+        private void OnLowStatus(bool cond, string statusUid)
         {
-            if (_bool)
+            if (_resetBlinkOnBack)
             {
                 return;
             }
             _transitions.Back.Listen(_inventoryManager.ResetBlink);
-            _bool = true;
+            _resetBlinkOnBack = true;
         }
 
         public void OnClose()
@@ -156,10 +156,10 @@ namespace Survival.Windows
             _statisticsInc.Fire("interface.backpack.exit");
             _transitions.Back.Fire();
             
-            if (_bool)
+            if (_resetBlinkOnBack)
             {
                 _transitions.Back.Unlisten(_inventoryManager.ResetBlink);
-                _bool = false;
+                _resetBlinkOnBack = false;
             }
         }
     }
