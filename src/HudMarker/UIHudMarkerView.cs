@@ -25,9 +25,9 @@ namespace Markers
         
         private Vector3 _lookDirection;
         private Vector3 _uiDirection;
-        private Vector3 _vector3;
-        private Vector3 _vector3Max;
-        private Vector3 _vector3Min;
+        private Vector3 _screenPosition;
+        private Vector3 _screenMax;
+        private Vector3 _screenMin;
 
         private float _vectorLenght;
 
@@ -45,9 +45,9 @@ namespace Markers
             _cam = Camera.main;
             _player = _cam.transform;
             float half = _marker.Size / 2;
-            _vector3Max = _uiPointer.UiPosition + new Vector3(_uiPointer.UiPosition.x - half, _uiPointer.UiPosition.y - half, 0);
-            _vector3Min = _uiPointer.UiPosition - new Vector3(_uiPointer.UiPosition.x - half, _uiPointer.UiPosition.y - half, 0);
-            _circleRad = (_vector3Max - _uiPointer.UiPosition).sqrMagnitude;
+            _screenMax = _uiPointer.UiPosition + new Vector3(_uiPointer.UiPosition.x - half, _uiPointer.UiPosition.y - half, 0);
+            _screenMin = _uiPointer.UiPosition - new Vector3(_uiPointer.UiPosition.x - half, _uiPointer.UiPosition.y - half, 0);
+            _circleRad = (_screenMax - _uiPointer.UiPosition).sqrMagnitude;
             if (_updateTree)
             {
                 UpdateTree();
@@ -173,23 +173,23 @@ namespace Markers
             {
                 obj.Activate();
             }
-            _vector3 = _uiPointer.WorldToScreenPoint(marker.Position);
+            _screenPosition = _uiPointer.WorldToScreenPoint(marker.Position);
             _lookDirection = (marker.Position - _player.transform.position);
             _dot = Vector3.Dot(_player.forward, _lookDirection.normalized);
             if (_dot > 0)
             {
                 _objects[marker.Uid].Activate();
-                _objects[marker.Uid].SetPosition(_vector3);
+                _objects[marker.Uid].SetPosition(_screenPosition);
             }
             else if (_dot < 0 && marker.IsAlwaysVisible)
             {
-                _uiDirection = (_vector3 - _uiPointer.UiPosition);
+                _uiDirection = (_screenPosition - _uiPointer.UiPosition);
                 _uiDirection.z = 0;
                 _vectorLenght = _uiDirection.sqrMagnitude > _circleRad ? 1 : Mathf.Sqrt(_circleRad / _uiDirection.sqrMagnitude);
-                _vector3 = _uiPointer.UiPosition - _uiDirection * (_vectorLenght);
-                _vector3 = UiPointer.ClampVector(_vector3, _vector3Min, _vector3Max);
+                _screenPosition = _uiPointer.UiPosition - _uiDirection * (_vectorLenght);
+                _screenPosition = UiPointer.ClampVector(_screenPosition, _screenMin, _screenMax);
                 _objects[marker.Uid].Activate();
-                _objects[marker.Uid].SetPosition(_vector3);
+                _objects[marker.Uid].SetPosition(_screenPosition);
             }
             else
             {
