@@ -198,10 +198,10 @@ namespace Survival.Views.EventsMessage
 
 		private void Show(float duration, Action onHide)
 		{
-			_delay = StartCoroutine(Coroutine(duration, onHide));
+			_delay = StartCoroutine(ShowThenHide(duration, onHide));
 		}
 		
-		private IEnumerator Coroutine(float duration, Action onHide)
+		private IEnumerator ShowThenHide(float duration, Action onHide)
 		{
 			Show();
 			yield return new WaitForSeconds(duration);
