@@ -91,8 +91,7 @@ namespace Survival.Widgets
 		{
 			for (var i = 0; i < _cells.Count; i++)
 			{
-				var temp = i;
-				_cells[temp].Listen(temp, onClick, onDrag, dragItem, _storage);
+				_cells[i].Listen(i, onClick, onDrag, dragItem, _storage);
 			}
 		}
 
