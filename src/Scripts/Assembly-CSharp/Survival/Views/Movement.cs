@@ -158,13 +158,13 @@ namespace Survival.Views
             
             if (_touchLadder)
             {
-                var o = new Vector2(_usedLadder[0].transform.position.x, _usedLadder[0].transform.position.z);
-                var p = new Vector2(transform.position.x, transform.position.z);
-                var f = new Vector2(transform.forward.x, transform.forward.z);
+                var ladder = new Vector2(_usedLadder[0].transform.position.x, _usedLadder[0].transform.position.z);
+                var position = new Vector2(transform.position.x, transform.position.z);
+                var forward = new Vector2(transform.forward.x, transform.forward.z);
 
-                var j = o - p;
+                var toLadder = ladder - position;
                 
-                _lookAngle = Vector2.Angle(f, j);
+                _lookAngle = Vector2.Angle(forward, toLadder);
             }
             
             if (_tutorial)
