@@ -91,13 +91,13 @@ namespace Survival.Views
                     index = point.Index + 1;
                     if (index == _pointsList.Count) return;
 
-                    var prePoint = _pointsList[index];
+                    var nextPoint = _pointsList[index];
 
-                    if (prePoint.Element == null) continue;
+                    if (nextPoint.Element == null) continue;
 
-                    point.Element = prePoint.Element;
+                    point.Element = nextPoint.Element;
                     point.Element.Move(point.transform.position);
-                    prePoint.Element = null;
+                    nextPoint.Element = null;
                 }
             }
         }
