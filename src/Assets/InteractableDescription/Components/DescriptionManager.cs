@@ -34,19 +34,19 @@ namespace InteractableDescription
 
         private void OnHide(BaseObjectDescription obj)
         {
-            var type = _managers.Single(f => f.Type == obj.Type);
-            var desc = GetDescriptionByType(type.TypeDescription);
+            var manager = _managers.Single(f => f.Type == obj.Type);
+            var desc = GetDescriptionByType(manager.TypeDescription);
             if (desc == null) return;
             desc.Hide();
         }
 
         private void OnClick(BaseObjectDescription obj)
         {
-            var type = _managers.Single(f => f.Type == obj.Type);
-            var desc = GetDescriptionByType(type.TypeDescription);
+            var manager = _managers.Single(f => f.Type == obj.Type);
+            var desc = GetDescriptionByType(manager.TypeDescription);
             if (desc == null) return;
 
-            type.Show(obj, desc);
+            manager.Show(obj, desc);
         }
 
         public BaseDescription GetDescriptionByType(DescriptionType type)
