@@ -24,9 +24,9 @@ namespace Installers
             Container.Bind<CellContainer>().FromMethod(c => GetContainersFactory(c).Cell(belt))
                 .WhenInjectedInto<HudBeltManager>();
             Container.Bind<IStorage>().FromMethod(c => GetContainersFactory(c).Container(backpack)).WhenInjectedInto<UIBackpackView>();
-            Container.Bind<StackContainer>().FromMethod(с => GetContainersFactory(с).Stack(backpack))
+            Container.Bind<StackContainer>().FromMethod(context => GetContainersFactory(context).Stack(backpack))
                 .WhenInjectedInto<InventoryObserver>();
-            Container.Bind<StackContainer>().FromMethod(с => GetContainersFactory(с).SuperStack(backpack, belt))
+            Container.Bind<StackContainer>().FromMethod(context => GetContainersFactory(context).SuperStack(backpack, belt))
                 .WhenInjectedInto<Consumator>();
             Container.Bind<StackContainer>().FromMethod(context => GetContainersFactory(context).SuperStack(belt, backpack))
                 .WhenInjectedInto<CraftingQueue>();
