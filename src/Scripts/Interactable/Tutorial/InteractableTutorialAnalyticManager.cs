@@ -41,8 +41,8 @@ namespace InteractableTutorial
 
             public override bool Equals(object obj)
             {
-                return (string) P == (string) ((Select) obj).Path &&
-                       (string) C == (string) ((Select) obj).ComponentUid;
+                return P == ((Select) obj).Path &&
+                       C == ((Select) obj).ComponentUid;
             }
         }
 

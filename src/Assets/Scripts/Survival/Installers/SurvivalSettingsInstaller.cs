@@ -97,7 +97,7 @@ namespace Installers {
 
             Container
                 .Bind<PoolManager>()
-                .FromComponentInNewPrefab((Object) _pool)
+                .FromComponentInNewPrefab(_pool)
                 .AsSingle();
 
             Container.BindInstance(_generator);

@@ -26,7 +26,7 @@ namespace InteractableDescription.Installer
         private static Abstracts.BaseDescriptionManager GetBase<T>(Zenject.InjectContext context) where T : Abstracts.BaseDescriptionManager
         {
             context.Container.Bind<T>().AsCached();
-            return (Abstracts.BaseDescriptionManager)context.Container.Resolve<T>();
+            return context.Container.Resolve<T>();
         }
 
     }
