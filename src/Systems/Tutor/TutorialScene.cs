@@ -99,8 +99,8 @@ namespace DefaultNamespace.Tutorial
              _go = Instantiate(_tutorialThachGroup);
             _go.transform.forward = transform.forward;
 
-            var perc = _go.GetComponentsInChildren<PickableComponent>();
-            foreach (var  pickableComponent in perc)
+            var pickables = _go.GetComponentsInChildren<PickableComponent>();
+            foreach (var  pickableComponent in pickables)
             {
                 pickableComponent.OnDestroy += () =>
                 {
@@ -108,17 +108,17 @@ namespace DefaultNamespace.Tutorial
                 };
             }
 
-            foreach (var  pickableComponent in perc)
+            foreach (var  pickableComponent in pickables)
             {
                 var direction = pickableComponent.transform.position - transform.position;
                 var ray = new Ray(transform.position,direction);
                 var hits =Physics.RaycastAll(ray, direction.magnitude); 
 
                 var isHit = true;
-                foreach (var rayh in hits)
+                foreach (var hit in hits)
                 {
                     
-                    if (rayh.transform.CompareTag("Build"))
+                    if (hit.transform.CompareTag("Build"))
                     {
                         isHit = false;
                         break;
