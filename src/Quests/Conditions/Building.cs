@@ -11,15 +11,15 @@ namespace Quests.Conditions
     {
         [Inject] private BuildComplete _building;
         [SerializeField] private string[] _requires;
-        private List<string> _received = new List<string>();
+        private List<string> _remaining = new List<string>();
 
         private void OnBuilding(string uid)
         {
-            for (int i=0;i<_received.Count;i++)
+            for (int i=0;i<_remaining.Count;i++)
             {
-                if (_received[i] == uid)
+                if (_remaining[i] == uid)
                 {
-                    _received.RemoveAt(i);
+                    _remaining.RemoveAt(i);
                     break;
                 }
             }
@@ -37,7 +37,7 @@ namespace Quests.Conditions
 
         public override bool IsComplete()
         {
-            if (_received.Count == 0)
+            if (_remaining.Count == 0)
             {
                 Destroy();
                 return true;
@@ -48,15 +48,15 @@ namespace Quests.Conditions
         public override void Destroy()
         {
             _building.Unlisten(OnBuilding);
-            _received.Clear();
+            _remaining.Clear();
         }
 
         private void Copy()
         {
-            _received.Clear();
+            _remaining.Clear();
             for (int i = 0; i < _requires.Length; i++)
             {
-                _received.Add(_requires[i]);
+                _remaining.Add(_requires[i]);
             }
         }
     }

@@ -11,26 +11,26 @@ namespace Quests.Conditions
         [Inject] private Survival.Signals.AddItem _addItem;
         [SerializeField] private Ingredient[] _requires;
 
-        private readonly List<Ingredient> _received = new List<Ingredient>();
+        private readonly List<Ingredient> _remaining = new List<Ingredient>();
 
         private void OnAddItem(string uid, int amount)
         {
-            for (var i = 0; i < _received.Count; i++)
+            for (var i = 0; i < _remaining.Count; i++)
             {
-                if (_received[i].Thing.Uid == string.Empty)
+                if (_remaining[i].Thing.Uid == string.Empty)
                 {
-                    _received.RemoveAt(i);
+                    _remaining.RemoveAt(i);
                     i--;
                     continue;
                 }
 
-                if (_received[i].Thing.Uid == uid)
+                if (_remaining[i].Thing.Uid == uid)
                 {
-                    _received[i].Amount -= amount;
-                    if (_received[i].Amount <= 0)
+                    _remaining[i].Amount -= amount;
+                    if (_remaining[i].Amount <= 0)
                     {
-                        _received[i].Amount = 0;
-                        _received.RemoveAt(i);
+                        _remaining[i].Amount = 0;
+                        _remaining.RemoveAt(i);
                         i--;
                     }
                 }
@@ -46,14 +46,14 @@ namespace Quests.Conditions
         public override void Destroy()
         {
             _addItem.Unlisten(OnAddItem);
-            _received.Clear();
+            _remaining.Clear();
         }
 
         public override bool IsActual() => false;
 
         public override bool IsComplete()
         {
-            if (_received.Count == 0)
+            if (_remaining.Count == 0)
             {
                 Destroy();
                 return true;
@@ -64,10 +64,10 @@ namespace Quests.Conditions
 
         private void Copy()
         {
-            _received.Clear();
+            _remaining.Clear();
             foreach (var ingredient in _requires)
             {
-                _received.Add(new Ingredient
+                _remaining.Add(new Ingredient
                 {
                     Thing = ingredient.Thing,
                     Item = ingredient.Item,
