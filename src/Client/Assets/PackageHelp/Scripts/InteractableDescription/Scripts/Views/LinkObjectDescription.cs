@@ -48,14 +48,14 @@ namespace InteractableDescription.Views
         }
         protected override void Draw()
         {
-            var dot = _centerVect - transform.position;
+            var transVect = _centerVect - transform.position;
 
-            var neededDotUD = Vector3.Dot(dot.normalized, Vector3.right);
+            var neededDotUD = Vector3.Dot(transVect.normalized, Vector3.right);
 
-            _currentSide = dot.y > 0 ? _leftUp : _leftDown;
+            _currentSide = transVect.y > 0 ? _leftUp : _leftDown;
 
-            var key = (neededDotUD + _dotUD) / _dotUDFull;
-            _currentPosition = _currentSide + (_vector3Left * key);
+            var lerp = (neededDotUD + _dotUD) / _dotUDFull;
+            _currentPosition = _currentSide + (_vector3Left * lerp);
             _currentPosition.x = Mathf.Clamp(_currentPosition.x, _vectMin.x + _offsetX, _vectMax.x - _offsetX);
             _target.position = _rectTransform.TransformPoint(_currentPosition);
         }

@@ -56,14 +56,14 @@ namespace InteractableDescription.Views
         }
         protected override void Draw()
         {
-            var dot = _centerVect - transform.position;
+            var transVect = _centerVect - transform.position;
 
-            var neededDotRL = Vector3.Dot(dot.normalized, Vector3.up);
+            var neededDotRL = Vector3.Dot(transVect.normalized, Vector3.up);
 
-            _currentSide = dot.x > 0 ? _rightDown : _leftDown;
+            _currentSide = transVect.x > 0 ? _rightDown : _leftDown;
 
-            var key = (neededDotRL + _dotRL) / _dotRLFull;
-            _currentPosition = _currentSide + (_vector3Up * key);
+            var lerp = (neededDotRL + _dotRL) / _dotRLFull;
+            _currentPosition = _currentSide + (_vector3Up * lerp);
             _currentPosition.y = Mathf.Clamp(_currentPosition.y, _vectMin.y + _offsetY, _vectMax.y - _offsetY);
             _target.position = _rectTransform.TransformPoint(_currentPosition);
         }
