@@ -47,16 +47,16 @@ namespace InteractableDescription.Managers
                     var stepProgress = quest.Steps[index];
 
                     step.Activate();
-                    var db =_db.GetDescription($"{obj.Name}.Step{index + 1}");
-                    var text2 = _localization.Get(db.TitleKey);
-                    if (text2.EndsWith("#"))
+                    var stepDescription =_db.GetDescription($"{obj.Name}.Step{index + 1}");
+                    var stepText = _localization.Get(stepDescription.TitleKey);
+                    if (stepText.EndsWith("#"))
                     {
-                        text2 = text2.TrimEnd('#');
-                        step.Set(text2, stepProgress.IsFinish);
+                        stepText = stepText.TrimEnd('#');
+                        step.Set(stepText, stepProgress.IsFinish);
                     }
                     else
                     {
-                        step.Set($"{text2} {stepProgress.Now}/{stepProgress.Need}", stepProgress.IsFinish);
+                        step.Set($"{stepText} {stepProgress.Now}/{stepProgress.Need}", stepProgress.IsFinish);
                     }
                 }
                 index++;
