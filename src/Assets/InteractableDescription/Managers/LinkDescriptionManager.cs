@@ -50,11 +50,11 @@ namespace InteractableDescription.Managers
         private void ShowStationReciept(string data)
         {
             var buildings = GameObject.FindObjectsOfType<UIStationComponent>();
-            foreach (var scanble in buildings)
+            foreach (var stationComponent in buildings)
             {
-                if (scanble.Station.Equals(data))
+                if (stationComponent.Station.Equals(data))
                 {
-                    _openStation.Fire(scanble);
+                    _openStation.Fire(stationComponent);
                 }
             }
         }
