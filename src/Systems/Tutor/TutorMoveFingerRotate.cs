@@ -5,7 +5,7 @@ using Acme.Joys;
 public class TutorMoveFingerRotate : MonoBehaviour
 {
     
-    private float _degree = 0f;
+    private float _angle = 0f;
     [SerializeField]
     private float _speed;
     [SerializeField]
@@ -24,18 +24,18 @@ public class TutorMoveFingerRotate : MonoBehaviour
     {
             _localCenterFinger = transform.localPosition;
             _localCenterStick = _stick.localPosition;
-            _degree = 0f;
+            _angle = 0f;
     }
 
     private void Update()
     {
         if (_move)
         {
-            _vectTemp.x = Mathf.Cos(_degree);
-            _vectTemp.y = Mathf.Sin(_degree);
+            _vectTemp.x = Mathf.Cos(_angle);
+            _vectTemp.y = Mathf.Sin(_angle);
             transform.localPosition=_localCenterFinger + _localFigerDown + _vectTemp * _radius;
             _stick.localPosition=_localCenterStick + _vectTemp * _radius;
-            _degree  -= _speed * Time.deltaTime;
+            _angle  -= _speed * Time.deltaTime;
         }
         else
         {
