@@ -157,8 +157,8 @@ namespace InteractableInterface.Models
 
             if (windowData.Count <= 0) return null;
 
-            var map1 = windowData.LastOrDefault(f => f.SelectComponent() != null);
-            return map1 != null ? map1 : windowData[windowData.Count - 1];
+            var withSelection = windowData.LastOrDefault(f => f.SelectComponent() != null);
+            return withSelection != null ? withSelection : windowData[windowData.Count - 1];
         }
 
         void Clear()
